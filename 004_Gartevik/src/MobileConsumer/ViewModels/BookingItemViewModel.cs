@@ -1,0 +1,77 @@
+using System;
+using System.Threading.Tasks;
+using System.Windows.Input;
+using Gartevik.Core.Base;
+using Gartevik.Core.Exceptions;
+using Gartevik.Core.Services;
+using Gartevik.MobileConsumer.Services;
+using Gartevik.Models;
+using Xamarin.Forms;
+
+namespace Gartevik.MobileConsumer.ViewModels
+{
+    /// <summary>
+    /// Shows one booking item and opens the new-booking page for it.
+    /// </summary>
+    public class BookingItemViewModel : ViewModelBase
+    {
+        private BookingItem _bookingItem;
+        public BookingItem BookingItem
+        {
+            get { return _bookingItem; }
+            set
+            {
+                _bookingItem = value;
+                OnPropertyChanged(nameof(BookingItem));
+            }
+        }
+
+        public ICommand CommandBookNow => new Command(() => OnBookNow());
+
+        public BookingItemViewModel(INavigationService navigationService) : base(navigationService)
+        {
+
+        }
+
+        public override Task InitializeAsync(object navigationData)
+        {
+            try
+            {
+                // Any other navigation payload leaves the current item unchanged.
+                var payload = navigationData as BookingItem;
+                if (payload != null)
+                {
+                    BookingItem = payload;
+                }
+
+                return base.InitializeAsync(navigationData);
+            }
+            catch (Exception ex)
+            {
+                ExceptionHandler.LogException(ex);
+                // The exception is logged here and then rethrown so that the caller still sees the
+                // failure.
+                throw ex;
+            }
+        }
+
+        private async void OnBookNow()
+        {
+            try
+            {
+                IsBusy = true;
+                // The item is passed as it is; the browse screen instead passes a
+                // NewBookingViewModelParameter.
+                await NavigateToAsync<NewBookingViewModel>(BookingItem);
+            }
+            catch (Exception ex)
+            {
+                ExceptionHandler.HandleException(ex);
+            }
+            finally
+            {
+                IsBusy = false;
+            }
+        }
+    }
+}

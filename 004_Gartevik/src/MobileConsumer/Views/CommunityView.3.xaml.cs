@@ -1,0 +1,10 @@
+using Gartevik.Core.Base;
+using Xamarin.Forms.Xaml;
+
+namespace Gartevik.MobileConsumer.Views
+{ 
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class CommunityView : ContentPageBase
+    {
+    }
+}

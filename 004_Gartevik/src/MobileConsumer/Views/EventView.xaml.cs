@@ -1,0 +1,44 @@
+using System;
+
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+using Gartevik.Shared.Core.Events;
+using Gartevik.Core.Base;
+using Gartevik.Core.Preferences;
+using Gartevik.Core.Helpers.Dialogs;
+using Gartevik.Core.Exceptions;
+using Gartevik.Shared.Core.Token;
+using XamForms.Controls;
+using Gartevik.MobileConsumer.ViewModels;
+using Gartevik.MobileConsumer.SelectableItems;
+
+namespace Gartevik.MobileConsumer.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class EventView : ContentPageBase
+    {
+        /// <summary>
+        /// Page showing a single event, with the Shell navigation bar and tab bar hidden.
+        /// </summary>
+        public EventView()
+        {
+            // Setup failures go to the app's central handler, so construction still completes and
+            // the page is returned, though possibly half built.
+            try
+            {
+                InitializeComponent();
+
+                // Must run after InitializeComponent, whose failure skips hiding the bars.
+                Shell.SetNavBarIsVisible(this, false);
+                Shell.SetTabBarIsVisible(this, false);
+
+            }
+            catch (Exception e)
+            {
+                ExceptionHandler.HandleException(e);
+            }
+        }
+    }
+}

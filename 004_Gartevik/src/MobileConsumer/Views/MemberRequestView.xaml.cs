@@ -1,0 +1,27 @@
+using System;
+using Gartevik.Core.Base;
+using Gartevik.Core.Exceptions;
+using Xamarin.Forms;
+
+namespace Gartevik.MobileConsumer.Views
+{
+    public partial class MemberRequestView : ContentPageBase
+    {
+        public MemberRequestView()
+        {
+            try
+            {
+                InitializeComponent();
+
+                // Hidden after the layout is built.
+                NavigationPage.SetHasNavigationBar(this, false);
+            }
+            catch (Exception ex) {
+                // Startup failures are logged here before being re-thrown, so the error is
+                // recorded even if the caller swallows it.
+                ExceptionHandler.LogException(ex);
+                throw ex;
+            }
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using Gartevik.Core.Base;
+
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Gartevik.MobileConsumer.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ProBookingItemView : ContentPageBase
+    {
+    }
+}
