@@ -5,7 +5,6 @@ using System.Linq;
 using Gartevik.Core.Base;
 using Gartevik.Core.Exceptions;
 using Gartevik.Core.Models.Base;
-using Gartevik.Core.Service.Abstract;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 namespace Gartevik.Controls

@@ -6,7 +6,6 @@ using System.Windows.Input;
 using Gartevik.Core.Exceptions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using XamForms.Controls;
 
 namespace Gartevik.Controls
 {

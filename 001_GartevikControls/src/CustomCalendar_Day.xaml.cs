@@ -741,6 +741,12 @@ namespace Gartevik.Controls
                 }
 
                 var button = HorizontalCalendarSource.Where(x => x.Date == dateTimeOffset.Date).FirstOrDefault();
+                if (button != null)
+                {
+                    // The strip's children follow HorizontalCalendarSource one for one.
+                    var tile = ((Layout<View>)horizontalCollectionView.Content).Children[HorizontalCalendarSource.IndexOf(button)];
+                    horizontalCollectionView.ScrollToAsync(tile, ScrollToPosition.Center, true);
+                }
             }
             catch (Exception ex)
             {

@@ -8,7 +8,6 @@ using Gartevik.Core.Exceptions;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 using Gartevik.Core.Services;
-using Gartevik.Core.Abstractions.Services;
 using Xamarin.Forms.Xaml;
 
 namespace Gartevik.Controls
@@ -285,9 +284,11 @@ namespace Gartevik.Controls
 
 
                         // Value is the text cut to DecimalPlaces. If that differs from the full
-                        // text, the display is rewritten and the user is told it was rounded.
+                        // text, the display is rewritten and the user is told it was rounded. The
+                        // typed number is kept first, because setting Value rewrites Text.
+                        var typedValue = Text.ToDecimal();
                         Value = Text.ToDecimal(DecimalPlaces);
-                        if (Value != Text.ToDecimal())
+                        if (Value != typedValue)
                         {
                             Text = Value.Value.ToString(s);
 

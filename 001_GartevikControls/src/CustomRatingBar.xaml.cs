@@ -22,8 +22,8 @@ namespace Gartevik.Controls
         /// Loaded as embedded resources by manifest name, so the resource path must match the
         /// assembly's default namespace and folder.
         /// </summary>
-        private ImageSource ImageSource_Star_Blank = ImageSource.FromResource("Gartevik.Controls.Images.star_blank.png", null);
-        private ImageSource ImageSource_Star_Filled = ImageSource.FromResource("Gartevik.Controls.Images.star_filled.png", null);
+        private ImageSource ImageSource_Star_Blank = ImageSource.FromResource("Gartevik.Controls.Images.star_blank.png", typeof(CustomRatingBar).Assembly);
+        private ImageSource ImageSource_Star_Filled = ImageSource.FromResource("Gartevik.Controls.Images.star_filled.png", typeof(CustomRatingBar).Assembly);
 
         #endregion Properties
 

@@ -5,7 +5,6 @@ using Gartevik.Core.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 
 namespace Gartevik.Core.Base
 {

@@ -8,6 +8,6 @@ namespace Gartevik.Core.Base
         /// <summary>
         /// None is 0, so it is the value of an unset ScreenMode.
         /// </summary>
-        None, View, Create, Edit
+        None, View, Create, Edit, New
     }
 }

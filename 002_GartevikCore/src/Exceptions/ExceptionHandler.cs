@@ -59,6 +59,7 @@ namespace Gartevik.Core.Exceptions
                     exceptionlog.IsSynced = false;
                     exceptionlog.SyncedDate = null;
                     exceptionlog.ExtraInfo = "";
+                    (Application.Current as Base.BaseApp).LogException(exceptionlog);
                 }
             }
             catch { }
@@ -68,7 +69,7 @@ namespace Gartevik.Core.Exceptions
         /// User-facing handling: log, optionally show a dialog, optionally show a toast. This never
         /// throws.
         /// </summary>
-        public static void HandleException(Exception ex)
+        public static void HandleException(this Exception ex)
         {
             try
             {

@@ -93,6 +93,18 @@ namespace Gartevik.Core.Extensions
         }
 
         /// <summary>
+        /// Runs the action on every item, for collections that lack List's own ForEach (such as
+        /// ObservableCollection).
+        /// </summary>
+        public static void ForEach<T>(this IEnumerable<T> collection, Action<T> action)
+        {
+            foreach (var item in collection)
+            {
+                action(item);
+            }
+        }
+
+        /// <summary>
         /// Wraps around in Enum.GetValues order, so the last value yields the first. A value that
         /// is not defined gets index -1 and also yields the first.
         /// </summary>

@@ -17,7 +17,6 @@ using System.Globalization;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
 using System.ComponentModel;
-using Acr.UserDialogs;
 
 
 namespace Gartevik.Core.Helpers
@@ -213,7 +212,7 @@ namespace Gartevik.Core.Helpers
             }
         }
 
-        public static decimal ToDecimal(string value, int? decimalPlaces = null)
+        public static decimal ToDecimal(this string value, int? decimalPlaces = null)
         {
             try
             {
@@ -251,7 +250,7 @@ namespace Gartevik.Core.Helpers
             }
         }
 
-        public static decimal ToDecimal(decimal value, int decimals)
+        public static decimal ToDecimal(this decimal value, int decimals)
         {
             // Midpoints round away from zero: 2.345 with 2 places gives 2.35, and 2.5 with 0
             // places gives 3.
@@ -410,7 +409,7 @@ namespace Gartevik.Core.Helpers
             return analyticsProperties;
         }
 
-        public static void Analytics_TrackEvent(string eventName, Dictionary<string, string> additionalProperties = null)
+        public static void Analytics_TrackEvent(string key, Dictionary<string, string> additionalProperties = null)
         {
         }
 

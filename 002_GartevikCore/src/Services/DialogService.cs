@@ -1,5 +1,4 @@
 using Acr.UserDialogs;
-using Plugin.Media.Abstractions;
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -95,7 +94,7 @@ namespace Gartevik.Core.Services
         /// Null button labels fall back to the translated "Ok" and "Cancel". A failure returns
         /// false, the same as a cancel.
         /// </summary>
-        public static async Task<bool> ConfirmAsync(string content, string title, string ok = null, string cancel = null)
+        public static async Task<bool> ConfirmAsync(string content, string title = "", string ok = null, string cancel = null)
         {
             try
             {
@@ -215,7 +214,7 @@ namespace Gartevik.Core.Services
         /// Null button labels fall back to translated text. Returns null when the user cancels.
         /// </summary>
         public static async Task<string> PromptStringAsync(string message, string title = null, string okText = null,
-                                                           string cancelText = null, string currentValue = null,
+                                                           string cancelText = null, string initialValue = null,
                                                            InputType inputType = InputType.Default, int? maxLength = null)
         {
             try
@@ -235,7 +234,7 @@ namespace Gartevik.Core.Services
                 {
                     Message = message,
                     Title = title,
-                    Text = currentValue,
+                    Text = initialValue,
                     CancelText = cancelText,
                     OkText = okText,
                     InputType = inputType

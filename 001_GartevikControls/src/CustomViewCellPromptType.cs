@@ -1,0 +1,11 @@
+namespace Gartevik.Controls
+{
+    /// <summary>
+    /// What a tapped CustomViewCell asks for: a text or a date.
+    /// </summary>
+    public enum CustomViewCellPromptType
+    {
+        Text,
+        Date
+    }
+}

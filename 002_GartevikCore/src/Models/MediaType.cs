@@ -1,0 +1,8 @@
+namespace Gartevik.Core.Models
+{
+    public enum MediaType
+    {
+        Photo,
+        Video
+    }
+}
