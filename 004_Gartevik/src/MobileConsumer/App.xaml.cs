@@ -7,18 +7,15 @@ using Gartevik.Core.Extensions;
 using Gartevik.Core.Services;
 using Gartevik.Models;
 using Gartevik.MobileConsumer.Views;
-using XamarinHelpers;
 using Gartevik.Core.Base;
-using Xamanimation;
 using Gartevik.Core.Exceptions;
-using Gartevik.Shared.Utilities.Extensions;
+using Gartevik.Shared.Enumerations;
 
 namespace Gartevik.MobileConsumer
 {
     /// <summary>
     /// Main Application Definition
     /// </summary>
-    [Xamarin.Forms.Xaml.XamlFilePath("App.xaml")]
     public partial class App : Gartevik.Core.Base.BaseApp
     {
         /// <summary>
@@ -48,7 +45,7 @@ namespace Gartevik.MobileConsumer
         /// <summary>
         /// Runtime Initialization of application. Entire routing flow and data loading to views
         /// </summary>
-        protected override async Task InitializeApp()
+        public override async Task InitNavigation()
         {
             try
             {

@@ -5,17 +5,8 @@ using Xamarin.Forms.Xaml;
 
 namespace Gartevik.MobileConsumer
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AppShellView : BaseShell
     {
-        public AppShellView()
-        {
-            InitializeComponent();
-            // Assigned after InitializeComponent so this template is the one the shell ends up
-            // using.
-            ItemTemplate = CreateFlyoutItemTemplate();
-        }
-
         /// <summary>
         /// Builds the flyout row for each menu entry in code: a fixed two-column grid with the icon
         /// in the first fifth and the bold title in the rest.

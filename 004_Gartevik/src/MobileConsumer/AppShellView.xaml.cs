@@ -30,6 +30,9 @@ namespace Gartevik.MobileConsumer
             try
             {
                 InitializeComponent();
+                // Assigned after InitializeComponent so this template is the one the shell ends up
+                // using.
+                ItemTemplate = CreateFlyoutItemTemplate();
 
                 var primaryColor = (Color)Application.Current.Resources["Primary"];
                 if (Device.RuntimePlatform != Device.UWP)

@@ -354,7 +354,7 @@ namespace Gartevik.Models
             {
                 decimal result = 1;
                 if (BookingItem == null) { return result; }
-                if (BookingItem.BookingDurationPattern == SystemDurationPattern.FixedInterval)
+                if (BookingItem.BookingDurationPattern == Shared.Enumerations.SystemDurationPattern.FixedInterval)
                 {
                     if (BookingItem.MinimumBookingDuration_TotalMinutes.HasValue)
                     {

@@ -10,6 +10,7 @@ namespace Gartevik.Models
         public int TenantOutletID { get; set; }
 
         public int ActionBy { get; set; }
+        public bool IsDeleted { get; set; }
 
         /// <summary>
         /// Stamps a fresh GUID and takes both the acting user and the owner from the signed-in

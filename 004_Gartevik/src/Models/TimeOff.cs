@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Gartevik.Core.Exceptions;
-using Gartevik.Core.Models.Interfaces;
 using Gartevik.Core.Models.Base;
 using Gartevik.Shared.Enumerations;
 

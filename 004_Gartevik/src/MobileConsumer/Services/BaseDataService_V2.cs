@@ -2,7 +2,6 @@ using Gartevik.Shared.Enumerations;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System;
-using Gartevik.MobileConsumer.Models;
 using Gartevik.Core.Helpers;
 using Gartevik.Core.Services;
 using Gartevik.Core.Exceptions;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Gartevik.Core.Helpers;
 using Gartevik.Core.Services;
-using Gartevik.MobileConsumer.Models;
 using System;
 using Gartevik.Core.Exceptions;
 using Gartevik.Models;

@@ -6,6 +6,7 @@ using Gartevik.Core.Helpers;
 using Gartevik.Core.Exceptions;
 using Gartevik.Shared.Enumerations;
 using Gartevik.Models;
+using SystemDurationPattern = Gartevik.Shared.Enumerations.SystemDurationPattern;
 
 namespace Gartevik.MobileConsumer.Services
 {

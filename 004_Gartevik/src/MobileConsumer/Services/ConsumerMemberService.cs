@@ -48,7 +48,7 @@ namespace Gartevik.MobileConsumer.Services
 
                 // Results are limited to the first 20 active members, sorted by name in ascending
                 // order.
-                var data = await ViewModelLocator.Resolve<IGenericService>().GetItemsLiveAsync_Search<ConsumerMember>(filters, per_page: 20, page: null, sort_by: nameof(Consumer.Name), sort_order: ApiSortOrder.Asc, cacheKey: "", forceRefresh: false);
+                var data = await ViewModelLocator.Resolve<IGenericService>().GetItemsLiveAsync_Search<ConsumerMember>(filters, per_page: 20, page: null, sort_by: nameof(Consumer.Name), sort_order: ApiSortOrder.ASC);
 
                 return data;
             }

@@ -5,7 +5,6 @@ using Gartevik.Core.Exceptions;
 using Gartevik.Core.Extensions;
 using Gartevik.Core.Helpers;
 using Gartevik.Core.Services;
-using Gartevik.Interfaces;
 using Gartevik.Models;
 
 namespace Gartevik.MobileConsumer.Services

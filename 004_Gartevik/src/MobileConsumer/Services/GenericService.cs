@@ -6,9 +6,7 @@ using Gartevik.Core.Exceptions;
 using Gartevik.Core.Extensions;
 using Gartevik.Core.Helpers;
 using Gartevik.Core.Services;
-using Gartevik.Interfaces;
 using Gartevik.Models;
-using Gartevik.Models.Base;
 using Gartevik.Shared.Enumerations;
 
 namespace Gartevik.MobileConsumer.Services

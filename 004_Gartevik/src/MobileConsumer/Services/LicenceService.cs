@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using Gartevik.Core.Exceptions;
 using Gartevik.Core.Helpers;
 using Gartevik.Core.Services;
-using Gartevik.Interfaces;
 using Gartevik.Shared.Models;
 
 namespace Gartevik.MobileConsumer.Services

@@ -1,5 +1,4 @@
 using Gartevik.Core.Services;
-using Gartevik.Interfaces;
 using Gartevik.Models;
 
 namespace Gartevik.MobileConsumer.Services

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Gartevik.Core.Exceptions;
 using Gartevik.Core.Services;
-using Gartevik.Interfaces;
 using Gartevik.Models;
 
 namespace Gartevik.MobileConsumer.Services

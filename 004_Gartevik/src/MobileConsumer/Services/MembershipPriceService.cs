@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Gartevik.Core.Exceptions;
 using Gartevik.Core.Services;
-using Gartevik.Interfaces;
 using Gartevik.Models;
 
 namespace Gartevik.MobileConsumer.Services

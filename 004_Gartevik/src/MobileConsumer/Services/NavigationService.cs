@@ -12,7 +12,6 @@ using Gartevik.Controls;
 using Gartevik.MobileConsumer.ViewModels;
 using Gartevik.MobileConsumer.Views;
 using Rg.Plugins.Popup.Extensions;
-using Xamarin.CommunityToolkit;
 using Xamarin.Essentials;
 
 namespace Gartevik.MobileConsumer.Services

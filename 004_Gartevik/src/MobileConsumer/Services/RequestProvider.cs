@@ -10,7 +10,6 @@ using Gartevik.Core.Services;
 using Gartevik.MobileConsumer.Services;
 using System.Net;
 using Newtonsoft.Json.Serialization;
-using Rg.Plugins.Popup.Models;
 using Gartevik.MobileConsumer;
 using Gartevik.MobileConsumer.Views;
 

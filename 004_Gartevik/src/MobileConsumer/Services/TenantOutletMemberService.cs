@@ -7,8 +7,6 @@ using Gartevik.Core.Helpers;
 using Gartevik.Core.Services;
 using Gartevik.Models;
 using Gartevik.Shared.Enumerations;
-using Gartevik.Shared.Requests;
-using Xamarin.CommunityToolkit.Helpers;
 
 namespace Gartevik.MobileConsumer.Services
 {
@@ -45,7 +43,7 @@ namespace Gartevik.MobileConsumer.Services
             {
                 var sort_by = "CreatedDate";
                 var search = $"tenantOutletID={tenantOutletID}";
-                return await base.Get(per_page, page, "", sort_by, ApiSortOrder.Descending, search);
+                return await base.Get(per_page, page, "", sort_by, ApiSortOrder.DESC, search);
             }
             catch (Exception ex)
             {

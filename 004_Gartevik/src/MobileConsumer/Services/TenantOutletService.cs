@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Gartevik.Core;
 using Gartevik.Core.Exceptions;
-using Gartevik.Core.Handlers;
 using Gartevik.Core.Helpers;
 using Gartevik.Core.Services;
 using Gartevik.Models;

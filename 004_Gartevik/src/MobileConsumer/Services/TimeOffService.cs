@@ -31,7 +31,7 @@ namespace Gartevik.MobileConsumer.Services
                 var currentdatetime = DateTimeOffset.Now.ToHttpParameterDateTime();
                 var search = $"({nameof(TimeOff.TenantOutletID)}{":equals:"}{tenantOutletID})" + $":and:(EndAt:greater_than:{currentdatetime})";
 
-                return await genericService.GetItemsLiveAsync_Search<TimeOff>(search, null, null, "", "StartAt", ApiSortOrder.Ascending);
+                return await genericService.GetItemsLiveAsync_Search<TimeOff>(search, null, null, "", "StartAt", ApiSortOrder.ASC);
             }
             catch (Exception ex)
             {

@@ -1,7 +1,6 @@
 using System;
 using Gartevik.Core.Exceptions;
 using Gartevik.Models;
-using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
 
 namespace Gartevik.MobileConsumer.ViewModels

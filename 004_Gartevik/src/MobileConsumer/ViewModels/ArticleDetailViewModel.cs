@@ -262,7 +262,7 @@ namespace Gartevik.MobileConsumer.ViewModels
                          $":and:({nameof(UserComment.IsApproved)}:equals:{1}" +
                          $":or:{nameof(UserComment.CreatedBy)}:equals:{App.SettingsService.ConsumerID})";
                 // Newest first by ID, CommentsPerPage items per page, starting at page 1.
-                var userComments = await ViewModelLocator.Resolve<IGenericService>().GetItemsLiveAsync_Search<UserComment>(query, CommentsPerPage, CommentsPage, "", nameof(UserComment.ID), ApiSortOrder.Descending);
+                var userComments = await ViewModelLocator.Resolve<IGenericService>().GetItemsLiveAsync_Search<UserComment>(query, CommentsPerPage, CommentsPage, "", nameof(UserComment.ID), ApiSortOrder.DESC);
 
                 if (userComments != null)
                 {

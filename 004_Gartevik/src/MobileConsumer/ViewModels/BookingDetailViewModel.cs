@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Acr.UserDialogs;
 using Gartevik.Core.Exceptions;
 using Gartevik.Core.Extensions;
 using Gartevik.Core.Helpers;

@@ -514,9 +514,7 @@ namespace Gartevik.MobileConsumer.ViewModels
                 // payment methods are listed.
                 var search = $"{"PaymentMode_IsDigitalPayment"}{":equals:"}{1}";
 
-                // minCacheSeconds of -1 is passed to the live query; its meaning is defined by
-                // IGenericService.
-                var paymentMethods = await ViewModelLocator.Resolve<IGenericService>().GetItemsLiveAsync_Search<PaymentMethod>(search, minCacheSeconds: -1);
+                var paymentMethods = await ViewModelLocator.Resolve<IGenericService>().GetItemsLiveAsync_Search<PaymentMethod>(search);
 
                 // A null result leaves the previous list in place, so InitializeAsync may still
                 // see no methods and pay directly.

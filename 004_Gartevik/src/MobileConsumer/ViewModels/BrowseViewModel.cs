@@ -402,7 +402,7 @@ namespace Gartevik.MobileConsumer.ViewModels
                 var _search = this.SearchText.EmptyIfNull().ToLower();
 
                 // Favourites are excluded here; LoadFavoriteOutlets fetches them separately.
-                outlets = await ViewModelLocator.Resolve<ITenantOutletService>().GetAsync(CategoryID: categoryID, TextSearch: _search, isFavorite: false);
+                outlets = await ViewModelLocator.Resolve<ITenantOutletService>().GetAsync(categoryID: categoryID, search: _search, favoritesOnly: false);
                 if (outlets != null)
                 {
                     this.Outlets = new ObservableCollection<TenantOutlet>(outlets);
@@ -425,7 +425,7 @@ namespace Gartevik.MobileConsumer.ViewModels
                 IsLoadingFavorites = true;
 
                 var result = new List<TenantOutlet>();
-                result = await ViewModelLocator.Resolve<ITenantOutletService>().GetAsync(isFavorite: true);
+                result = await ViewModelLocator.Resolve<ITenantOutletService>().GetAsync(favoritesOnly: true);
                 if (result != null)
                 {
                     this.Outlets_Favorites = new ObservableCollection<TenantOutlet>(result);

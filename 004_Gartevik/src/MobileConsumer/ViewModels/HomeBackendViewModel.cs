@@ -11,8 +11,6 @@ using Gartevik.Core.Exceptions;
 using Gartevik.Core.Helpers;
 using Gartevik.Core.Extensions;
 using Gartevik.Core.Services;
-using Gartevik.Core.Services.Communication;
-using Gartevik.MobileConsumer.Helpers;
 using Gartevik.MobileConsumer.Services;
 using Gartevik.Models;
 using Xamarin.Forms;
@@ -643,8 +641,8 @@ namespace Gartevik.MobileConsumer.ViewModels
                 // Get our results;
                 var results = await ViewModelLocator.Resolve<IGenericService>()
                     .GetItemsLiveAsync_Search<Booking>(criteria, page: BookingPage,
-                    sortValue: "StartAt",
-                    sortOrder: ApiSortOrder.ASC);
+                    sort_by: "StartAt",
+                    sort_order: ApiSortOrder.ASC);
 
                 if (results != null)
                 {
@@ -754,8 +752,8 @@ namespace Gartevik.MobileConsumer.ViewModels
                 // Get our results;
                 var results = await ViewModelLocator.Resolve<IGenericService>()
                     .GetItemsLiveAsync_Search<Booking>(criteria,
-                    sortValue: "StartAt",
-                    sortOrder: ApiSortOrder.ASC);
+                    sort_by: "StartAt",
+                    sort_order: ApiSortOrder.ASC);
 
                 if (results != null)
                 {
@@ -873,11 +871,11 @@ namespace Gartevik.MobileConsumer.ViewModels
                     var results = await ViewModelLocator.Resolve<IGenericService>()
                         .GetItemsLiveAsync_Search<Booking>(
                         criteria,
-                        perPage: per_page,
+                        per_page: per_page,
                         page: page,
                         fields: fields,
-                        sortValue: "StartAt",
-                        sortOrder: ApiSortOrder.ASC);
+                        sort_by: "StartAt",
+                        sort_order: ApiSortOrder.ASC);
 
                     if (results == null)
                     {

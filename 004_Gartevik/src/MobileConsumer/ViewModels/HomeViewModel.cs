@@ -13,7 +13,6 @@ using Gartevik.Core.Extensions;
 using Gartevik.Core.Helpers;
 using Gartevik.Core.Services;
 using Gartevik.MobileConsumer.Services;
-using Gartevik.MobileConsumer.ViewModels.Models;
 using Gartevik.Models;
 using Gartevik.Shared.Enumerations;
 using Xamarin.CommunityToolkit.UI.Views;
@@ -702,7 +701,7 @@ namespace Gartevik.MobileConsumer.ViewModels
                 List<TenantOutlet> tempList = new List<TenantOutlet>();
 
                 // FAV
-                List<TenantOutlet> favoriteList = await ViewModelLocator.Resolve<ITenantOutletService>().GetAsync(null, null, isFavourite: true);
+                List<TenantOutlet> favoriteList = await ViewModelLocator.Resolve<ITenantOutletService>().GetAsync(null, null, favoritesOnly: true);
                 if (favoriteList != null)
                 {
                     foreach (TenantOutlet outlet in favoriteList)
@@ -811,7 +810,7 @@ namespace Gartevik.MobileConsumer.ViewModels
             {
                 this.IsLoadingFavorites = true;
 
-                List<TenantOutlet> tenantOutletlist = await ViewModelLocator.Resolve<ITenantOutletService>().GetAsync(isFavourite: true);
+                List<TenantOutlet> tenantOutletlist = await ViewModelLocator.Resolve<ITenantOutletService>().GetAsync(favoritesOnly: true);
                 // On a null result the previous favourites stay on screen.
                 if (tenantOutletlist == null)
                     return;
@@ -955,7 +954,7 @@ namespace Gartevik.MobileConsumer.ViewModels
                     + App.SettingsService.ConsumerID;
 
                 var consumerMemberList = await ViewModelLocator.Resolve<IGenericService>()
-                    .GetItemsLiveAsync_Search<ConsumerMember>(searchFilter: filter);
+                    .GetItemsLiveAsync_Search<ConsumerMember>(criteria: filter);
 
                 if (consumerMemberList != null)
                 {
@@ -969,11 +968,11 @@ namespace Gartevik.MobileConsumer.ViewModels
 
                 // First page of up to 10 transactions, newest first.
                 var accountingTransactionsList = await ViewModelLocator.Resolve<IGenericService>()
-                    .GetItemsLiveAsync_Search<AccountingTransaction>(searchFilter: filter2,
-                                                                     pageSize: 10,
-                                                                     pageIndex: 1,
-                                                                     sortColumn: nameof(AccountingTransaction.CreatedDate),
-                                                                     sortOrder: ApiSortOrder.DESC);
+                    .GetItemsLiveAsync_Search<AccountingTransaction>(criteria: filter2,
+                                                                     per_page: 10,
+                                                                     page: 1,
+                                                                     sort_by: nameof(AccountingTransaction.CreatedDate),
+                                                                     sort_order: ApiSortOrder.DESC);
 
                 if (accountingTransactionsList == null)
                 {
@@ -1011,7 +1010,7 @@ namespace Gartevik.MobileConsumer.ViewModels
                     + 2;
 
                 var walletCreditList = await ViewModelLocator.Resolve<IGenericService>()
-                    .GetItemsLiveAsync_Search<Wallet>(searchFilter: filter);
+                    .GetItemsLiveAsync_Search<Wallet>(criteria: filter);
 
                 if (walletCreditList != null && walletCreditList.Any())
                 {
@@ -1050,11 +1049,11 @@ namespace Gartevik.MobileConsumer.ViewModels
 
                 // First page of up to 10 articles, newest publish date first.
                 var articleList = await ViewModelLocator.Resolve<IGenericService>()
-                    .GetItemsLiveAsync_Search<Gartevik.Models.Article>(searchFilter: filter,
-                                                                         pageSize: 10,
-                                                                         pageIndex: 1,
-                                                                         sortColumn: nameof(Gartevik.Models.Article.PublishDateTime),
-                                                                         sortOrder: ApiSortOrder.DESC);
+                    .GetItemsLiveAsync_Search<Gartevik.Models.Article>(criteria: filter,
+                                                                         per_page: 10,
+                                                                         page: 1,
+                                                                         sort_by: nameof(Gartevik.Models.Article.PublishDateTime),
+                                                                         sort_order: ApiSortOrder.DESC);
 
                 if (articleList == null)
                 {
@@ -1216,7 +1215,7 @@ namespace Gartevik.MobileConsumer.ViewModels
                     + ")";
 
                 var consumerMembershipBookingItemList = await ViewModelLocator.Resolve<IGenericService>()
-                    .GetItemsLiveAsync_Search<ConsumerMembershipBookingItem>(searchFilter: filter);
+                    .GetItemsLiveAsync_Search<ConsumerMembershipBookingItem>(criteria: filter);
 
                 // This may be null. Every later membership check treats null as "no membership".
                 this.ConsumerMembershipBookingItems = consumerMembershipBookingItemList;
@@ -1232,7 +1231,7 @@ namespace Gartevik.MobileConsumer.ViewModels
                     + ":equals:"
                     + 1;
 
-                List<BookingItem> bookingItems = await service.GetItemsLiveAsync_Search<BookingItem>(searchFilter: filter2);
+                List<BookingItem> bookingItems = await service.GetItemsLiveAsync_Search<BookingItem>(criteria: filter2);
                 // Items are kept in SortOrder, and the lists built from them at each step keep
                 // that order.
                 this.PrivateApp_AllBookingItems = bookingItems.OrderBy(x => x.SortOrder).ToList();

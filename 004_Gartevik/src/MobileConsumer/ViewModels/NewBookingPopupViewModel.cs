@@ -13,6 +13,7 @@ using Gartevik.MobileConsumer.Services;
 using Gartevik.Models;
 using Gartevik.Shared.Enumerations;
 using Xamarin.Forms;
+using SystemDurationPattern = Gartevik.Shared.Enumerations.SystemDurationPattern;
 
 namespace Gartevik.MobileConsumer.ViewModels
 {
@@ -410,7 +411,7 @@ namespace Gartevik.MobileConsumer.ViewModels
 
 
                 var iGenericService = ViewModelLocator.Resolve<IGenericService>();
-                var priceList = await iGenericService.GetItemsLiveAsync_Search<BookingItemConsumerMemberPrice>(searchParams, orderDirection: ApiSortOrder.Desc);
+                var priceList = await iGenericService.GetItemsLiveAsync_Search<BookingItemConsumerMemberPrice>(searchParams, sort_order: ApiSortOrder.DESC);
 
                 // Returns null when the search finds nothing or returns null. Callers then fall
                 // back to DefaultPrice.
@@ -562,7 +563,7 @@ namespace Gartevik.MobileConsumer.ViewModels
 
                 var searchParams = $"{nameof(BookingItemProduct.BookingItemID)}{":equals:"}{BookingItem.ID}";
                 var iGenericService = ViewModelLocator.Resolve<IGenericService>();
-                var bookingItemProducts = await iGenericService.GetItemsLiveAsync_Search<BookingItemProduct>(searchParams, orderDirection: ApiSortOrder.Asc, orderBy:nameof(BookingItemProduct.Product_Name));
+                var bookingItemProducts = await iGenericService.GetItemsLiveAsync_Search<BookingItemProduct>(searchParams, sort_order: ApiSortOrder.ASC, sort_by:nameof(BookingItemProduct.Product_Name));
 
                 // The copy is made before the Any check, so a null search result reaches the catch
                 // rather than the visibility check.
@@ -896,7 +897,7 @@ namespace Gartevik.MobileConsumer.ViewModels
                 // Guests always get DefaultPrice, which is null when the item is not priced per
                 // participant.
                 participant.SetBookingItemPrice(DefaultPrice, Booking.BookingPriceCoefficient);
-                participant.ApplyPrice(isDivided: Booking.IsDouble && Booking.IsDoubleParticipantPriceDivided, bookingPriceCoefficient: Booking.BookingPriceCoefficient);
+                participant.ApplyPrice(isDivided: Booking.IsDouble && Booking.IsDoubleParticipantPriceDivided, priceCoefficient: Booking.BookingPriceCoefficient);
 
                 Booking.BookingParticipants.Add(participant);
 
@@ -913,7 +914,7 @@ namespace Gartevik.MobileConsumer.ViewModels
             {
                 foreach (var participant in Booking.BookingParticipants)
                 {
-                    participant.ApplyPrice(isDivided: Booking.IsDouble && Booking.IsDoubleParticipantPriceDivided, bookingPriceCoefficient: Booking.BookingPriceCoefficient);
+                    participant.ApplyPrice(isDivided: Booking.IsDouble && Booking.IsDoubleParticipantPriceDivided, priceCoefficient: Booking.BookingPriceCoefficient);
                 }
             }
             catch (Exception e)

@@ -16,6 +16,7 @@ using Gartevik.MobileConsumer.Services;
 using Gartevik.Shared.Enumerations;
 using Xamarin.Forms;
 using XamForms.Controls;
+using SystemDurationPattern = Gartevik.Shared.Enumerations.SystemDurationPattern;
 
 namespace Gartevik.MobileConsumer.ViewModels
 {
@@ -1622,7 +1623,7 @@ namespace Gartevik.MobileConsumer.ViewModels
                     $":and:(StartAt:less_than:{searchToDate.ToHttpParameterDateTime(true)})";
 
                 var result = await ViewModelLocator.Resolve<IGenericService>().GetItemsLiveAsync_Search<Event>(search, null, null,
-                    "ID, StartAt, EndAt", nameof(Event.StartAt), ApiSortOrder.Ascending, "", false);
+                    "ID, StartAt, EndAt", nameof(Event.StartAt), ApiSortOrder.ASC, "", false);
 
                 // The disabled dates are the calendar buttons' dates with no active session. With
                 // no buttons yet, nothing is disabled.

@@ -1,4 +1,3 @@
-using Acr.UserDialogs;
 using System;
 using System.Collections.Generic;
 using System.Timers;

@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using Gartevik.Core.Base;
 using Gartevik.Core.Exceptions;
-using Gartevik.Core.Factories;
 using Gartevik.Core.Services;
 using Gartevik.Models;
 
@@ -265,7 +264,7 @@ namespace Gartevik.MobileConsumer.ViewModels
         {
             try
             {
-                _inputEmail.Validations.Add(new Core.Validations.IsEmailRule<string>() { ValidationMessage = Helpers.Translator.Translate("MSG_InvalidEmail") });
+                _inputEmail.Validations.Add(new Core.Validations.IsEmailRule<string>() { ValidationMessage = Core.Helpers.Translator.Translate("MSG_InvalidEmail") });
             }
             catch (Exception er)
             {

@@ -8,16 +8,12 @@ using System.Threading.Tasks;
 
 using Gartevik.Core.Base;
 using Gartevik.Core.Services;
-using Gartevik.Core.Enums;
 using Gartevik.Core.Extensions;
 using Gartevik.Core.Exceptions;
 using Gartevik.Core.Helpers;
-using Gartevik.Core.Resources.Languages;
 using Gartevik.Models;
 using Gartevik.MobileConsumer.Services;
-using Gartevik.MobileConsumer.Helpers;
 using Xamarin.Forms.Xaml;
-using Gartevik.MobileConsumer.Controls;
 
 namespace Gartevik.MobileConsumer.ViewModels
 {

@@ -13,7 +13,6 @@ using Gartevik.Models;
 using Gartevik.MobileConsumer.Services;
 using Gartevik.MobileConsumer.Views;
 using Gartevik.Shared.Models;
-using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -209,7 +209,7 @@ namespace Gartevik.MobileConsumer.ViewModels
                 strWhere += $"({nameof(Booking.StartAt)}:equals:{strStart})" + ":or:";
                 strWhere += $"({nameof(Booking.EndAt)}:equals:{strEnd}))";
 
-                var response= await ViewModelLocator.Resolve<IGenericService>().GetItemsLiveAsync_Search<Booking>(strWhere, sortBy: nameof(Booking.StartAt), sortOrder: Shared.Enumerations.ApiSortOrder.ASC);
+                var response= await ViewModelLocator.Resolve<IGenericService>().GetItemsLiveAsync_Search<Booking>(strWhere, sort_by: nameof(Booking.StartAt), sort_order: Shared.Enumerations.ApiSortOrder.ASC);
                     if (response != null)
                 {
                     TimeOff.ConflictBookings = response;

@@ -4,7 +4,6 @@ using System.Linq;
 using Gartevik.Core.Base;
 using Gartevik.Core.Enumerations;
 using Gartevik.Core.Extensions;
-using Gartevik.Core.Factories;
 using Gartevik.Models;
 using Gartevik.MobileConsumer.Services;
 using Gartevik.Shared.Enumerations;
@@ -361,7 +360,7 @@ namespace Gartevik.MobileConsumer.ViewModels
                 criteria += $":and:({nameof(AccountingTransaction.CreatedDate)}:greater_than:{accStartDate}):and:({nameof(AccountingTransaction.CreatedDate)}:less_than:{accEndDate})";
                 // The page size is sent as null and not PerPage, so the count check below assumes
                 // the server default matches PerPage.
-                var result = await (ViewModelLocator.Resolve<IGenericService>()).GetItemsLiveAsync_Search<AccountingTransaction>(criteria, pageSize: null, page: Page, null, sortField: nameof(AccountingTransaction.CreatedDate), sortOrder: ApiSortOrder.Descending);
+                var result = await (ViewModelLocator.Resolve<IGenericService>()).GetItemsLiveAsync_Search<AccountingTransaction>(criteria, per_page: null, page: Page, null, sort_by: nameof(AccountingTransaction.CreatedDate), sort_order: ApiSortOrder.DESC);
                 if (result != null)
                 {
                     var count = result.Count;

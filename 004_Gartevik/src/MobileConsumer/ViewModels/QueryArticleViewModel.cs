@@ -1,7 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
 using Gartevik.Core.Base;
-using Gartevik.Core.Factories;
 using Gartevik.Core.Services;
 using Gartevik.Models;
 using Gartevik.MobileConsumer.Services;
@@ -190,7 +189,7 @@ namespace Gartevik.MobileConsumer.ViewModels
                     RemainingItemsThreshold = -1;
                     Articles = new ObservableCollection<Article>();
                 }
-                var result = await (ViewModelLocator.Resolve<IGenericService>()).GetItemsLiveAsync_Search<Article>(criteria, pageSize: PerPage, page: ArticlePage, null, sortField: nameof(Article.PublishDateTime), sortOrder: ApiSortOrder.Descending);
+                var result = await (ViewModelLocator.Resolve<IGenericService>()).GetItemsLiveAsync_Search<Article>(criteria, per_page: PerPage, page: ArticlePage, null, sort_by: nameof(Article.PublishDateTime), sort_order: ApiSortOrder.DESC);
                 if (result != null)
                 {
                     // This value is not read after this line.

@@ -1,7 +1,3 @@
-using Acr.UserDialogs;
-using Rg.Plugins.Popup.Events;
-using Rg.Plugins.Popup.Extensions;
-using Rg.Plugins.Popup.Pages;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -10,14 +6,11 @@ using System.Linq;
 using System.Windows.Input;
 using System.Threading.Tasks;
 using Gartevik.Core.Base;
-using Gartevik.Core.Controls;
 using Gartevik.Core.Exceptions;
 using Gartevik.Core.Extensions;
 using Gartevik.Core.Helpers;
 using Gartevik.Core.Models.Base;
-using Gartevik.MobileConsumer.Models;
 using Gartevik.MobileConsumer.Services;
-using Gartevik.MobileConsumer.ViewModels.Popups;
 using Gartevik.Models;
 using Xamarin.Forms;
 using Gartevik.Shared.Enumerations;
@@ -262,7 +255,7 @@ namespace Gartevik.MobileConsumer.ViewModels
                     // booking comes first.
                     var upcomingBookingCriteria = "(" + criteria + ")" + ":and:(StartAt:greater_than:" + DateTimeOffset.Now.ToHttpParameterDateTime(true) + ")";
                     var upcomingBookings = await ViewModelLocator.Resolve<IGenericService>()
-                                                                 .GetItemsLiveAsync_Search<Booking>(upcomingBookingCriteria, -1, null, "", "StartAt", ApiSortOrder.ASCENDING, viewName: "BookingPerConsumer", isLoadFromLocalIfOffline: false);
+                                                                 .GetItemsLiveAsync_Search<Booking>(upcomingBookingCriteria, -1, null, "", "StartAt", ApiSortOrder.ASC, moduleName: "BookingPerConsumer");
                     if (upcomingBookings != null)
                     {
                         // The upcoming group is added only when the call returns a list, so if it
@@ -277,7 +270,7 @@ namespace Gartevik.MobileConsumer.ViewModels
                 // in neither group.
                 var historyBookingCriteria = "(" + criteria + ")" + ":and:(StartAt:strictly_less_than:" + DateTimeOffset.Now.ToHttpParameterDateTime(true) + ")";
                 var bookings = await ViewModelLocator.Resolve<IGenericService>()
-                                                     .GetItemsLiveAsync_Search<Booking>(historyBookingCriteria, PerPage, BookingPage, null, "StartAt", ApiSortOrder.DESCENDING, viewName:"BookingPerConsumer", isLoadFromLocalIfOffline:false);
+                                                     .GetItemsLiveAsync_Search<Booking>(historyBookingCriteria, PerPage, BookingPage, null, "StartAt", ApiSortOrder.DESC, moduleName:"BookingPerConsumer");
                 if (bookings != null)
                 {
                     // A short page means the server has no more rows, so further paging is
@@ -343,7 +336,7 @@ namespace Gartevik.MobileConsumer.ViewModels
                 while (!isCompleted)
                 {
                     var items = await ViewModelLocator.Resolve<IBookingService>()
-                                                      .GetUpcoming_V2(App.SettingsService.ConsumerID, perPage: per_page, page: page, orderBy: "StartAt", sortOrder: ApiSortOrder.ASCENDING);
+                                                      .GetUpcoming_V2(App.SettingsService.ConsumerID, per_page: per_page, page: page, sort_by: "StartAt", sort_order: ApiSortOrder.ASC);
                     if (items != null)
                     {
                         upcomingBookings.AddRange(items);

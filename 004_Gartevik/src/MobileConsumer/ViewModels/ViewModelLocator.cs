@@ -247,7 +247,7 @@ namespace Gartevik.MobileConsumer.ViewModels
         /// Unregister then Register replaces the cached instance, so the next resolve creates a new
         /// object; the old instance is not disposed here.
         /// </summary>
-        public static void Cleanup(Type cleanupType, bool asSingleton)
+        public static void Cleanup(Type cleanupType, bool asSingleton = true)
         {
             try
             {
