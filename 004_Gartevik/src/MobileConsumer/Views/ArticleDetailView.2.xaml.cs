@@ -1,23 +1,14 @@
 using FFImageLoading.Forms;
 using Gartevik.Controls;
 using Gartevik.Core.Base;
-using Gartevik.Core.ViewModels;
-using Gartevik.MobileConsumer.MediaManagement;
 using Gartevik.MobileConsumer.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace Gartevik.MobileConsumer.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ArticleDetailView : ContentPageBase
     {
-        public ArticleDetailView()
-        {
-            InitializeComponent();
-            this.BindingContext = new ArticleDetailViewModel();
-        }
-
         private static DataTemplate CreateMediaItemTemplate()
         {
             return new DataTemplate(() =>

@@ -11,7 +11,7 @@ namespace Gartevik.MobileConsumer.Views
         private object LoadDataTemplate()
         {
             var root = new Grid();
-            root.SetDynamicResource(Layout.PaddingProperty, "PaddingAllMargins");
+            root.SetDynamicResource(Xamarin.Forms.Layout.PaddingProperty, "PaddingAllMargins");
 
             var content = new Grid
             {

@@ -15,14 +15,13 @@ using Xamarin.Forms.Xaml.Internals;
 
 namespace Gartevik.MobileConsumer.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     [XamlFilePath("Views\\ArticleDetailView.xaml")]
     public partial class ArticleDetailView : ContentPageBase
     {
-        public ArticleDetailView()
-        {
-            InitializeComponent();
-        }
+        private ArticleDetailView articleDetailView;
+        private ScrollView scrollView;
+        private ScrollViewScrollBehavior Scroll;
+        private CustomPancakeView pckComments;
 
         private static object AppResource(string key)
         {
@@ -37,6 +36,9 @@ namespace Gartevik.MobileConsumer.Views
         private void InitializeComponent()
         {
             articleDetailView = this;
+            Xamarin.Forms.Internals.INameScope nameScope = new Xamarin.Forms.Internals.NameScope();
+            Xamarin.Forms.Internals.NameScope.SetNameScope(this, nameScope);
+            nameScope.RegisterName("articleDetailView", this);
             StyleId = "articleDetailView";
             scrollView = new ScrollView { StyleId = "scrollView" };
             Scroll = new ScrollViewScrollBehavior();
@@ -142,7 +144,7 @@ namespace Gartevik.MobileConsumer.Views
 
             var detailsStack = new StackLayout();
             Grid.SetRow(detailsStack, 1);
-            detailsStack.SetDynamicResource(Layout.PaddingProperty, "PaddingHorizontalMargins");
+            detailsStack.SetDynamicResource(Xamarin.Forms.Layout.PaddingProperty, "PaddingHorizontalMargins");
 
             var titleLabel = new Label
             {
@@ -234,7 +236,7 @@ namespace Gartevik.MobileConsumer.Views
             // Like and comment bar
             var actionsGrid = new Grid();
             Grid.SetRow(actionsGrid, 3);
-            actionsGrid.SetDynamicResource(Layout.PaddingProperty, "PaddingAllMargins");
+            actionsGrid.SetDynamicResource(Xamarin.Forms.Layout.PaddingProperty, "PaddingAllMargins");
             actionsGrid.SetDynamicResource(VisualElement.BackgroundColorProperty, "PrimaryDark");
 
             var likeStack = new StackLayout
@@ -418,6 +420,28 @@ namespace Gartevik.MobileConsumer.Views
 
             rootGrid.Children.Add(mainGrid);
             Content = rootGrid;
+        }
+
+        /// <summary>
+        /// Loads one media thumbnail of the gallery for the template built in InitializeComponent.
+        /// </summary>
+        private sealed class MediaItemTemplate
+        {
+            internal object[] parentValues;
+            internal ArticleDetailView root;
+
+            internal object LoadDataTemplate() => CreateMediaItemTemplate().CreateContent();
+        }
+
+        /// <summary>
+        /// Loads one comment row for the template built in InitializeComponent.
+        /// </summary>
+        private sealed class CommentItemTemplate
+        {
+            internal object[] parentValues;
+            internal ArticleDetailView root;
+
+            internal object LoadDataTemplate() => root.LoadDataTemplate();
         }
     }
 }

@@ -8,25 +8,8 @@ using Gartevik.Shared;
 
 namespace Gartevik.MobileConsumer.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BookingDetailView : ContentPageBase
     {
-        public BookingDetailView()
-        {
-            InitializeComponent();
-
-            // All three handlers are attached only when expanderAccessories exists, and the other
-            // two expanders are then used without their own check.
-            if (expanderAccessories != null)
-            {
-                expanderAccessories.PropertyChanged += OnAccessoriesPropertyChanged;
-
-                expanderPayments.PropertyChanged += OnPaymentsPropertyChanged;
-
-                expanderParticipants.PropertyChanged += OnParticipantsPropertyChanged;
-            }
-        }
-
         private DataTemplate CreateParticipantItemTemplate()
         {
             return new DataTemplate(() =>

@@ -5,21 +5,8 @@ using Xamarin.Forms.Xaml;
 
 namespace Gartevik.MobileConsumer.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BookingDetailView : ContentPageBase
     {
-        public BookingDetailView()
-        {
-            this.InitializeComponent();
-
-            // Mirroring is applied after InitializeComponent because the named container only
-            // exists once the XAML has been loaded.
-            if (GlobalSetting.Instance.EnableAllLayoutWithMirroring)
-            {
-                Gartevik.MobileConsumer.Control.Common.FlowDirectionControl.SetMirroredChildren((Grid)this.FindByName("container"), true);
-            }
-        }
-
         /// <summary>
         /// Builds one booking item card: the name on top, then a row with quantity, unit price and
         /// net amount, each amount prefixed by the booking's currency symbol.

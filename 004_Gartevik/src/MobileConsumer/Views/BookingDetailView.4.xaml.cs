@@ -1,21 +1,11 @@
-using Gartevik.Controls.Behaviours;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Gartevik.Core.Base;
 
 namespace Gartevik.MobileConsumer.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class BookingDetailView : ContentPageBase
 	{
-		public BookingDetailView ()
-		{
-			InitializeComponent ();
-			// Priority 1 orders this item after toolbar items with lower priority.
-			ToolbarItems.Add(new ToolbarItem() { Text = "Account Payable",Priority=1});
-			Behaviors.Add(new PageTitleBehahaviour() { TitleFontSize = 16 });
-		}
-
 		private DataTemplate CreatePaymentTemplate ()
 		{
 			// The factory runs once per item, so every payment gets its own grid and labels.

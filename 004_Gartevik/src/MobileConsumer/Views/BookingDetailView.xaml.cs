@@ -22,6 +22,22 @@ namespace Gartevik.MobileConsumer.Views
                 // their bars.
                 Shell.SetNavBarIsVisible(this, false);
                 Shell.SetTabBarIsVisible(this, false);
+
+                // The rows of the three sections are built in code (BookingDetailView.2, .3, .4).
+                BindableLayout.SetItemTemplate(layoutParticipants, CreateParticipantItemTemplate());
+                BindableLayout.SetItemTemplate(layoutProducts, new DataTemplate(LoadDataTemplate));
+                BindableLayout.SetItemTemplate(layoutPayments, CreatePaymentTemplate());
+
+                // All three handlers are attached only when expanderAccessories exists, and the other
+                // two expanders are then used without their own check.
+                if (expanderAccessories != null)
+                {
+                    expanderAccessories.PropertyChanged += OnAccessoriesPropertyChanged;
+
+                    expanderPayments.PropertyChanged += OnPaymentsPropertyChanged;
+
+                    expanderParticipants.PropertyChanged += OnParticipantsPropertyChanged;
+                }
             }
             catch (System.Exception e)
             {

@@ -15,6 +15,9 @@ namespace Gartevik.MobileConsumer.Views
             {
                 // Builds the page layout from XAML.
                 InitializeComponent();
+
+                // The payment method tiles are built in code (BookingPaymentView.2).
+                BindableLayout.SetItemTemplate(layoutPaymentMethods, CreatePaymentMethodTemplate());
             }
             catch (Exception e)
             {

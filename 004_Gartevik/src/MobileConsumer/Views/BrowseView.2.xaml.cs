@@ -4,7 +4,6 @@ using Gartevik.Controls.Converters;
 using Gartevik.Core.Base;
 using Gartevik.Core.Extensions;
 using Gartevik.Core.Helpers;
-using Gartevik.MobileConsumer.Helpers;
 using Gartevik.MobileConsumer.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -12,7 +11,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Gartevik.MobileConsumer.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BrowseView : ContentPageBase
     {
         #region - Fields -
@@ -426,6 +424,39 @@ namespace Gartevik.MobileConsumer.Views
                 return (T)value;
             }
             return default(T);
+        }
+
+        /// <summary>
+        /// Loads one category chip for the CategoryTemplate resource.
+        /// </summary>
+        private sealed class CategoryTemplateLoader
+        {
+            internal object[] parentValues;
+            internal BrowseView root;
+
+            internal object LoadDataTemplate() => root.CreateCategoryItemTemplate().CreateContent();
+        }
+
+        /// <summary>
+        /// Loads one outlet tile for the OutletTemplate resource.
+        /// </summary>
+        private sealed class OutletTemplateLoader
+        {
+            internal object[] parentValues;
+            internal BrowseView root;
+
+            internal object LoadDataTemplate() => root.CreateOutletTemplate().CreateContent();
+        }
+
+        /// <summary>
+        /// Loads one booking item tile of the search results.
+        /// </summary>
+        private sealed class BookingItemTemplateLoader
+        {
+            internal object[] parentValues;
+            internal BrowseView root;
+
+            internal object LoadDataTemplate() => root.LoadDataTemplate();
         }
         #endregion
     }

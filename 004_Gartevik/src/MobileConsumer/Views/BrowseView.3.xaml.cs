@@ -4,14 +4,8 @@ using Xamarin.Forms.Xaml;
 
 namespace Gartevik.MobileConsumer.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class BrowseView : Gartevik.Core.Base.ContentPageBase
 	{
-		public BrowseView()
-		{
-			InitializeComponent();
-		}
-
 		private DataTemplate CreateCategoryItemTemplate()
 		{
 			// The factory runs once per realised item, so each chip gets its own recognizer,

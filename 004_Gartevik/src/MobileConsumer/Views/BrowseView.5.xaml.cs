@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Gartevik.MobileConsumer.ViewModels;
 using Gartevik.Shared;
-using Gartevik.Shared.Helper;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Gartevik.Core.Extensions;

@@ -13,6 +13,8 @@ namespace Gartevik.MobileConsumer.Views
 {
     public partial class CommunityView : ContentPageBase
     {
+        private CommunityView communityView;
+
         /// <summary>
         /// Builds the page in code. Sections start hidden and rely on DataTriggers to show them, so
         /// removing a trigger leaves that section permanently hidden.
@@ -355,6 +357,60 @@ namespace Gartevik.MobileConsumer.Views
             rootGrid.Children.Add(scrollView);
 
             Content = rootGrid;
+        }
+
+        /// <summary>
+        /// Builds one member row: the avatar with the member's initial, then name, e-mail and, for
+        /// a pending invitation, the invitation notice. Tapping the row runs CommandMemberTapped.
+        /// </summary>
+        private object LoadMemberTemplate()
+        {
+            var memberTap = new TapGestureRecognizer();
+            memberTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.CommandMemberTapped", source: communityView));
+            memberTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, ".");
+
+            var avatar = new AvatarView
+            {
+                Size = 40,
+                VerticalOptions = LayoutOptions.Center,
+                HorizontalOptions = LayoutOptions.Center
+            };
+            avatar.SetBinding(AvatarView.TextProperty, new Binding("Consumer_Name", converter: (IValueConverter)GetStaticResource("TextToInitialConverter")));
+            avatar.SetBinding(VisualElement.IsVisibleProperty, "IsMember");
+
+            var nameLabel = new Label();
+            nameLabel.SetBinding(Label.TextProperty, "Consumer_Name");
+            nameLabel.SetBinding(VisualElement.IsVisibleProperty, "IsMember");
+            var emailLabel = new Label();
+            emailLabel.SetBinding(Label.TextProperty, "Consumer_Email");
+            var invitationLabel = new Label
+            {
+                Text = Translate("LBL_InvitationSent"),
+                FontAttributes = FontAttributes.Italic
+            };
+            invitationLabel.SetDynamicResource(Label.FontSizeProperty, "LittleSize");
+            invitationLabel.SetBinding(VisualElement.IsVisibleProperty, "IsInvitation");
+
+            var detailsStack = new StackLayout
+            {
+                Spacing = 0,
+                VerticalOptions = LayoutOptions.Center
+            };
+            Grid.SetColumn(detailsStack, 1);
+            detailsStack.Children.Add(nameLabel);
+            detailsStack.Children.Add(emailLabel);
+            detailsStack.Children.Add(invitationLabel);
+
+            var memberGrid = new Grid { ColumnDefinitions = Columns("40, *") };
+            memberGrid.GestureRecognizers.Add(memberTap);
+            memberGrid.Children.Add(avatar);
+            memberGrid.Children.Add(detailsStack);
+            return memberGrid;
+        }
+
+        private object LoadEventTemplate()
+        {
+            return CreateEventItemTemplate().CreateContent();
         }
 
         private object GetStaticResource(string key)

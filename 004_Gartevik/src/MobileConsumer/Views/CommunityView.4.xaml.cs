@@ -9,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Gartevik.MobileConsumer.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CommunityView : ContentPageBase
     {
         private DataTemplate CreateEventItemTemplate()

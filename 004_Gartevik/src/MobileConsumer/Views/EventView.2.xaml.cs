@@ -8,7 +8,6 @@ using Gartevik.Core.Base;
 
 namespace Gartevik.MobileConsumer.Views;
 
-[XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class EventView : ContentPageBase
 {
   private void __InitComponentRuntime()

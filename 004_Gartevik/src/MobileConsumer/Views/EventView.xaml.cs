@@ -4,15 +4,10 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using Gartevik.Shared.Core.Events;
 using Gartevik.Core.Base;
-using Gartevik.Core.Preferences;
-using Gartevik.Core.Helpers.Dialogs;
 using Gartevik.Core.Exceptions;
-using Gartevik.Shared.Core.Token;
 using XamForms.Controls;
 using Gartevik.MobileConsumer.ViewModels;
-using Gartevik.MobileConsumer.SelectableItems;
 
 namespace Gartevik.MobileConsumer.Views
 {
@@ -29,6 +24,10 @@ namespace Gartevik.MobileConsumer.Views
             try
             {
                 InitializeComponent();
+
+                // The attendee rows are built in code (EventView.2).
+                BindableLayout.SetItemTemplate(layoutGoing, CreateContactTemplate());
+                BindableLayout.SetItemTemplate(layoutNotGoing, CreateContactTemplate());
 
                 // Must run after InitializeComponent, whose failure skips hiding the bars.
                 Shell.SetNavBarIsVisible(this, false);

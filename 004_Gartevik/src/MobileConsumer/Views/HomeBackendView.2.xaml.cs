@@ -1,4 +1,3 @@
-using Gartevik.MobileConsumer.Contracts;
 using Gartevik.MobileConsumer.ViewModels;
 using System;
 using Gartevik.Core.Base;
@@ -7,13 +6,8 @@ using Xamarin.Forms.Xaml;
 
 namespace Gartevik.MobileConsumer.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class HomeBackendView : ContentPageBase
     {
-        public HomeBackendView()
-        {
-        }
-
         private static DataTemplate CreateAgendaDayHeaderTemplate()
         {
             // The factory runs once per rendered header, so each day gets its own Label and Spans

@@ -5,14 +5,8 @@ using Xamarin.Forms.Xaml;
 
 namespace Gartevik.MobileConsumer.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class HomeBackendView : Gartevik.Core.Base.ContentPageBase
     {
-        public HomeBackendView()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Handler for the page's appearing event; async void, so an exception thrown here is not
         /// returned to the caller that raised the event.
@@ -24,6 +18,15 @@ namespace Gartevik.MobileConsumer.Views
             await Task.Delay(TimeSpan.FromMilliseconds(400)).ConfigureAwait(false);
 
             await this.RefreshPageDataAsync().ConfigureAwait(false);
+        }
+
+        /// <summary>
+        /// Reloads the current outlet and its calendar through the view model.
+        /// </summary>
+        private Task RefreshPageDataAsync()
+        {
+            _homeBackendViewModel?.InitializeViewModel(_homeBackendViewModel.CurrentTenantOutlet);
+            return Task.CompletedTask;
         }
 
         /// <summary>

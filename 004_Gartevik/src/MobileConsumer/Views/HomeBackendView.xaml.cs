@@ -2,9 +2,7 @@ using System;
 using Gartevik.Controls;
 using Gartevik.Core.Base;
 using Gartevik.Core.Exceptions;
-using Gartevik.MobileConsumer.Helper;
 using Gartevik.MobileConsumer.ViewModels;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -24,6 +22,7 @@ namespace Gartevik.MobileConsumer.Views
         {
             try
             {
+                BuildPage();
                 InitializeComponent();
                 Shell.SetNavBarIsVisible(this, false);
             }

@@ -2,13 +2,21 @@ namespace Gartevik.MobileConsumer.Views
 {
 	public partial class HomeBackendView : global::Gartevik.Core.Base.ContentPageBase
 	{
+		private global::Xamarin.Forms.ContentView ContentView_Agenda;
+		private global::Xamarin.Forms.CollectionView collectionViewAgenda;
+		private global::Xamarin.Forms.ContentView ContentView_Day;
+		private global::Gartevik.Controls.CustomCalendar_Day calendarDay;
+		private global::Xamarin.Forms.ContentView ContentView_Month;
+		private global::Gartevik.Controls.CustomCalendar_Month calendarMonth;
+		private global::Xamarin.Forms.ContentView contentView;
+
 		/// <summary>
 		/// Builds the page in code. Agenda, day and month panels are created once and kept in
 		/// resources, and the page opens on the agenda panel. Named elements are registered in the
 		/// name scope before use, so lookups by name find them.
 		/// </summary>
 		[global::System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
-		private void InitializeComponent()
+		private void BuildPage()
 		{
 			var resources = new global::Xamarin.Forms.ResourceDictionary();
 
@@ -26,7 +34,6 @@ namespace Gartevik.MobileConsumer.Views
 			if (nameScope == null)
 				nameScope = new global::Xamarin.Forms.Internals.NameScope();
 			global::Xamarin.Forms.Internals.NameScope.SetNameScope(this, nameScope);
-			nameScope.RegisterName("homeBackendView", this);
 			if (this.StyleId == null)
 				this.StyleId = "homeBackendView";
 			nameScope.RegisterName("ContentView_Agenda", agendaContentView);
@@ -392,6 +399,50 @@ namespace Gartevik.MobileConsumer.Views
 			optionIconLabel.SetDynamicResource(global::Xamarin.Forms.Label.FontSizeProperty, "ExtraBigSize");
 			optionStack.Children.Add(optionIconLabel);
 			return optionStack;
+		}
+
+		/// <summary>
+		/// Loads one day header of the agenda.
+		/// </summary>
+		private sealed class AgendaGroupTemplateLoader
+		{
+			internal object[] parentValues;
+			internal HomeBackendView root;
+
+			internal object LoadDataTemplate() => CreateAgendaDayHeaderTemplate().CreateContent();
+		}
+
+		/// <summary>
+		/// Loads one booking row of the agenda from the BookingTemplate resource of HomeBackendView.xaml.
+		/// </summary>
+		private sealed class AgendaItemTemplateLoader
+		{
+			internal object[] parentValues;
+			internal HomeBackendView root;
+
+			internal object LoadDataTemplate() => ((global::Xamarin.Forms.DataTemplate)root.Resources["BookingTemplate"]).CreateContent();
+		}
+
+		/// <summary>
+		/// Loads one booking item chip of the outlet.
+		/// </summary>
+		private sealed class CategoryTemplateLoader
+		{
+			internal object[] parentValues;
+			internal HomeBackendView root;
+
+			internal object LoadDataTemplate() => root.CreateBookingItemTemplate().CreateContent();
+		}
+
+		/// <summary>
+		/// Loads one slot row of the day calendar.
+		/// </summary>
+		private sealed class BookingSlotTemplateLoader
+		{
+			internal object[] parentValues;
+			internal HomeBackendView root;
+
+			internal object LoadDataTemplate() => root.CreateBookingSlotView();
 		}
 	}
 }

@@ -8,14 +8,8 @@ using Xamarin.Forms.Xaml;
 
 namespace Gartevik.MobileConsumer.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class HomeView : ContentPageBase
     {
-        public HomeView()
-        {
-            InitializeComponent();
-        }
-
         private DataTemplate CreateCategoryTemplate()
         {
             return new DataTemplate(() =>

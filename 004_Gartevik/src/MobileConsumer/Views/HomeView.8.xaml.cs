@@ -4,14 +4,8 @@ using Xamarin.Forms;
 using Xamarin.Essentials;
 using Acr.UserDialogs;
 using Xamarin.CommunityToolkit.UI.Views;
-using static Xamarin.CommunityToolkit.UI.Views.MediaElement;
 using Gartevik.Core.Base;
 using Gartevik.Core.Extensions;
-using Gartevik.MobileConsumer.Views.Popup;
-using Gartevik.Shared.Definitions;
-using TimeTracker.Core.Repositories;
-using TimeTracker.Core.Services.Http;
-using Gartevik.Core.Stores;
 using System.Net.Http;
 using Xamarin.Forms.PancakeView;
 

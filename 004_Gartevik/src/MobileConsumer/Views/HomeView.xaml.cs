@@ -3,8 +3,6 @@ using System;
 using Gartevik.Core.Base;
 using Gartevik.Core.Exceptions;
 using Gartevik.Core.Resources;
-using Gartevik.MobileConsumer.Models;
-using Gartevik.MobileConsumer.Resources;
 using Gartevik.MobileConsumer.ViewModels;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -23,6 +21,19 @@ namespace Gartevik.MobileConsumer.Views
             try
             {
                 InitializeComponent();
+
+                // The item templates are built in code by the other parts of this class; the XAML
+                // only places the lists.
+                BindableLayout.SetItemTemplate(layoutUpcomingBookings, new DataTemplate(new ad { parentValues = new object[] { layoutUpcomingBookings, this } }.LoadDataTemplate));
+                BindableLayout.SetItemTemplate(layoutAccountingTransactions, CreateAccountingTransactionTemplate());
+                BindableLayout.SetItemTemplate(layoutArticles, new DataTemplate(CreateArticleTemplate));
+                BindableLayout.SetItemTemplate(layoutFavorites, new DataTemplate(LoadDataTemplate));
+                BindableLayout.SetItemTemplate(layoutCommunities, new DataTemplate(new ak { parentValues = new object[] { layoutCommunities, this } }.LoadDataTemplate));
+                BindableLayout.SetItemTemplate(layoutCategoriesLevel1, CreateCategoryTemplate());
+                BindableLayout.SetItemTemplate(layoutCategoriesLevel2, CreateCategoryTemplate());
+                BindableLayout.SetItemTemplate(layoutOutlets, new DataTemplate(LoadDataTemplate));
+                BindableLayout.SetItemTemplate(layoutTenantCategories, CreateTenantCategoryTemplate());
+                BindableLayout.SetItemTemplate(layoutTenantSubCategories, CreateSingleTenantCategoryTemplate());
 
                 // The shell navigation bar is hidden for this page.
                 Shell.SetNavBarIsVisible(this, false);
@@ -92,6 +103,24 @@ namespace Gartevik.MobileConsumer.Views
                 // action.
                 return false;
             }
+        }
+
+        /// <summary>
+        /// Upcoming booking card loader (HomeView.4): the elements above the card, innermost
+        /// first, and the page.
+        /// </summary>
+        private sealed partial class ad
+        {
+            internal object[] parentValues;
+        }
+
+        /// <summary>
+        /// Community tile loader (HomeView.15): the elements above the tile, innermost first, and
+        /// the page.
+        /// </summary>
+        private sealed partial class ak
+        {
+            internal object[] parentValues;
         }
     }
 }

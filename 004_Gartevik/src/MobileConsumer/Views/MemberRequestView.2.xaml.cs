@@ -9,9 +9,7 @@ namespace Gartevik.MobileConsumer.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MemberRequestView : ContentPageBase
     {
-        public MemberRequestView() => InitializeComponent();
-        
-        private DataTemplate LoadDataTemplate()
+        private DataTemplate CreateMembershipTemplate()
         {
             var dataTemplate = new DataTemplate(() =>
             {

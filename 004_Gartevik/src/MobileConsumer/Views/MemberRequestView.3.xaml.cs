@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Gartevik.MobileConsumer.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MemberRequestView : ContentPageBase
     {
         private object LoadDataTemplate()

@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Gartevik.MobileConsumer.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class MemberRequestView : Gartevik.Core.Base.ContentPageBase
 	{
 		private DataTemplate CreateMemberPriceTemplate()

@@ -13,6 +13,12 @@ namespace Gartevik.MobileConsumer.Views
             {
                 InitializeComponent();
 
+                // The membership, age group and price rows are built in code (MemberRequestView.2,
+                // .3 and .4).
+                BindableLayout.SetItemTemplate(layoutMemberships, CreateMembershipTemplate());
+                BindableLayout.SetItemTemplate(layoutAgeGroups, new DataTemplate(LoadDataTemplate));
+                BindableLayout.SetItemTemplate(layoutPrices, CreateMemberPriceTemplate());
+
                 // Hidden after the layout is built.
                 NavigationPage.SetHasNavigationBar(this, false);
             }

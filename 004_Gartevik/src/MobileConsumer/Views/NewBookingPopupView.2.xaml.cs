@@ -4,14 +4,8 @@ using Xamarin.Forms.Xaml;
 
 namespace Gartevik.MobileConsumer.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NewBookingPopupView : Core.Base.ContentPageBase
     {
-        public NewBookingPopupView()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds the row template for one participant; each row's BindingContext is the
         /// participant item, so the "LineNo", "ContactName", "Membership_Name" and "Price" bindings

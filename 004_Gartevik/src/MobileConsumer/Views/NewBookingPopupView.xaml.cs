@@ -9,14 +9,8 @@ using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Gartevik.Shared;
-using Gartevik.Core.Domain.Settings;
 using Newtonsoft.Json;
 using System.Net.Http;
-using Gartevik.Shared.Responses;
-using Gartevik.Core.Common;
-using Gartevik.Shared.Requests;
-using Gartevik.Shared.Commands;
-using Gartevik.Shared.Extensions;
 using Gartevik.MobileConsumer.ViewModels;
 
 namespace Gartevik.MobileConsumer.Views
@@ -34,6 +28,9 @@ namespace Gartevik.MobileConsumer.Views
             try
             {
                 InitializeComponent();
+
+                // The participant rows are built in code (NewBookingPopupView.2).
+                BindableLayout.SetItemTemplate(layoutParticipants, CreateParticipantItemTemplate());
 
                 // Milliseconds; shared by the fade-in and the fade-out so the two run for the same
                 // time. Xamanimation takes the duration as a string.

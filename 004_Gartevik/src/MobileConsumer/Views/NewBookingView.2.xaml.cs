@@ -8,14 +8,8 @@ using Xamarin.Forms.Xaml;
 
 namespace Gartevik.MobileConsumer.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NewBookingView : ContentPageBase
     {
-        public NewBookingView()
-        {
-            InitializeComponent();
-        }
-
         private DataTemplate CreateBookingItemTemplate()
         {
             return new DataTemplate(() =>

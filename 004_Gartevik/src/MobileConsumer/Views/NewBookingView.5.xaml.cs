@@ -5,10 +5,9 @@ using Gartevik.Core.Extensions;
 
 namespace Gartevik.MobileConsumer.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NewBookingView : ContentPageBase
     {
-        private DataTemplate CreateBookingItemTemplate()
+        private DataTemplate CreateEventTemplate()
         {
             // The factory runs once per realized item, so every card gets its own spans, labels
             // and gesture recognizer; sharing them across cards would bind them to a single item.

@@ -1,14 +1,15 @@
 namespace Gartevik.MobileConsumer.Views
 {
     using System;
+    using System.Linq;
     using Gartevik.Core.Base;
 
     using Gartevik.Core.Exceptions;
     using Gartevik.MobileConsumer.ViewModels;
+    using Gartevik.Models;
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
     using Xamanimation;
-    using Xamarin.CommunityToolkit.Behaviors;
 
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NewBookingView : ContentPageBase
@@ -24,6 +25,11 @@ namespace Gartevik.MobileConsumer.Views
             try
             {
                 this.InitializeComponent();
+
+                // The booking item chips and the event cards are built in code (NewBookingView.2, .5).
+                BindableLayout.SetItemTemplate(layoutSimilarBookingItems, CreateBookingItemTemplate());
+                BindableLayout.SetItemTemplate(layoutEvents, CreateEventTemplate());
+
                 Shell.SetNavBarIsVisible(this, false);
                 Shell.SetTabBarIsVisible(this, false);
             }
@@ -73,6 +79,27 @@ namespace Gartevik.MobileConsumer.Views
                         ExceptionHandler.HandleException(ex);
                     }
                 });
+
+                // Brings the chip of the booking item just chosen into view.
+                MessagingCenter.Subscribe<NewBookingViewModel>(this, "ScrollToSelectedBookingItem", (sender) =>
+                {
+                    try
+                    {
+                        var chip = layoutSimilarBookingItems.Children.FirstOrDefault(x => x.BindingContext == sender.BookingItem);
+                        if (chip != null)
+                            scrollSimilarBookingItems.ScrollToAsync(chip, ScrollToPosition.Center, true);
+                    }
+                    catch (Exception ex)
+                    {
+                        ExceptionHandler.HandleException(ex);
+                    }
+                });
+
+                if (BindingContext is NewBookingViewModel viewModel)
+                {
+                    viewModel.RequestScrollToBookingSlot -= ViewModel_RequestScrollToBookingSlot;
+                    viewModel.RequestScrollToBookingSlot += ViewModel_RequestScrollToBookingSlot;
+                }
             }
             catch (System.Exception ex)
             {
@@ -86,8 +113,29 @@ namespace Gartevik.MobileConsumer.Views
             try
             {
                 base.OnDisappearing();
+
+                MessagingCenter.Unsubscribe<NewBookingViewModel>(this, "ScrollToSelectedBookingItem");
+                if (BindingContext is NewBookingViewModel viewModel)
+                    viewModel.RequestScrollToBookingSlot -= ViewModel_RequestScrollToBookingSlot;
             }
             catch (System.Exception ex)
+            {
+                ExceptionHandler.HandleException(ex);
+            }
+        }
+
+        /// <summary>
+        /// Scrolls the first slot of a new selection into view, above the booking summary.
+        /// </summary>
+        private void ViewModel_RequestScrollToBookingSlot(object sender, BookingSlot bookingSlot)
+        {
+            try
+            {
+                var slot = layoutBookingSlots.Children.FirstOrDefault(x => x.BindingContext == bookingSlot);
+                if (slot != null)
+                    scrollBooking.ScrollToAsync(slot, ScrollToPosition.Center, true);
+            }
+            catch (Exception ex)
             {
                 ExceptionHandler.HandleException(ex);
             }

@@ -6,14 +6,8 @@ using Xamarin.Forms.Xaml;
 
 namespace Gartevik.MobileConsumer.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProAccountSettingsView : ContentPageBase
     {
-        public ProAccountSettingsView()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Each call of the factory builds a fresh row: a 40-unit avatar column, then the name
         /// filling the rest.

@@ -16,7 +16,6 @@ using Xamarin.Forms.Xaml.Internals;
 
 namespace Gartevik.MobileConsumer.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProAccountSettingsView : ContentPageBase
     {
         private sealed partial class ay

@@ -19,11 +19,25 @@ namespace Gartevik.MobileConsumer.Views
             try
             {
                 this.InitializeComponent();
+
+                // The service, time off and member rows are built in code (ProAccountSettingsView.2, .3).
+                BindableLayout.SetItemTemplate(layoutBookingItems, CreateBookingItemTemplate());
+                BindableLayout.SetItemTemplate(layoutTimeOffs, CreateTimeOffTemplate());
+                BindableLayout.SetItemTemplate(layoutMembers, new DataTemplate(new ay { parentValues = new object[] { layoutMembers, this } }.LoadDataTemplate));
             }
             catch (Exception e)
             {
                 ExceptionHandler.HandleException(e);
             }
+        }
+
+        /// <summary>
+        /// Member row loader (ProAccountSettingsView.3): the elements above the row, innermost
+        /// first, and the page, whose name scope holds "proAccountSettingView".
+        /// </summary>
+        private sealed partial class ay
+        {
+            internal object[] parentValues;
         }
     }
 }

@@ -1,6 +1,5 @@
 using Gartevik.Core.Exceptions;
 using Gartevik.MobileConsumer.ViewModels;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

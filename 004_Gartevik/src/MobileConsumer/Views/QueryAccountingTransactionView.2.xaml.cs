@@ -1,13 +1,13 @@
 using Gartevik.MobileConsumer.ViewModels;
 using Gartevik.Controls;
 using Gartevik.Controls.Converters;
+using Gartevik.Core.Enumerations;
 using Gartevik.Core.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace Gartevik.MobileConsumer.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class QueryAccountingTransactionView : Core.Base.ContentPageBase
     {
         private QueryAccountingTransactionView queryAccountingTransactionView;
@@ -45,7 +45,7 @@ namespace Gartevik.MobileConsumer.Views
                 SelectionMode = SelectionMode.None,
                 Header = new Grid { HeightRequest = 150 },
                 ItemsLayout = new LinearItemsLayout(ItemsLayoutOrientation.Vertical) { ItemSpacing = 0 },
-                ItemTemplate = new DataTemplate(LoadTransactionTemplate)
+                ItemTemplate = new DataTemplate(LoadDataTemplate)
             };
             collectionView.SetBinding(ItemsView.ItemsSourceProperty, "AccountingTransactions");
             collectionView.SetBinding(ItemsView.RemainingItemsThresholdReachedCommandProperty, "CommandLoadData");

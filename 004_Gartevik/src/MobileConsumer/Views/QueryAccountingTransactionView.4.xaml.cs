@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Gartevik.MobileConsumer.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     [XamlFilePath("Views\\QueryAccountingTransactionView.xaml")]
     public partial class QueryAccountingTransactionView : ContentPageBase
     {

@@ -5,13 +5,8 @@ using Xamarin.Forms.Xaml;
 using FFImageLoading.Forms;
 
 using Gartevik.Core.Exceptions;
-using Gartevik.Shared.ViewModels;
 using Gartevik.Core.Base;
 using Gartevik.Core.Helpers;
-using Gartevik.Core.Models.Shared.Optionss;
-using Gartevik.Core.Models.Shared.Categories;
-using Gartevik.Core.Models.Shared.Categories.Params;
-using Gartevik.Core.Models.Shared.Bookings.Params;
 using Gartevik.MobileConsumer.Views;
 
 namespace Gartevik.MobileConsumer.Views {

@@ -11,6 +11,8 @@ using Xamarin.Forms.Xaml;
 namespace Gartevik.MobileConsumer.Views {
     public partial class TenantOutletView : global::Gartevik.Core.Base.ContentPageBase {
 
+        private TenantOutletView tenantOutletView;
+
         /// <summary>
         /// Resources must be assigned before any GetStaticResource call below, or the page-level
         /// converters would not be found.
@@ -286,6 +288,16 @@ namespace Gartevik.MobileConsumer.Views {
 
         private static string Translate(string key) {
             return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+        }
+
+        /// <summary>
+        /// Loads one booking item card of the outlet.
+        /// </summary>
+        private sealed class bj {
+            internal object[] parentValues;
+            internal TenantOutletView root;
+
+            internal object LoadDataTemplate() => root.LoadOutletItemTemplate();
         }
     }
 }

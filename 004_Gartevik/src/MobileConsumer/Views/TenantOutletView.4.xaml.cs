@@ -1,35 +1,28 @@
 using System;
 using Gartevik.MobileConsumer.ViewModels;
 using Gartevik.Core.Base;
+using Gartevik.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.CommunityToolkit.Markup;
 using static Xamarin.CommunityToolkit.Markup.GridRowsColumns;
-using Gartevik.Core.Services.Interfaces;
-using Gartevik.Shared.Types;
 using Gartevik.Core.Extensions;
 using Gartevik.Core.Helpers;
-using Gartevik.Controls.Services.Utils;
 using Newtonsoft.Json;
-using Gartevik.Core.Services.Helpers;
-using Gartevik.Shared.Messaging;
-using Gartevik.Core.Services.Rest.Enum;
-using Gartevik.Core.Services.Rest.GartevikApi;
-using Gartevik.Core.Services.Models;
 
 namespace Gartevik.MobileConsumer.Views
 {
     public partial class TenantOutletView : ContentPageBase
     {
         /// <summary>
-        /// Bindings here use the outlet as context, except the tap command, which uses source: this
-        /// to reach the page's view model, since the outlet has no CommandBookingItemSelected; the
-        /// parameter "." passes the tapped outlet itself.
+        /// Bindings here use the booking item as context, except the tap command, which uses source:
+        /// this to reach the page's view model, since the item has no CommandBookingItemSelected; the
+        /// parameter "." passes the tapped item itself.
         /// </summary>
         private object LoadOutletItemTemplate()
         {
-            // Item template for one outlet card; each cell's BindingContext is a TenantOutlet, so
-            // every binding without a source resolves against that outlet.
+            // Item template for one card of the outlet's booking items; each cell's BindingContext
+            // is a BookingItem, so every binding without a source resolves against that item.
             return new Grid
             {
                 Children =
@@ -71,7 +64,7 @@ namespace Gartevik.MobileConsumer.Views
                                         new StackLayout
                                         {
                                             // Currency_Symbol is a string path, not nameof, so it
-                                            // is not checked against TenantOutlet. The whole price
+                                            // is not checked against BookingItem. The whole price
                                             // label, symbol included, is hidden when
                                             // NullToBoolConverter reports no Price.
                                             Padding=(Thickness)Application.Current.Resources["PaddingHorizontalMargins"],
@@ -86,11 +79,11 @@ namespace Gartevik.MobileConsumer.Views
                                                         {
                                                             Text= " "
                                                         },
-                                                        new Span().Bind(Span.TextProperty,nameof(TenantOutlet.Price),converter: Application.Current.Resources["DecimalToCurrencyConverter"] as IValueConverter)
+                                                        new Span().Bind(Span.TextProperty,nameof(BookingItem.Price),converter: Application.Current.Resources["DecimalToCurrencyConverter"] as IValueConverter)
                                                     }
 
                                                 }
-                                                }.Bind(Label.IsVisibleProperty,nameof(TenantOutlet.Price),converter: (Application.Current.Resources["NullToBoolConverter"] as Xamarin.Forms.IValueConverter)).DynamicResource(Label.FontSizeProperty, "LittleSize")
+                                                }.Bind(Label.IsVisibleProperty,nameof(BookingItem.Price),converter: (Application.Current.Resources["NullToBoolConverter"] as Xamarin.Forms.IValueConverter)).DynamicResource(Label.FontSizeProperty, "LittleSize")
                                             }
                                         },
                                         new Label
