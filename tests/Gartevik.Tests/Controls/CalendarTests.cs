@@ -29,6 +29,8 @@ namespace Gartevik.Tests.Controls
             var calendar = new CustomCalendar_Day { SelectedDate = Month.AddDays(14) };
             calendar.MinDate = Month;
             calendar.MaxDate = Month.AddMonths(1).AddDays(-1);
+            // The strip's tiles are added on the main thread.
+            Forms.PumpMainThread();
 
             Assert.Equal(31, calendar.HorizontalCalendarSource.Count);
             Assert.Equal(new[] { Month.AddDays(14) }, calendar.CalendarButtons.Where(x => x.IsSelected).Select(x => x.Date));
@@ -44,6 +46,7 @@ namespace Gartevik.Tests.Controls
             calendar.MinDate = Month;
             calendar.MaxDate = Month.AddDays(9);
             calendar.SelectedDate = Month;
+            Forms.PumpMainThread();
 
             var strip = (StackLayout)((ScrollView)calendar.Content).Content;
             var frame = (Frame)((Grid)strip.Children[4]).Children[0];
