@@ -187,6 +187,7 @@ namespace AndroidDevice
                 for (Page inner = page; inner != null; inner = Inner(inner))
                 {
                     inner.IsPlatformEnabled = true;
+                    JoinFocus(inner);
                 }
             }
 
@@ -200,6 +201,29 @@ namespace AndroidDevice
             _shown = front;
             front?.SendAppearing();
             return true;
+        }
+
+        /// <summary>
+        /// The renderers' part in focus: an element on the display takes the focus it asks for
+        /// (Focus() and Unfocus() answer true and set IsFocused).
+        /// </summary>
+        private static void JoinFocus(Element element)
+        {
+            if (element is VisualElement visual)
+            {
+                visual.FocusChangeRequested -= OnFocusChangeRequested;
+                visual.FocusChangeRequested += OnFocusChangeRequested;
+            }
+            foreach (Element child in ((IElementController)element).LogicalChildren)
+            {
+                JoinFocus(child);
+            }
+        }
+
+        private static void OnFocusChangeRequested(object sender, VisualElement.FocusRequestArgs args)
+        {
+            ((IVisualElementController)sender).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, args.Focus);
+            args.Result = true;
         }
 
         #endregion

@@ -249,7 +249,8 @@ namespace GartevikApi
             {
                 var b = await Body(c);
                 var row = s.Table("DeviceInstallation").FirstOrDefault(d => d.Str("InstallationId") == b.Str("InstallationId"));
-                if (row == null) { return Fail(404, "No such installation."); }
+                // Deleting an installation that is not stored (never registered, or already deleted) leaves nothing to do.
+                if (row == null) { return Ok(b); }
                 s.Table("DeviceInstallation").Remove(row);
                 return Ok(row);
             });

@@ -320,7 +320,12 @@ namespace GartevikApi
                    .Set("Currency_Symbol", booking.Str("Currency_Symbol")).Set("PaymentModeID", mode).Set("IsPaid", false).Set("IsCancelled", false)
                    .Set("Interface_PaymentRequestGUID", Guid.NewGuid());
                 if (mode == Codes.PaymentModeGateway) { row.Set("Interface_PaymentRequestUrl", $"{c.Request.Scheme}://{c.Request.Host}/payment-gateway/{row.Guid("GUID")}"); }
-                else { Console.WriteLine($"[text message to {b.Str("PaymentMobileNumber")}] Approve the payment of {row.Dec("Amount"):0.00} {row.Str("Currency_Symbol")} for booking {booking.Str("TransactionNo")}."); }
+                else
+                {
+                    // Mobile money: approved on the phone the text goes to, or by scanning the request's QR code.
+                    row.Set("QrCode", $"GARTEVIKPAY;{row.Guid("GUID")};{row.Dec("Amount"):0.00};{row.Str("Currency_Symbol")}").Set("QrCode_RequestUUID", Guid.NewGuid());
+                    Console.WriteLine($"[text message to {b.Str("PaymentMobileNumber")}] Approve the payment of {row.Dec("Amount"):0.00} {row.Str("Currency_Symbol")} for booking {booking.Str("TransactionNo")}.");
+                }
                 return Ok(row.Copy());
             });
 

@@ -265,9 +265,9 @@ namespace Gartevik.Models
         {
             try
             {
-                StartAt = new DateTimeOffset(StartDatePicker.Date.Add(StartTimePicker), TenantOutlet_UtcOffset);
+                StartAt = new DateTimeOffset(DateTime.SpecifyKind(StartDatePicker.Date.Add(StartTimePicker), DateTimeKind.Unspecified), TenantOutlet_UtcOffset);
 
-                EndAt = new DateTimeOffset(EndDatePicker.Date.Add(EndTimePicker), TenantOutlet_UtcOffset);
+                EndAt = new DateTimeOffset(DateTime.SpecifyKind(EndDatePicker.Date.Add(EndTimePicker), DateTimeKind.Unspecified), TenantOutlet_UtcOffset);
             }
             catch (Exception ex)
             {

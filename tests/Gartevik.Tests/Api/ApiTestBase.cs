@@ -40,9 +40,10 @@ namespace Gartevik.Tests.Api
         {
             TestApp.Start();
             Server = fixture.Server;
+            // The sign-out deletes the device installation on this class's server.
+            Settings.ApiConnectionString = Server.Url + "/";
             Settings.Logout();
             Settings.IsPro = false;
-            Settings.ApiConnectionString = Server.Url + "/";
             MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, alert) =>
             {
                 lock (Alerts) { Alerts.Add(alert.Message); }

@@ -360,6 +360,9 @@ namespace Gartevik.MobileConsumer.Services
         {
             try
             {
+                // Deregistered while still signed in: its IsLoggedIn guard skips it afterwards.
+                AzureNotificationFunctions.DeregisterAzureNotification();
+
                 ConsumerGUID = string.Empty;
                 ConsumerID = 0;
                 Identifier = string.Empty;
@@ -371,11 +374,7 @@ namespace Gartevik.MobileConsumer.Services
 
                 SetConsumer(null);
 
-                // View models are cleaned up before notifications are deregistered. If
-                // deregistration throws, the settings are already cleared.
                 ViewModels.ViewModelLocator.CleanupAll();
-
-                AzureNotificationFunctions.DeregisterAzureNotification();
 
             }
             catch (Exception ex)

@@ -60,9 +60,12 @@ namespace Gartevik.MobileConsumer.ViewModels
             try
             {
                 IsBusy = true;
-                // The item is passed as it is; the browse screen instead passes a
-                // NewBookingViewModelParameter.
-                await NavigateToAsync<NewBookingViewModel>(BookingItem);
+                // The new booking page takes the item with its outlet, as the browse screen passes it.
+                await NavigateToAsync<NewBookingViewModel>(new NewBookingViewModelParameter
+                {
+                    SelectedBookingItem = BookingItem,
+                    Outlet = await ViewModelLocator.Resolve<IGenericService>().GetItemLiveAsync<TenantOutlet>(BookingItem.TenantOutletID)
+                });
             }
             catch (Exception ex)
             {

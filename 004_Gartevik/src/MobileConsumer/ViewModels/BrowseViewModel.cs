@@ -486,10 +486,11 @@ namespace Gartevik.MobileConsumer.ViewModels
                 }
 
                 // Similar items are those in the same group as the tapped item, taken from the
-                // outlet's item list.
+                // outlet's item list; the tapped item is that list's copy, which the new booking
+                // page looks for in it.
                 var developer = new NewBookingViewModelParameter()
                 {
-                    SelectedBookingItem = param,
+                    SelectedBookingItem = _outlet.BookingItems.FirstOrDefault(x => x.ID == param.ID),
                     Outlet = _outlet,
                     SimilarBookingItems = _outlet.BookingItems.Where(x => x.BookingItemGroupID == param.BookingItemGroupID).ToList()
                 };

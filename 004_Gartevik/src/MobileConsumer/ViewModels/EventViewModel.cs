@@ -325,6 +325,12 @@ namespace Gartevik.MobileConsumer.ViewModels
                     if (_tempEvent != null)
                     {
                         Event = _tempEvent;
+                        // The pickers are filled as LoadEvent fills them, so a later edit starts
+                        // from the stored times.
+                        Event.StartDatePicker = _tempEvent.StartAt.ToLocalTime().Date;
+                        Event.EndDatePicker = _tempEvent.EndAt.ToLocalTime().Date;
+                        Event.StartTimePicker = _tempEvent.StartAt.ToLocalTime().TimeOfDay;
+                        Event.EndTimePicker = _tempEvent.EndAt.ToLocalTime().TimeOfDay;
                         ScreenMode = ScreenMode.View;
                     }
                 }

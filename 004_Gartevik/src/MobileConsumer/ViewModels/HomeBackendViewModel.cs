@@ -723,8 +723,8 @@ namespace Gartevik.MobileConsumer.ViewModels
                 // The selected date's midnight and the next midnight are taken in the outlet's
                 // UtcOffset and then converted to UTC. For a +02:00 outlet and 5 May, the query
                 // window runs from 4 May 22:00 UTC to 5 May 22:00 UTC.
-                var tempDate = new DateTimeOffset(SelectedDate.Value, CurrentTenantOutlet.UtcOffset);
-                DateTimeOffset today = new DateTimeOffset(SelectedDate.Value.AddDays(1), CurrentTenantOutlet.UtcOffset);
+                var tempDate = new DateTimeOffset(DateTime.SpecifyKind(SelectedDate.Value, DateTimeKind.Unspecified), CurrentTenantOutlet.UtcOffset);
+                DateTimeOffset today = new DateTimeOffset(DateTime.SpecifyKind(SelectedDate.Value.AddDays(1), DateTimeKind.Unspecified), CurrentTenantOutlet.UtcOffset);
 
                 var localStartDate = tempDate.ToUniversalTime().DateTime;
                 var localEndDate = today.ToUniversalTime().DateTime;
@@ -771,7 +771,7 @@ namespace Gartevik.MobileConsumer.ViewModels
                         // the 9:00–10:00 slot. Hours between the start and end slots are not
                         // matched.
                         foreach (BookingSlot item in BookingSlots.Where(x => 
-                                (!x.IsAvailable && x.StartTime <= booking.StartAt.Value.LocalDateTime.TimeOfDay && x.EndTime > booking.StartAt.Value.LocalDateTime.TimeOfDay) ||
+                                (x.IsAvailable && x.StartTime <= booking.StartAt.Value.LocalDateTime.TimeOfDay && x.EndTime > booking.StartAt.Value.LocalDateTime.TimeOfDay) ||
                                 (x.StartTime < booking.EndAt.Value.LocalDateTime.TimeOfDay && x.EndTime >= booking.EndAt.Value.LocalDateTime.TimeOfDay)
                                 
                                 ).ToList())

@@ -750,7 +750,7 @@ namespace Gartevik.MobileConsumer.ViewModels
                 // Products with zero quantity are included in the sum and are expected to have a
                 // NetAmount of 0.
                 decimal productPrice = Booking.BookingProducts.Sum(x => x.NetAmount);
-                decimal bookingPrice = BookingItem.Price.GetValueOrDefault(0);
+                decimal bookingPrice = BookingItem.Price.GetValueOrDefault(0) * Booking.BookingPriceCoefficient;
 
                 if (BookingItem.IsPricedPerParticipant)
                 {

@@ -73,6 +73,8 @@ namespace Gartevik.MobileConsumer.ViewModels
             {
                 if (navigationData is ProBookingItemViewModelParameter param)
                 {
+                    IsAddNew = param.IsAddNew;
+
                     // Categories are loaded once per view model instance. Only children of the
                     // outlet's category are listed, sorted by name.
                     if (Categories == null || Categories.Count <= 0 )
@@ -189,8 +191,7 @@ namespace Gartevik.MobileConsumer.ViewModels
 
                 BookingItem bi = null;
 
-                // This uses this view model's IsAddNew property, not the navigation parameter's
-                // flag used in InitializeAsync.
+                // IsAddNew is the navigation parameter's flag, copied in InitializeAsync.
                 if (!IsAddNew)
                 {
                     bi = await ViewModelLocator.Resolve<IBookingItemService>().Update(BookingItem);
