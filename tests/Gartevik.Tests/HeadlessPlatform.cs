@@ -29,6 +29,7 @@ namespace Gartevik.Tests
             CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = new CultureInfo("en-US");
 
             Forms.Init();
+            Ui.WatchHttp();
             DependencyService.Register<IDatabasePathService, TestDatabasePathService>();
             DependencyService.Register<ILocalizeCulture, TestLocalizeCulture>();
         }

@@ -6,6 +6,7 @@ using Gartevik.Models;
 using Gartevik.MobileConsumer.Services;
 using Gartevik.Shared.Enumerations;
 using Xunit;
+using static Gartevik.Tests.Ui;
 
 namespace Gartevik.Tests.Api
 {
@@ -21,7 +22,7 @@ namespace Gartevik.Tests.Api
         /// member's billing profile, then its transactions in the range, newest first.
         /// </summary>
         [Fact]
-        public async Task The_transactions_of_a_date_range_are_listed_newest_first()
+        public void The_transactions_of_a_date_range_are_listed_newest_first() => Run(async () =>
         {
             await SignInAsync("alice@example.com", "1234");
             var generic = Resolve<IGenericService>();
@@ -34,6 +35,6 @@ namespace Gartevik.Tests.Api
 
             Assert.Equal(new[] { "AT000001", "AT000002" }, rows.Select(t => t.TransactionNo));
             Assert.Equal(new[] { -20m, 50m }, rows.Select(t => t.Amount));
-        }
+        });
     }
 }

@@ -2,6 +2,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Gartevik.MobileConsumer.Services;
 using Xunit;
+using static Gartevik.Tests.Ui;
 
 namespace Gartevik.Tests.Api
 {
@@ -14,7 +15,7 @@ namespace Gartevik.Tests.Api
 
         /// <summary>As AlertListViewModel: Alice's three alerts, newest first, two unread until all are marked read.</summary>
         [Fact]
-        public async Task The_inbox_lists_the_consumers_alerts_and_marks_them_all_read()
+        public void The_inbox_lists_the_consumers_alerts_and_marks_them_all_read() => Run(async () =>
         {
             await SignInAsync("alice@example.com", "1234");
             var alerts = Resolve<IMobileNotificationService>();
@@ -28,6 +29,6 @@ namespace Gartevik.Tests.Api
 
             Assert.All(await alerts.GetInboxLiveAsync(30, 1), n => Assert.True(n.IsRead));
             Assert.Empty(await alerts.GetInboxLiveAsync(30, 2));
-        }
+        });
     }
 }

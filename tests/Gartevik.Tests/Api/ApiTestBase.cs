@@ -28,7 +28,8 @@ namespace Gartevik.Tests.Api
 
     /// <summary>
     /// Starts the app, points its settings at the class's server with no one signed in, and
-    /// answers and records the alerts and toasts the app shows.
+    /// answers and records the alerts and toasts the app shows. The tests run their steps on the
+    /// main thread (Ui.Run), as the app's own work runs there.
     /// </summary>
     public abstract class ApiTestBase : IDisposable
     {
@@ -38,12 +39,16 @@ namespace Gartevik.Tests.Api
 
         protected ApiTestBase(ApiServerFixture fixture)
         {
-            TestApp.Start();
             Server = fixture.Server;
-            // The sign-out deletes the device installation on this class's server.
-            Settings.ApiConnectionString = Server.Url + "/";
-            Settings.Logout();
-            Settings.IsPro = false;
+            Ui.Run(() =>
+            {
+                TestApp.Start();
+                // The sign-out deletes the device installation on this class's server.
+                Settings.ApiConnectionString = Server.Url + "/";
+                Settings.Logout();
+                Settings.IsPro = false;
+            });
+            Ui.Settle();
             MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, alert) =>
             {
                 lock (Alerts) { Alerts.Add(alert.Message); }
@@ -67,8 +72,24 @@ namespace Gartevik.Tests.Api
             await Resolve<IConsumerSessionService>().LoginAsync(SystemLoginType.Email);
         }
 
+        /// <summary>Changes the backend's data between two of its requests, as its endpoints do (under its gate).</summary>
+        protected void OnServer(Action change)
+        {
+            Server.State.Gate.Wait();
+            try
+            {
+                change();
+            }
+            finally
+            {
+                Server.State.Gate.Release();
+            }
+        }
+
         public void Dispose()
         {
+            // The app ends what it has under way while its server still answers.
+            Ui.Settle();
             MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
             MessagingCenter.Unsubscribe<Page, ToastConfig>(this, UserDialogs.ToastSignalName);
         }

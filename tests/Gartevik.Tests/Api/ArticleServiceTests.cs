@@ -4,6 +4,7 @@ using Gartevik.Models;
 using Gartevik.MobileConsumer.Services;
 using Gartevik.Shared.Enumerations;
 using Xunit;
+using static Gartevik.Tests.Ui;
 
 namespace Gartevik.Tests.Api
 {
@@ -19,7 +20,7 @@ namespace Gartevik.Tests.Api
         /// unapproved comment): read, comment, like, then unlike and delete the comment.
         /// </summary>
         [Fact]
-        public async Task Reading_commenting_and_liking_an_article_are_stored_and_counted()
+        public void Reading_commenting_and_liking_an_article_are_stored_and_counted() => Run(async () =>
         {
             await SignInAsync("alice@example.com", "1234");
             var generic = Resolve<IGenericService>();
@@ -41,6 +42,6 @@ namespace Gartevik.Tests.Api
             Assert.Equal(2, (await generic.GetItemsLiveAsync_Search<UserComment>(comments, 50, 1, "", "ID", ApiSortOrder.DESC)).Count);
             article = await generic.GetItemLiveAsync<Article>(1);
             Assert.Equal((1, 2), (article.TotalLikes, article.TotalComments));
-        }
+        });
     }
 }

@@ -6,6 +6,7 @@ using Gartevik.Models;
 using Gartevik.MobileConsumer.Services;
 using Gartevik.Shared.Enumerations;
 using Xunit;
+using static Gartevik.Tests.Ui;
 
 namespace Gartevik.Tests.Api
 {
@@ -21,7 +22,7 @@ namespace Gartevik.Tests.Api
         /// three days, the booking saved; then cancelled as BookingDetailViewModel does.
         /// </summary>
         [Fact]
-        public async Task A_booking_takes_a_free_slot_shows_as_upcoming_and_is_cancelled()
+        public void A_booking_takes_a_free_slot_shows_as_upcoming_and_is_cancelled() => Run(async () =>
         {
             await SignInAsync("alice@example.com", "1234");
             var generic = Resolve<IGenericService>();
@@ -55,7 +56,7 @@ namespace Gartevik.Tests.Api
             Assert.Equal((int)SystemBookingStatus.Cancelled, (await bookings.GetRecord(booking.GUID)).SystemBookingStatusID);
             Assert.DoesNotContain(await bookings.GetUpcoming_V2(null, 10, 1, "StartAt", ApiSortOrder.ASC), b => b.GUID == booking.GUID);
             Assert.True((await slots.GetItemsLiveAsync_Hourly(item.ID, day)).Single(s => s.StartTime == slot.StartTime).IsAvailable);
-        }
+        });
 
         private static Booking CopyOf(Booking booking)
         {

@@ -5,6 +5,7 @@ using Gartevik.Core.Services;
 using Gartevik.Models;
 using Gartevik.MobileConsumer.Services;
 using Xunit;
+using static Gartevik.Tests.Ui;
 
 namespace Gartevik.Tests.Api
 {
@@ -17,7 +18,7 @@ namespace Gartevik.Tests.Api
 
         /// <summary>As ChangePinViewModel: the current PIN is checked, then the new one signs in.</summary>
         [Fact]
-        public async Task The_PIN_is_changed_only_with_the_current_PIN_and_the_new_one_signs_in()
+        public void The_PIN_is_changed_only_with_the_current_PIN_and_the_new_one_signs_in() => Run(async () =>
         {
             await SignInAsync("alice@example.com", "1234");
             var consumers = Resolve<IConsumerService>();
@@ -34,6 +35,6 @@ namespace Gartevik.Tests.Api
             var identity = Resolve<IIdentityService>();
             Assert.Null(await identity.GetTokenAsync("alice@example.com", Encryption.Encrypt("1234", "ENCRYPTION_KEY_PLACEHOLDER")));
             Assert.NotNull(await identity.GetTokenAsync("alice@example.com", Encryption.Encrypt("2468", "ENCRYPTION_KEY_PLACEHOLDER")));
-        }
+        });
     }
 }

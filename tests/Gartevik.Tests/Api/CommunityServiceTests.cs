@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using Gartevik.Models;
 using Gartevik.MobileConsumer.Services;
 using Xunit;
+using static Gartevik.Tests.Ui;
 
 namespace Gartevik.Tests.Api
 {
@@ -15,7 +16,7 @@ namespace Gartevik.Tests.Api
 
         /// <summary>As CommunityViewModel: a new community, a member with an account and an invitation by e-mail.</summary>
         [Fact]
-        public async Task A_created_community_gets_its_members_and_invitations()
+        public void A_created_community_gets_its_members_and_invitations() => Run(async () =>
         {
             await SignInAsync("alice@example.com", "1234");
             var communities = Resolve<ICommunityService>();
@@ -32,6 +33,6 @@ namespace Gartevik.Tests.Api
             var members = await communities.GetMembers(community.ID);
             Assert.Equal(new[] { "alice@example.com", "bruno@example.com", "eve@example.com" }, members.Select(m => m.Consumer_Email));
             Assert.Equal(new[] { true, true, false }, members.Select(m => m.IsMember));
-        }
+        });
     }
 }

@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Gartevik.Models;
 using Gartevik.MobileConsumer.Services;
 using Xunit;
+using static Gartevik.Tests.Ui;
 
 namespace Gartevik.Tests.Api
 {
@@ -16,7 +17,7 @@ namespace Gartevik.Tests.Api
 
         /// <summary>As EventViewModel.ChangeAttendance: going takes a seat of event 2 (ten seats), not going gives it back.</summary>
         [Fact]
-        public async Task Going_and_not_going_change_the_attendance_and_the_seats()
+        public void Going_and_not_going_change_the_attendance_and_the_seats() => Run(async () =>
         {
             await SignInAsync("alice@example.com", "1234");
             var attendances = Resolve<IEventAttendanceService>();
@@ -35,6 +36,6 @@ namespace Gartevik.Tests.Api
             ev = (await events.GetSlotsAsync(3, DateTimeOffset.Now, DateTimeOffset.Now.AddDays(7))).Single(e => e.ID == 2);
             Assert.False(ev.IsAttending);
             Assert.Equal(10, ev.AvailableSeats);
-        }
+        });
     }
 }

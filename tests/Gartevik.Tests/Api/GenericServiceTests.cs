@@ -6,6 +6,7 @@ using Gartevik.Models;
 using Gartevik.MobileConsumer.Services;
 using Gartevik.Shared.Enumerations;
 using Xunit;
+using static Gartevik.Tests.Ui;
 
 namespace Gartevik.Tests.Api
 {
@@ -24,21 +25,21 @@ namespace Gartevik.Tests.Api
         [InlineData(ApiSortOrder.ASC, 1, new[] { 1, 2 })]
         [InlineData(ApiSortOrder.DESC, 1, new[] { 3, 2 })]
         [InlineData(ApiSortOrder.DESC, 2, new[] { 1 })]
-        public async Task A_search_sends_its_criteria_paging_and_sort_order(ApiSortOrder order, int page, int[] eventIDs)
+        public void A_search_sends_its_criteria_paging_and_sort_order(ApiSortOrder order, int page, int[] eventIDs) => Run(async () =>
         {
             var criteria = $"(BookingItemID:equals:3):and:(StartAt:greater_than:{DateTimeOffset.Now.ToHttpParameterDateTime()})";
 
             var events = await Resolve<IGenericService>().GetItemsLiveAsync_Search<Event>(criteria, 2, page, "", "StartAt", order);
 
             Assert.Equal(eventIDs, events.Select(e => e.ID));
-        }
+        });
 
         [Fact]
-        public async Task A_member_search_matches_part_of_the_name()
+        public void A_member_search_matches_part_of_the_name() => Run(async () =>
         {
             var members = await Resolve<IConsumerMemberService>().Search("mart");
 
             Assert.Equal(new[] { "Alice Martin" }, members.Select(m => m.Name));
-        }
+        });
     }
 }

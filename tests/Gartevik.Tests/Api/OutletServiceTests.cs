@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using Gartevik.Models;
 using Gartevik.MobileConsumer.Services;
 using Xunit;
+using static Gartevik.Tests.Ui;
 
 namespace Gartevik.Tests.Api
 {
@@ -15,7 +16,7 @@ namespace Gartevik.Tests.Api
 
         /// <summary>As BrowseViewModel lists and TenantOutletViewModel adds, checks and removes a favourite.</summary>
         [Fact]
-        public async Task Outlets_are_searched_and_a_favourite_is_added_and_removed()
+        public void Outlets_are_searched_and_a_favourite_is_added_and_removed() => Run(async () =>
         {
             await SignInAsync("alice@example.com", "1234");
             var outlets = Resolve<ITenantOutletService>();
@@ -32,6 +33,6 @@ namespace Gartevik.Tests.Api
             Assert.NotNull(await service.RemoveFavoritesAsync(new ConsumerFavoriteTenantOutlet { TenantOutletID = 1 }));
             Assert.Equal(new[] { 2 }, (await outlets.GetAsync(favoritesOnly: true)).Select(o => o.ID));
             Assert.Empty(await Resolve<IGenericService>().GetItemsLiveAsync_Search<ConsumerFavoriteTenantOutlet>(favourite));
-        }
+        });
     }
 }

@@ -5,6 +5,7 @@ using Gartevik.Models;
 using Gartevik.MobileConsumer.Services;
 using Gartevik.Shared.Enumerations;
 using Xunit;
+using static Gartevik.Tests.Ui;
 
 namespace Gartevik.Tests.Api
 {
@@ -20,7 +21,7 @@ namespace Gartevik.Tests.Api
         /// as BookingPaymentViewModel does, by card through the gateway, stays unpaid.
         /// </summary>
         [Fact]
-        public async Task A_payment_request_for_an_upfront_booking_stays_unpaid()
+        public void A_payment_request_for_an_upfront_booking_stays_unpaid() => Run(async () =>
         {
             await SignInAsync("alice@example.com", "1234");
             var generic = Resolve<IGenericService>();
@@ -48,6 +49,6 @@ namespace Gartevik.Tests.Api
             Assert.NotEmpty(request.Interface_PaymentRequestUrl);
             Assert.False((await requests.GetRecord(request.GUID)).IsPaid);
             Assert.Equal(new[] { (false, false) }, (await requests.ListByTransaction(booking.GUID)).Select(p => (p.IsPaid, p.IsCancelled)));
-        }
+        });
     }
 }

@@ -2,6 +2,7 @@ using System.Threading.Tasks;
 using Gartevik.Models;
 using Gartevik.MobileConsumer.Services;
 using Xunit;
+using static Gartevik.Tests.Ui;
 
 namespace Gartevik.Tests.Api
 {
@@ -14,7 +15,7 @@ namespace Gartevik.Tests.Api
 
         /// <summary>As MyProfileViewModel.Save: a new mobile is stored, another account's e-mail is refused.</summary>
         [Fact]
-        public async Task The_profile_is_updated_unless_the_email_belongs_to_another_account()
+        public void The_profile_is_updated_unless_the_email_belongs_to_another_account() => Run(async () =>
         {
             await SignInAsync("alice@example.com", "1234");
             var consumers = Resolve<IConsumerService>();
@@ -29,6 +30,6 @@ namespace Gartevik.Tests.Api
             Assert.True(!duplicate.IsSuccess && duplicate.IsEmailDuplicate);
             var stored = await consumers.GetProfileAsync();
             Assert.Equal(("+23057009999", "alice@example.com"), (stored.Mobile, stored.Email));
-        }
+        });
     }
 }

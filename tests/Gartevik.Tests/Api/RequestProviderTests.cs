@@ -6,6 +6,7 @@ using Gartevik.MobileConsumer.Services;
 using Gartevik.MobileConsumer.Views;
 using Xamarin.Forms;
 using Xunit;
+using static Gartevik.Tests.Ui;
 
 namespace Gartevik.Tests.Api
 {
@@ -21,7 +22,7 @@ namespace Gartevik.Tests.Api
         [Theory]
         [InlineData(30, true)]
         [InlineData(3600, false)]
-        public async Task A_token_close_to_expiry_is_renewed_before_the_call(int lifetimeSeconds, bool renewed)
+        public void A_token_close_to_expiry_is_renewed_before_the_call(int lifetimeSeconds, bool renewed) => Run(async () =>
         {
             Server.State.TokenLifetime = TimeSpan.FromSeconds(lifetimeSeconds);
             await SignInAsync("alice@example.com", "1234");
@@ -31,10 +32,10 @@ namespace Gartevik.Tests.Api
 
             Assert.Equal(renewed, token != Settings.AccessToken);
             Assert.True(Settings.IsLoggedIn);
-        }
+        });
 
         [Fact]
-        public async Task A_failed_renewal_signs_the_user_out_to_the_welcome_page()
+        public void A_failed_renewal_signs_the_user_out_to_the_welcome_page() => Run(async () =>
         {
             await SignInAsync("alice@example.com", "1234");
             // The PIN was changed on another device and the token has run out.
@@ -46,11 +47,11 @@ namespace Gartevik.Tests.Api
             Assert.False(Settings.IsLoggedIn);
             Assert.Equal(new[] { Translator.Translate("MSG_UserAccountStatusChanged") }, Alerts);
             Assert.IsType<WelcomeView>(((NavigationPage)Application.Current.MainPage).CurrentPage);
-        }
+        });
 
         /// <summary>A token the server no longer knows answers 401: no result, no toast, the user stays signed in.</summary>
         [Fact]
-        public async Task A_401_answer_gives_no_result_silently()
+        public void A_401_answer_gives_no_result_silently() => Run(async () =>
         {
             await SignInAsync("alice@example.com", "1234");
             Server.State.RevokeTokens();
@@ -59,11 +60,11 @@ namespace Gartevik.Tests.Api
 
             Assert.Empty(Toasts);
             Assert.True(Settings.IsLoggedIn);
-        }
+        });
 
         /// <summary>The licence server refuses this build's licence (403): no record, no toast, no update check recorded.</summary>
         [Fact]
-        public async Task The_licence_record_is_refused_silently()
+        public void The_licence_record_is_refused_silently() => Run(async () =>
         {
             Settings.LastUpdateCheck = null;
 
@@ -71,16 +72,16 @@ namespace Gartevik.Tests.Api
 
             Assert.Empty(Toasts);
             Assert.Null(Settings.LastUpdateCheck);
-        }
+        });
 
         [Fact]
-        public async Task A_404_answer_gives_no_result_and_a_toast_of_its_status()
+        public void A_404_answer_gives_no_result_and_a_toast_of_its_status() => Run(async () =>
         {
             await SignInAsync("alice@example.com", "1234");
 
             Assert.Null(await Resolve<IGenericService>().GetItemsLiveAsync<Category>("NoSuchModule"));
 
             Assert.Equal(new[] { "NotFound" }, Toasts);
-        }
+        });
     }
 }

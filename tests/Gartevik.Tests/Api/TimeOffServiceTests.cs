@@ -6,6 +6,7 @@ using Gartevik.Models;
 using Gartevik.MobileConsumer.Services;
 using Gartevik.Shared.Enumerations;
 using Xunit;
+using static Gartevik.Tests.Ui;
 
 namespace Gartevik.Tests.Api
 {
@@ -21,7 +22,7 @@ namespace Gartevik.Tests.Api
         /// in two days (10:00-11:00) lists it as a conflict, is saved and shows as upcoming.
         /// </summary>
         [Fact]
-        public async Task Time_off_lists_the_bookings_it_clashes_with_and_is_saved()
+        public void Time_off_lists_the_bookings_it_clashes_with_and_is_saved() => Run(async () =>
         {
             await SignInAsync("bruno@example.com", "4321");
             var day = DateTime.UtcNow.Date.AddDays(2);
@@ -38,6 +39,6 @@ namespace Gartevik.Tests.Api
             Assert.Equal(new[] { "BK000001" }, clashes.Select(b => b.TransactionNo));
             Assert.NotNull(saved);
             Assert.Equal(new[] { "Net repairs", "Court resurfacing" }, (await Resolve<ITimeOffService>().GetUpcomingAsync(1)).Select(t => t.Title));
-        }
+        });
     }
 }

@@ -22,6 +22,7 @@ using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xunit;
+using static Gartevik.Tests.Ui;
 using ZXing.Net.Mobile.Forms;
 
 namespace Gartevik.Tests.Jobs
@@ -71,28 +72,6 @@ namespace Gartevik.Tests.Jobs
             _fixture.Dispose();
         }
 
-        /// <summary>
-        /// Lets the app finish what it still loads (its calls come back on the main thread) before
-        /// it is closed, so none of it reaches the next test's app and server: pumps until the
-        /// main thread has had nothing to run for a quarter of a second.
-        /// </summary>
-        private static void Settle()
-        {
-            var quietSince = DateTime.Now;
-            var end = DateTime.Now.AddSeconds(10);
-            while (DateTime.Now - quietSince < TimeSpan.FromMilliseconds(250) && DateTime.Now < end)
-            {
-                if (Forms.PumpMainThread() > 0)
-                {
-                    quietSince = DateTime.Now;
-                }
-                else
-                {
-                    System.Threading.Thread.Sleep(10);
-                }
-            }
-        }
-
         private static void Launch()
         {
             ActivityHost.Reset();
@@ -100,8 +79,6 @@ namespace Gartevik.Tests.Jobs
         }
 
         #region Helpers
-
-        private static void WaitFor(Func<bool> done) => Assert.True(Forms.PumpMainThreadUntil(done, TimeSpan.FromSeconds(15)));
 
         /// <summary>
         /// The page in front: the top popup or modal, else the current page of the Shell (its
@@ -247,7 +224,7 @@ namespace Gartevik.Tests.Jobs
         /// AppResources.
         /// </summary>
         [Fact]
-        public async Task Job01_Start_opens_Welcome_or_the_Home_shell_in_the_stored_theme()
+        public void Job01_Start_opens_Welcome_or_the_Home_shell_in_the_stored_theme() => Run(async () =>
         {
             var welcome = Assert.IsType<WelcomeView>(((NavigationPage)Xamarin.Forms.Application.Current.MainPage).CurrentPage);
             Assert.Contains(Tree(welcome).OfType<Label>(), l => l.Text == AppResources.BTN_LogIn);
@@ -260,14 +237,14 @@ namespace Gartevik.Tests.Jobs
             Assert.Equal("PAGE_Home", Shell.Current.CurrentItem.CurrentItem.Route);
             Screen<HomeViewModel>();
             Assert.IsType<LordafenTheme>(Xamarin.Forms.Application.Current.Resources.MergedDictionaries.Last());
-        }
+        });
 
         /// <summary>
         /// Job 2: the empty fields get their messages, a wrong PIN the sign-in failure; the right
         /// PIN opens a session and the shell, with the pro menu for a pro user.
         /// </summary>
         [Fact]
-        public async Task Job02_Sign_in_checks_the_fields_and_the_PIN_and_opens_the_shell()
+        public void Job02_Sign_in_checks_the_fields_and_the_PIN_and_opens_the_shell() => Run(async () =>
         {
             Tap((await OpenWelcomeAsync()).CommandLogin);
             var login = Screen<LoginViewModel>();
@@ -287,14 +264,14 @@ namespace Gartevik.Tests.Jobs
             Assert.True(Settings.IsLoggedIn && Settings.IsPro);
             Assert.Equal(2, Settings.ConsumerID);
             Assert.Contains(Server.State.Table("ConsumerSession"), r => r.Int("ConsumerID") == 2 && r.Str("ConsumerSessionGUID").Equals(Settings.ConsumerSessionGUID, StringComparison.OrdinalIgnoreCase));
-        }
+        });
 
         /// <summary>
         /// Job 3: the e-mail, the code, the PIN and the name are checked step by step, then the
         /// account is created and signed in.
         /// </summary>
         [Fact]
-        public async Task Job03_Sign_up_verifies_the_email_and_creates_the_account()
+        public void Job03_Sign_up_verifies_the_email_and_creates_the_account() => Run(async () =>
         {
             Tap((await OpenWelcomeAsync()).CommandSignUp);
             var signUp = Screen<SignUpViewModel>();
@@ -323,14 +300,14 @@ namespace Gartevik.Tests.Jobs
             var dana = Server.State.FindConsumer("dana@example.com");
             Assert.Equal(("Dana Lopez", "+23057001111", "5555"), (dana.Str("Name"), dana.Str("Mobile"), Server.State.Pin(dana.Id())));
             Assert.Equal((dana.Id(), "Dana Lopez"), (Settings.ConsumerID, Settings.Name));
-        }
+        });
 
         /// <summary>
         /// Job 4, behind the licence gate (the licence server refuses, so the Welcome page's link
         /// opens nothing): the request is begun at MemberRequestViewModel, as the gate would open it.
         /// </summary>
         [Fact]
-        public async Task Job04_Member_request_goes_from_the_email_to_a_stored_request()
+        public void Job04_Member_request_goes_from_the_email_to_a_stored_request() => Run(async () =>
         {
             var welcome = await OpenWelcomeAsync();
             Tap(welcome.CommandBecomeMember);
@@ -364,14 +341,14 @@ namespace Gartevik.Tests.Jobs
             Assert.IsType<WelcomeView>(TopPage);
             var stored = Server.State.Table("MemberRequest").Single();
             Assert.Equal(("erin@example.com", "Erin Hale", 1, 1, 2), (stored.Str("Email"), stored.Str("Name"), stored.Int("MembershipID"), stored.Int("MembershipAgeGroupID"), stored.Int("MembershipPriceID")));
-        }
+        });
 
         /// <summary>
         /// Job 18: from the menu, the profile is shown and a change saved; the PIN is changed with
         /// the current one; the account deletion is asked for with a reason.
         /// </summary>
         [Fact]
-        public async Task Job18_My_profile_saves_changes_the_PIN_and_asks_for_deletion()
+        public void Job18_My_profile_saves_changes_the_PIN_and_asks_for_deletion() => Run(async () =>
         {
             Tap((await SignInThroughLoginAsync("alice@example.com", "1234")).CommandMyProfile);
             var profile = ProfileScreen(1);
@@ -394,14 +371,14 @@ namespace Gartevik.Tests.Jobs
             delete.ConsumerMemberDelete.Comments = "Moving abroad";
             Assert.Equal(AppResources.MSG_AccountDeleteSuccess, AlertAfter(delete, () => Tap(delete.CommandSubmitTapped)));
             Assert.Equal("Moving abroad", Server.State.Table("ConsumerMemberDelete").Single(r => r.Int("ConsumerID") == 1).Str("Comments"));
-        }
+        });
 
         /// <summary>
         /// Job 19: the QR code button of Home shows the consumer's code: type, time and GUID,
         /// encrypted, drawn by the barcode view.
         /// </summary>
         [Fact]
-        public async Task Job19_Member_QR_code_is_drawn_from_the_consumers_code()
+        public void Job19_Member_QR_code_is_drawn_from_the_consumers_code() => Run(async () =>
         {
             await SignInThroughLoginAsync("bruno@example.com", "4321");
             Tap(Screen<HomeViewModel>().CommandConsumerMemberQrCode);
@@ -418,14 +395,14 @@ namespace Gartevik.Tests.Jobs
 
             Tap(qr.CommandGoBack);
             Screen<HomeViewModel>();
-        }
+        });
 
         /// <summary>
         /// Job 20: Settings shows who is signed in and, with the licence refused, no terms or
         /// privacy links; the menu's Sign Out ends the session on the backend and opens Welcome.
         /// </summary>
         [Fact]
-        public async Task Job20_Settings_and_the_menu_sign_out()
+        public void Job20_Settings_and_the_menu_sign_out() => Run(async () =>
         {
             var shell = await SignInThroughLoginAsync("alice@example.com", "1234");
             var session = Settings.ConsumerSessionGUID;
@@ -438,7 +415,7 @@ namespace Gartevik.Tests.Jobs
             Screen<WelcomeViewModel>();
             Assert.False(Settings.IsLoggedIn);
             Assert.Equal(2, Server.State.Table("ConsumerSession").Single(r => r.Str("ConsumerSessionGUID").Equals(session, StringComparison.OrdinalIgnoreCase)).Int("StatusID"));
-        }
+        });
 
         #endregion
 
@@ -450,7 +427,7 @@ namespace Gartevik.Tests.Jobs
         /// (no current PIN) and the new PIN is stored.
         /// </summary>
         [Fact]
-        public async Task Forgot_PIN_verifies_the_emailed_code_then_changes_the_PIN_in_recovery_mode()
+        public void Forgot_PIN_verifies_the_emailed_code_then_changes_the_PIN_in_recovery_mode() => Run(async () =>
         {
             Tap((await OpenWelcomeAsync()).CommandLogin);
             var login = Screen<LoginViewModel>();
@@ -477,14 +454,14 @@ namespace Gartevik.Tests.Jobs
             Assert.Equal("PIN has been successfully changed.", AlertAfter(changePin, () => Tap(changePin.CommandSave)));
             Assert.Same(login, Screen<LoginViewModel>());
             Assert.Equal("2468", Server.State.Pin(1));
-        }
+        });
 
         /// <summary>
         /// Job 2, continue as guest: the shell opens with no account; its Sign Out only clears the
         /// device's session (there is none on the backend).
         /// </summary>
         [Fact]
-        public async Task A_guest_gets_the_shell_without_an_account_and_signs_out_locally()
+        public void A_guest_gets_the_shell_without_an_account_and_signs_out_locally() => Run(async () =>
         {
             Tap((await OpenWelcomeAsync()).CommandLogin);
             Tap(Screen<LoginViewModel>().CommandContinueAsGuest);
@@ -496,7 +473,7 @@ namespace Gartevik.Tests.Jobs
             Screen<WelcomeViewModel>();
             Assert.False(Settings.IsLoggedIn || Settings.IsGuestUser);
             Assert.Empty(Server.State.Table("ConsumerSession"));
-        }
+        });
 
         /// <summary>
         /// The PIN change checks the PINs before anything is sent: the current PIN outside recovery
@@ -507,7 +484,7 @@ namespace Gartevik.Tests.Jobs
         [InlineData(true, "", "24", "24", "Invalid pin is supplied")]
         [InlineData(true, "", "2468", "2469", "The PIN confirmation does not match.")]
         [InlineData(false, "1111", "2468", "2468", "Incorrect current PIN")]
-        public async Task Change_PIN_refuses_a_missing_or_wrong_current_PIN_a_short_PIN_and_a_mismatch(bool recovery, string current, string newPin, string confirm, string message)
+        public void Change_PIN_refuses_a_missing_or_wrong_current_PIN_a_short_PIN_and_a_mismatch(bool recovery, string current, string newPin, string confirm, string message) => Run(async () =>
         {
             await SignInAsync("alice@example.com", "1234");
             var consumer = new Gartevik.Models.Consumer { GUID = Guid.Parse(Settings.ConsumerGUID), Identifier = "alice@example.com" };
@@ -519,7 +496,7 @@ namespace Gartevik.Tests.Jobs
             Assert.Equal(message, AlertAfter(changePin, () => Tap(changePin.CommandSave)));
             Assert.Same(changePin, Screen<ChangePinViewModel>());
             Assert.Equal("1234", Server.State.Pin(1));
-        }
+        });
 
         /// <summary>
         /// A sign-up with an e-mail or a mobile another account has is refused with its message;
@@ -528,7 +505,7 @@ namespace Gartevik.Tests.Jobs
         [Theory]
         [InlineData("alice@example.com", "", "Email is already registered by another account.")]
         [InlineData("dana@example.com", "+23057000002", "Mobile is already registered by another account.")]
-        public async Task Sign_up_refuses_an_email_or_mobile_already_registered(string email, string mobile, string message)
+        public void Sign_up_refuses_an_email_or_mobile_already_registered(string email, string mobile, string message) => Run(async () =>
         {
             Tap((await OpenWelcomeAsync()).CommandSignUp);
             var signUp = Screen<SignUpViewModel>();
@@ -545,7 +522,7 @@ namespace Gartevik.Tests.Jobs
             Screen<WelcomeViewModel>();
             Assert.Null(Server.State.FindConsumer("dana@example.com"));
             Assert.False(Settings.IsLoggedIn);
-        }
+        });
 
         /// <summary>
         /// A profile change the rules or the backend refuse is shown with its message and the
@@ -554,7 +531,7 @@ namespace Gartevik.Tests.Jobs
         [Theory]
         [InlineData("Name", "", "Name is required")]
         [InlineData("Mobile", "+23057000002", "Mobile number already exists.")]
-        public async Task My_profile_refuses_an_empty_name_and_another_accounts_mobile(string row, string answer, string message)
+        public void My_profile_refuses_an_empty_name_and_another_accounts_mobile(string row, string answer, string message) => Run(async () =>
         {
             Tap((await SignInThroughLoginAsync("alice@example.com", "1234")).CommandMyProfile);
             var profile = ProfileScreen(1);
@@ -565,14 +542,14 @@ namespace Gartevik.Tests.Jobs
             Assert.Equal(message, Alerts.Last().TrimEnd());
             Assert.Equal(("Alice Martin", "+23057000001"), (profile.Consumer.Name, profile.Consumer.Mobile));
             Assert.Equal(("Alice Martin", "+23057000001"), (Server.State.ById("Consumer", 1).Str("Name"), Server.State.ById("Consumer", 1).Str("Mobile")));
-        }
+        });
 
         /// <summary>
         /// The deletion request needs a reason, and a second one while the first is handled is
         /// refused with its message.
         /// </summary>
         [Fact]
-        public async Task Delete_my_account_needs_a_reason_and_is_asked_once()
+        public void Delete_my_account_needs_a_reason_and_is_asked_once() => Run(async () =>
         {
             Tap((await SignInThroughLoginAsync("bruno@example.com", "4321")).CommandMyProfile);
             ProfileScreen(2);
@@ -586,13 +563,13 @@ namespace Gartevik.Tests.Jobs
             delete.ConsumerMemberDelete.Comments = "Again";
             Assert.Equal(AppResources.MSG_AccountDeletePending, AlertAfter(delete, () => Tap(delete.CommandSubmitTapped)));
             Assert.Single(Server.State.Table("ConsumerMemberDelete"));
-        }
+        });
 
         /// <summary>
         /// Settings' own Log Out clears the session on the device and opens Welcome.
         /// </summary>
         [Fact]
-        public async Task Settings_log_out_opens_Welcome_signed_out()
+        public void Settings_log_out_opens_Welcome_signed_out() => Run(async () =>
         {
             Tap((await SignInThroughLoginAsync("bruno@example.com", "4321")).CommandSettings);
             var settings = Screen<SettingsViewModel>();
@@ -602,7 +579,7 @@ namespace Gartevik.Tests.Jobs
             Screen<WelcomeViewModel>();
             Assert.False(Settings.IsLoggedIn);
             Assert.Equal(("", 0), (Settings.ConsumerSessionGUID, Settings.ConsumerID));
-        }
+        });
 
         #endregion
     }

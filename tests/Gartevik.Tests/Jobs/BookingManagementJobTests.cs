@@ -17,6 +17,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
+using static Gartevik.Tests.Ui;
 
 namespace Gartevik.Tests.Jobs
 {
@@ -47,7 +48,7 @@ namespace Gartevik.Tests.Jobs
         /// <summary>The pages shown disappear, as when the app closes, so no payment status check polls on.</summary>
         public new void Dispose()
         {
-            Shown.ForEach(page => page.SendDisappearing());
+            Run(() => Shown.ForEach(page => page.SendDisappearing()));
             Shown.Clear();
             base.Dispose();
             _fixture.Dispose();
@@ -59,13 +60,12 @@ namespace Gartevik.Tests.Jobs
 
         private static Page TopPage => Shell.Current.Navigation.NavigationStack.Last() ?? Shell.Current.CurrentPage;
 
-        private static void WaitFor(Func<bool> done) => Assert.True(Forms.PumpMainThreadUntil(done, TimeSpan.FromSeconds(15)));
-
-        /// <summary>Signs in and opens the shell, as the app does after LoginView.</summary>
+        /// <summary>Signs in and opens the shell, as the app does after LoginView, once it has loaded its menu.</summary>
         private async Task StartSignedInAsync()
         {
             await SignInAsync("alice@example.com", "1234");
             await Navigation.InitializeAsync();
+            WaitFor(() => !((AppShellViewModel)Shell.Current.BindingContext).IsBusy);
         }
 
         /// <summary>The renderer's part: the page joins the platform and appears.</summary>
@@ -111,7 +111,7 @@ namespace Gartevik.Tests.Jobs
         /// backend holds it cancelled and the app is back on the shell.
         /// </summary>
         [Fact]
-        public async Task Job10_An_upcoming_booking_is_cancelled_from_its_detail_page()
+        public void Job10_An_upcoming_booking_is_cancelled_from_its_detail_page() => Run(async () =>
         {
             await StartSignedInAsync();
             var detail = await OpenBookingAsync(TennisBooking);
@@ -123,7 +123,7 @@ namespace Gartevik.Tests.Jobs
 
             Assert.Equal(new[] { Translator.Translate("MSG_ConfirmCancelBooking"), Translator.Translate("MSG_BookingHasBeenCancelled") }, Alerts);
             Assert.Equal((int)SystemBookingStatus.Cancelled, StatusOf(TennisBooking));
-        }
+        });
 
         /// <summary>
         /// Inside the item's 24-hour cancellation window the backend's refusal is shown and the
@@ -131,7 +131,7 @@ namespace Gartevik.Tests.Jobs
         /// refused with the code's message before anything is asked.
         /// </summary>
         [Fact]
-        public async Task A_cancel_is_refused_inside_the_cancellation_window_and_for_an_item_members_may_not_book()
+        public void A_cancel_is_refused_inside_the_cancellation_window_and_for_an_item_members_may_not_book() => Run(async () =>
         {
             var soon = AddBooking(1, DateTimeOffset.Now.AddHours(3), TimeSpan.FromHours(1), SystemBookingStatus.Upcoming).Guid("GUID").Value;
             await StartSignedInAsync();
@@ -147,7 +147,7 @@ namespace Gartevik.Tests.Jobs
             Alerts.Clear();
             detail.CommandGoBack.Execute(null);
             WaitFor(() => !(TopPage is BookingDetailView));
-            Server.State.ById("BookingItem", 1).Set("AllowMemberBooking", false);
+            OnServer(() => Server.State.ById("BookingItem", 1).Set("AllowMemberBooking", false));
             detail = await OpenBookingAsync(TennisBooking);
             detail.CommandCancelBooking.Execute(null);
             WaitFor(() => Alerts.Count == 1);
@@ -157,17 +157,17 @@ namespace Gartevik.Tests.Jobs
             Assert.Equal(Enumerable.Repeat(Translator.Translate("MSG_BookingItemNotAllowed_CannotCancelReschedule"), 2), Alerts);
             Assert.IsType<BookingDetailView>(TopPage);
             Assert.Equal((int)SystemBookingStatus.Upcoming, StatusOf(TennisBooking));
-        }
+        });
 
         /// <summary>
         /// An event's booking is cancelled by leaving the event: the attendance is written as not
         /// attending and the backend cancels the booking and frees the seat.
         /// </summary>
         [Fact]
-        public async Task Cancelling_an_event_booking_leaves_the_event()
+        public void Cancelling_an_event_booking_leaves_the_event() => Run(async () =>
         {
             await StartSignedInAsync();
-            Server.State.Attend(Server.State.ById("Event", 1), 1, true, 1);
+            OnServer(() => Server.State.Attend(Server.State.ById("Event", 1), 1, true, 1));
             var detail = await OpenBookingAsync(YogaBooking);
             Assert.True(detail.IsEventBooking);
 
@@ -178,14 +178,14 @@ namespace Gartevik.Tests.Jobs
             Assert.Equal((int)SystemBookingStatus.Cancelled, StatusOf(YogaBooking));
             Assert.False(Server.State.Table("EventAttendance").Single(a => a.Int("ConsumerID") == 1 && a.Int("EventID") == 1).Is("IsAttending"));
             Assert.Equal(10, Server.State.ById("Event", 1).Int("AvailableSeats"));
-        }
+        });
 
         /// <summary>
         /// A review without stars gives the code's toast and sends nothing; with four stars it is
         /// stored on the completed booking.
         /// </summary>
         [Fact]
-        public async Task A_review_needs_a_rating_and_is_stored_on_the_completed_booking()
+        public void A_review_needs_a_rating_and_is_stored_on_the_completed_booking() => Run(async () =>
         {
             await StartSignedInAsync();
             var detail = await OpenBookingAsync(CompletedBooking);
@@ -203,7 +203,7 @@ namespace Gartevik.Tests.Jobs
             Assert.Equal(new[] { Translator.Translate("MSG_BookingRatingSubmitted") }, Alerts);
             var stored = Server.State.ByGuid("Booking", CompletedBooking);
             Assert.Equal((4, "Great court."), (stored.Int("ConsumerRating"), stored.Str("ConsumerFeedback")));
-        }
+        });
 
         #endregion
 
@@ -215,7 +215,7 @@ namespace Gartevik.Tests.Jobs
         /// until the gateway settles it, then the app says so and the booking is paid.
         /// </summary>
         [Fact]
-        public async Task Job11_A_booking_awaiting_payment_is_paid_by_mobile_money()
+        public void Job11_A_booking_awaiting_payment_is_paid_by_mobile_money() => Run(async () =>
         {
             var night = AddBooking(2, DateTimeOffset.Now.Date.AddDays(5).AddHours(14), TimeSpan.FromHours(21), SystemBookingStatus.AwaitingPayment, 85m);
             var guid = night.Guid("GUID").Value;
@@ -251,14 +251,14 @@ namespace Gartevik.Tests.Jobs
             {
                 MessagingCenter.Unsubscribe<Page, PromptArguments>(this, Page.PromptSignalName);
             }
-        }
+        });
 
         /// <summary>
         /// The open request is reused on a second visit (no second request, the same gateway
         /// page); once the gateway cancels it the app says so and the next tap makes a new one.
         /// </summary>
         [Fact]
-        public async Task An_open_payment_request_is_reused_and_a_cancelled_one_replaced()
+        public void An_open_payment_request_is_reused_and_a_cancelled_one_replaced() => Run(async () =>
         {
             var night = AddBooking(2, DateTimeOffset.Now.Date.AddDays(6).AddHours(14), TimeSpan.FromHours(21), SystemBookingStatus.AwaitingPayment, 85m);
             var guid = night.Guid("GUID").Value;
@@ -294,14 +294,14 @@ namespace Gartevik.Tests.Jobs
             WaitFor(() => requests.Count == 2 && !second.IsBusy);
             Assert.Equal(requests[1].Guid("GUID"), second.PaymentRequest.GUID);
             Assert.False(second.PaymentRequest.IsCancelled);
-        }
+        });
 
         /// <summary>
         /// Mobile money with the number prompt dismissed requests nothing; a booking with nothing
         /// left to pay gets the code's error message.
         /// </summary>
         [Fact]
-        public async Task No_payment_is_requested_without_a_mobile_number_or_when_nothing_is_due()
+        public void No_payment_is_requested_without_a_mobile_number_or_when_nothing_is_due() => Run(async () =>
         {
             var night = AddBooking(2, DateTimeOffset.Now.Date.AddDays(7).AddHours(14), TimeSpan.FromHours(21), SystemBookingStatus.AwaitingPayment, 85m);
             await StartSignedInAsync();
@@ -317,7 +317,7 @@ namespace Gartevik.Tests.Jobs
                 Assert.Null(payment.PaymentRequest);
                 Assert.Empty(Server.State.Table("PaymentRequest"));
 
-                night.Set("AmountDue", 0m).Set("IsPaid", true);
+                OnServer(() => night.Set("AmountDue", 0m).Set("IsPaid", true));
                 payment.CommandPaymentMethodTapped.Execute(payment.PaymentMethods[0]);
                 WaitFor(() => Alerts.Count == 1);
                 Assert.Equal(Translator.Translate("MSG_ErrorOccured"), Alerts[0]);
@@ -328,7 +328,7 @@ namespace Gartevik.Tests.Jobs
             {
                 MessagingCenter.Unsubscribe<Page, PromptArguments>(this, Page.PromptSignalName);
             }
-        }
+        });
 
         #endregion
 
@@ -357,7 +357,7 @@ namespace Gartevik.Tests.Jobs
         /// past ones; Sports then Wellness narrow it to the yoga class, which opens.
         /// </summary>
         [Fact]
-        public async Task Job12_My_bookings_are_grouped_narrowed_by_category_and_opened()
+        public void Job12_My_bookings_are_grouped_narrowed_by_category_and_opened() => Run(async () =>
         {
             await StartSignedInAsync();
             var list = OpenBookingHistory();
@@ -372,14 +372,14 @@ namespace Gartevik.Tests.Jobs
             list.CommandBookingSelected.Execute(list.BookingsSource[0][0]);
             WaitFor(() => (TopPage as BookingDetailView)?.BindingContext is BookingDetailViewModel detail && detail.Booking != null);
             Assert.Equal("Sunrise yoga class", ((BookingDetailViewModel)TopPage.BindingContext).Booking.BookingItem_Name);
-        }
+        });
 
         /// <summary>
         /// A second tap clears a category: level 2 falls back to its level-1 filter, level 1 to
         /// every booking; a level-1 category with none of alice's bookings empties both groups.
         /// </summary>
         [Fact]
-        public async Task Tapping_a_selected_category_again_clears_that_filter()
+        public void Tapping_a_selected_category_again_clears_that_filter() => Run(async () =>
         {
             await StartSignedInAsync();
             var list = OpenBookingHistory();
@@ -397,14 +397,14 @@ namespace Gartevik.Tests.Jobs
 
             Tap(list, list.Categories_Level1.Single(c => c.Name == "Stays"));
             Assert.All(list.BookingsSource, g => Assert.Empty(g));
-        }
+        });
 
         /// <summary>
         /// The history comes 20 at a time, newest first: a full page keeps asking for more, the
         /// short second page ends it.
         /// </summary>
         [Fact]
-        public async Task The_history_is_paged_by_twenty_until_a_short_page()
+        public void The_history_is_paged_by_twenty_until_a_short_page() => Run(async () =>
         {
             var past = Enumerable.Range(1, 21).Select(d => AddBooking(1, DateTimeOffset.Now.Date.AddDays(-10 - d).AddHours(9), TimeSpan.FromHours(1), SystemBookingStatus.Completed)).ToList();
             await StartSignedInAsync();
@@ -418,7 +418,7 @@ namespace Gartevik.Tests.Jobs
 
             Assert.Equal(-1, list.RemainingItemsThreshold);
             Assert.Equal(new[] { "BK000002" }.Concat(past.Select(b => b.Str("TransactionNo"))), history.Select(b => b.TransactionNo));
-        }
+        });
 
         #endregion
 
@@ -448,7 +448,7 @@ namespace Gartevik.Tests.Jobs
         /// range of the last six days, each with its debit, credit and net.
         /// </summary>
         [Fact]
-        public async Task Job17_Transactions_of_this_month_last_month_and_a_custom_range_with_their_totals()
+        public void Job17_Transactions_of_this_month_last_month_and_a_custom_range_with_their_totals() => Run(async () =>
         {
             await StartSignedInAsync();
             var accounting = await OpenAccountingAsync();
@@ -468,14 +468,14 @@ namespace Gartevik.Tests.Jobs
 
             Assert.Equal(new[] { "AT000001", "AT000002" }, accounting.AccountingTransactions.Select(t => t.TransactionNo));
             Assert.Equal((-20m, 50m, 30m), (accounting.TotalDebit, accounting.TotalCredit, accounting.NetPeriod));
-        }
+        });
 
         /// <summary>
         /// A start after the end pulls the end along (its whole day counts); the search text
         /// matches number, name or description within the range.
         /// </summary>
         [Fact]
-        public async Task A_custom_range_keeps_its_start_before_its_end_and_the_search_narrows_it()
+        public void A_custom_range_keeps_its_start_before_its_end_and_the_search_narrows_it() => Run(async () =>
         {
             await StartSignedInAsync();
             var accounting = await OpenAccountingAsync();
@@ -494,7 +494,7 @@ namespace Gartevik.Tests.Jobs
             accounting.CommandApplySearch.Execute(null);
             WaitFor(() => !accounting.IsLoadingAccounting);
             Assert.Equal(new[] { "AT000001", "AT000003" }, accounting.AccountingTransactions.Select(t => t.TransactionNo));
-        }
+        });
 
         #endregion
     }

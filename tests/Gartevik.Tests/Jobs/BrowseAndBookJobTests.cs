@@ -18,6 +18,7 @@ using GartevikApi;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xunit;
+using static Gartevik.Tests.Ui;
 
 namespace Gartevik.Tests.Jobs
 {
@@ -45,10 +46,13 @@ namespace Gartevik.Tests.Jobs
         /// <summary>The pages left open disappear, as they do when the app closes.</summary>
         public new void Dispose()
         {
-            foreach (var page in Shell.Current?.Navigation.NavigationStack.Where(p => p != null).ToList() ?? new List<Page>())
+            Run(() =>
             {
-                page.SendDisappearing();
-            }
+                foreach (var page in Shell.Current?.Navigation.NavigationStack.Where(p => p != null).ToList() ?? new List<Page>())
+                {
+                    page.SendDisappearing();
+                }
+            });
             base.Dispose();
             _fixture.Dispose();
         }
@@ -58,8 +62,6 @@ namespace Gartevik.Tests.Jobs
         private static INavigationService Navigation => Resolve<INavigationService>();
 
         private static Page TopPage => Shell.Current.Navigation.NavigationStack.Last() ?? Shell.Current.CurrentPage;
-
-        private static void WaitFor(Func<bool> done) => Assert.True(Forms.PumpMainThreadUntil(done, TimeSpan.FromSeconds(15)));
 
         /// <summary>
         /// Runs on the main thread, as a touch does, so the awaits in it come back there and run
@@ -120,8 +122,8 @@ namespace Gartevik.Tests.Jobs
             return outlet;
         }
 
-        /// <summary>Three days ahead, or four when that is a Sunday (the club is closed); a calendar day, with no time zone.</summary>
-        private static DateTime OpenDay => new DateTime(DateTime.Today.AddDays(DateTime.Today.AddDays(3).DayOfWeek == DayOfWeek.Sunday ? 4 : 3).Ticks);
+        /// <summary>Three days ahead, or five when that is a Sunday (the club is closed; day four has its time off); a calendar day, with no time zone.</summary>
+        private static DateTime OpenDay => new DateTime(DateTime.Today.AddDays(DateTime.Today.AddDays(3).DayOfWeek == DayOfWeek.Sunday ? 5 : 3).Ticks);
 
         /// <summary>The new booking page's view model for an item, not on screen.</summary>
         private static NewBookingViewModel NewBookingFor(BookingItem item, int utcOffsetInMinutes = 0)
@@ -169,7 +171,7 @@ namespace Gartevik.Tests.Jobs
         /// text search narrows the outlets, and a pull to refresh shows a booking stored since.
         /// </summary>
         [Fact]
-        public async Task Job05_Home_lists_bookings_favourites_communities_and_outlets_and_refreshes()
+        public void Job05_Home_lists_bookings_favourites_communities_and_outlets_and_refreshes() => Run(async () =>
         {
             var home = await OpenHomeAsync();
             WaitFor(() => home.Communities != null && home.Outlets_Favorites != null);
@@ -192,14 +194,14 @@ namespace Gartevik.Tests.Jobs
             WaitFor(() => home.UpcomingBookings.Count == 3);
             Assert.Equal("BK000099", home.UpcomingBookings.Last().TransactionNo);
             Assert.False(home.IsRefreshing);
-        }
+        });
 
         /// <summary>
         /// Job 6: the browse page lists categories, outlets and the favourite; a category and a text
         /// narrow the outlets, the search lists the category's services and one opens for booking.
         /// </summary>
         [Fact]
-        public async Task Job06_Browse_narrows_outlets_and_services_by_category_and_text()
+        public void Job06_Browse_narrows_outlets_and_services_by_category_and_text() => Run(async () =>
         {
             await OpenHomeAsync();
             var browse = Open<BrowseViewModel>();
@@ -221,14 +223,14 @@ namespace Gartevik.Tests.Jobs
             var booking = Screen<NewBookingView, NewBookingViewModel>();
             WaitFor(() => booking.BookingItem != null && booking.Events != null);
             Assert.Equal(("Sunrise yoga class", "Harbour Sports Club"), (booking.BookingItem.Name, booking.Outlet.Name));
-        }
+        });
 
         /// <summary>
         /// Job 7: the outlet page shows the club and its active services; the favourite is added
         /// and removed, on screen and on the backend.
         /// </summary>
         [Fact]
-        public async Task Job07_Outlet_shows_its_services_and_is_added_to_and_removed_from_favourites()
+        public void Job07_Outlet_shows_its_services_and_is_added_to_and_removed_from_favourites() => Run(async () =>
         {
             var outlet = OpenOutlet(await OpenHomeAsync(), "Harbour Sports Club");
             bool IsStoredFavourite() => Server.State.Rows("ConsumerFavoriteTenantOutlet").Any(f => f.Int("TenantOutletID") == 1 && f.Int("ConsumerID") == 1 && !f.Is("IsDeleted"));
@@ -244,14 +246,14 @@ namespace Gartevik.Tests.Jobs
             Tap(outlet.CommandAddRemoveFavorites);
             WaitFor(() => !outlet.Outlet.IsFavorite);
             Assert.False(IsStoredFavourite());
-        }
+        });
 
         /// <summary>
         /// Job 8: the booking item page shows the room and "book now" opens its new booking page
         /// with the outlet's clock and its nights from the backend.
         /// </summary>
         [Fact]
-        public async Task Job08_Booking_item_book_now_opens_the_new_booking_page_of_the_item()
+        public void Job08_Booking_item_book_now_opens_the_new_booking_page_of_the_item() => Run(async () =>
         {
             await OpenHomeAsync();
             var room = await Resolve<IGenericService>().GetItemLiveAsync<BookingItem>(2);
@@ -264,7 +266,7 @@ namespace Gartevik.Tests.Jobs
             WaitFor(() => booking.BookingSlots.Count > 0);
             Assert.Equal(("Sea-view room", "Lagoon Guest House", TimeSpan.FromHours(4)), (booking.BookingItem.Name, booking.Outlet.Name, booking.Booking.UtcOffset));
             Assert.Equal(CalendarView.Month, booking.CalendarType);
-        }
+        });
 
         /// <summary>
         /// Job 9: from the outlet, Tennis court 1 on an open day; "book now" with no slot does
@@ -272,14 +274,14 @@ namespace Gartevik.Tests.Jobs
         /// the form, and the saved booking is stored and listed under Home's upcoming bookings.
         /// </summary>
         [Fact]
-        public async Task Job09_A_two_hour_court_booking_with_a_racket_is_stored_and_shows_on_home()
+        public void Job09_A_two_hour_court_booking_with_a_racket_is_stored_and_shows_on_home() => Run(async () =>
         {
             var home = await OpenHomeAsync();
             var outlet = OpenOutlet(home, "Harbour Sports Club");
             Tap(outlet.CommandBookingItemSelected, outlet.Outlet.BookingItems.Single(i => i.Name == "Tennis court 1"));
             var booking = Screen<NewBookingView, NewBookingViewModel>();
             var page = TopPage;
-            WaitFor(() => booking.BookingSlots.Count == 12);
+            WaitFor(() => booking.SelectedDate == DateTime.Today && !booking.IsLoadingBookingSlots);
             Forms.PumpMainThreadUntil(() => false, TimeSpan.FromMilliseconds(300));
 
             OnMain(() => Tree(page).OfType<CustomCalendarHorizontal>().Single().SelectedDate = OpenDay);
@@ -308,7 +310,7 @@ namespace Gartevik.Tests.Jobs
             Assert.Equal((new DateTimeOffset(OpenDay.AddHours(13), TimeSpan.Zero), 50m, 1), (stored.Date("StartAt").Value, stored.Dec("Price").Value, stored.Rows("BookingProducts").Count()));
             Tap(home.CommandForceRefreshData);
             WaitFor(() => home.UpcomingBookings.Any(b => b.GUID == form.Booking.GUID));
-        }
+        });
 
         #endregion
 
@@ -320,7 +322,7 @@ namespace Gartevik.Tests.Jobs
         /// maximum or elsewhere the choice starts again; the price follows the length.
         /// </summary>
         [Fact]
-        public void Hourly_slots_take_the_minimum_extend_to_the_maximum_and_start_again_past_it()
+        public void Hourly_slots_take_the_minimum_extend_to_the_maximum_and_start_again_past_it() => Run(() =>
         {
             var viewModel = NewBookingFor(new BookingItem
             {
@@ -353,7 +355,7 @@ namespace Gartevik.Tests.Jobs
             Tap(viewModel.CommandHourCalendarSlotTapped, Slot(viewModel, 9, 30));
             Assert.Equal(new[] { "09:30", "10:00" }, Selected(viewModel));
             Assert.Equal((OpenDay.AddHours(9.5), 16m), (viewModel.Booking.StartAt.Value.DateTime, Price(viewModel)));
-        }
+        });
 
         /// <summary>
         /// Nights on the month calendar: the first tap is the arrival at the check-in time; a
@@ -361,7 +363,7 @@ namespace Gartevik.Tests.Jobs
         /// tapped day; a valid one sets the departure at the check-out time and marks the days.
         /// </summary>
         [Fact]
-        public void Nights_run_from_arrival_to_a_departure_within_the_stay_and_free_nights()
+        public void Nights_run_from_arrival_to_a_departure_within_the_stay_and_free_nights() => Run(() =>
         {
             var viewModel = NewBookingFor(new BookingItem
             {
@@ -387,7 +389,7 @@ namespace Gartevik.Tests.Jobs
             Assert.Equal(new DateTime?[] { today.AddDays(13).AddHours(14), today.AddDays(15).AddHours(11) }, Stay());
             Assert.True(viewModel.CanBook);
             Assert.Equal(new[] { 13, 14, 15 }.Select(d => today.AddDays(d)), viewModel.SelectedDates);
-        }
+        });
 
         /// <summary>
         /// The booking form refuses too many of a product, a participant without a name, too few
@@ -395,7 +397,7 @@ namespace Gartevik.Tests.Jobs
         /// stores nothing.
         /// </summary>
         [Fact]
-        public async Task The_booking_form_refuses_extra_products_unnamed_missing_or_unpriced_participants()
+        public void The_booking_form_refuses_extra_products_unnamed_missing_or_unpriced_participants() => Run(async () =>
         {
             await OpenHomeAsync();
             var start = new DateTimeOffset(OpenDay.AddHours(10), TimeSpan.Zero);
@@ -426,11 +428,11 @@ namespace Gartevik.Tests.Jobs
                 Translator.Translate("MSG_BookingParticipantMissingPrice"),
             }, Alerts);
             Assert.Equal(before, BookingCount);
-        }
+        });
 
         /// <summary>A stay chosen from yesterday is refused by the backend with the code's message, and the form stays open.</summary>
         [Fact]
-        public async Task A_stay_starting_in_the_past_is_refused_with_the_codes_message()
+        public void A_stay_starting_in_the_past_is_refused_with_the_codes_message() => Run(async () =>
         {
             await OpenHomeAsync();
             int before = BookingCount;
@@ -444,14 +446,14 @@ namespace Gartevik.Tests.Jobs
             Assert.Equal(Translator.Translate("MSG_BookingInThePast"), Alerts[0]);
             Assert.Equal(before, BookingCount);
             Assert.IsType<NewBookingPopupView>(TopPage);
-        }
+        });
 
         /// <summary>
         /// Per-participant pricing: the form starts with Alice at the item's price; with two
         /// participants sharing a divided price each pays half, and back to one the full price.
         /// </summary>
         [Fact]
-        public async Task A_shared_session_divides_the_participant_price_and_a_single_one_pays_it_whole()
+        public void A_shared_session_divides_the_participant_price_and_a_single_one_pays_it_whole() => Run(async () =>
         {
             await OpenHomeAsync();
             var session = (await Resolve<IGenericService>().GetItemsLiveAsync_Search<Event>("BookingItemID:equals:3")).First();
@@ -466,11 +468,11 @@ namespace Gartevik.Tests.Jobs
 
             OnMain(() => form.IsSingle = true);
             Assert.Equal(new[] { 12m }, form.Booking.BookingParticipants.Select(p => p.Price.Value));
-        }
+        });
 
         /// <summary>An outlet without a phone number, an e-mail address or a location says so with the code's message.</summary>
         [Fact]
-        public async Task An_outlet_without_phone_email_or_location_says_so()
+        public void An_outlet_without_phone_email_or_location_says_so() => Run(async () =>
         {
             var outlet = OpenOutlet(await OpenHomeAsync(), "Lagoon Guest House");
             outlet.Outlet.ContactPhone = null;
@@ -484,7 +486,7 @@ namespace Gartevik.Tests.Jobs
             WaitFor(() => Alerts.Count == 3);
 
             Assert.Equal(new[] { "MSG_OutletNoPhone", "MSG_OutletNoEmail", "MSG_OutletNoLocation" }.Select(k => Translator.Translate(k).Replace("{0}", "Lagoon Guest House")), Alerts);
-        }
+        });
 
         /// <summary>
         /// The single-venue steps on Home: a category with several subcategories shows them, a
@@ -492,7 +494,7 @@ namespace Gartevik.Tests.Jobs
         /// goes to it, refused when it is not in the member's membership.
         /// </summary>
         [Fact]
-        public async Task Single_venue_steps_go_from_category_to_subcategory_to_services_and_back()
+        public void Single_venue_steps_go_from_category_to_subcategory_to_services_and_back() => Run(async () =>
         {
             await OpenHomeAsync();
             var generic = Resolve<IGenericService>();
@@ -517,7 +519,7 @@ namespace Gartevik.Tests.Jobs
             Tap(home.CommandSingleTenantCategorySelected, home.Categories_Level1.Single(c => c.Name == "Stays"));
             Assert.Equal(new[] { Translator.Translate("MSG_BookingItemNotInMembership") }, Alerts);
             Assert.Equal(0, home.PrivateApp_Step);
-        }
+        });
 
         #endregion
     }

@@ -14,6 +14,7 @@ using GartevikApi;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xunit;
+using static Gartevik.Tests.Ui;
 
 namespace Gartevik.Tests.Jobs
 {
@@ -45,10 +46,13 @@ namespace Gartevik.Tests.Jobs
         /// <summary>The pages left open disappear, as they do when the app closes; signed out.</summary>
         public new void Dispose()
         {
-            foreach (var page in Shell.Current?.Navigation.NavigationStack.Where(p => p != null).ToList() ?? new List<Page>())
+            Run(() =>
             {
-                page.SendDisappearing();
-            }
+                foreach (var page in Shell.Current?.Navigation.NavigationStack.Where(p => p != null).ToList() ?? new List<Page>())
+                {
+                    page.SendDisappearing();
+                }
+            });
             Settings.Logout();
             MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
             MessagingCenter.Unsubscribe<Page, PromptArguments>(this, Page.PromptSignalName);
@@ -63,8 +67,6 @@ namespace Gartevik.Tests.Jobs
         private static INavigationService Navigation => Resolve<INavigationService>();
 
         private static Page TopPage => Shell.Current.Navigation.NavigationStack.Last() ?? Shell.Current.CurrentPage;
-
-        private static void WaitFor(Func<bool> done) => Assert.True(Forms.PumpMainThreadUntil(done, TimeSpan.FromSeconds(15)));
 
         /// <summary>
         /// Runs app work on the main thread, as the platform does, so its continuations wait in the
@@ -153,7 +155,7 @@ namespace Gartevik.Tests.Jobs
         /// administrator; a member invited by e-mail (a mistyped address refused) and removed.
         /// </summary>
         [Fact]
-        public void Job13_A_new_community_is_saved_and_a_member_is_invited_and_removed()
+        public void Job13_A_new_community_is_saved_and_a_member_is_invited_and_removed() => Run(() =>
         {
             var home = OpenHome();
             _answers.Enqueue(Translator.Translate("PAGE_NewGroup"));
@@ -187,7 +189,7 @@ namespace Gartevik.Tests.Jobs
             Tap(community.CommandMemberTapped, community.Members.Single(m => m.ConsumerID == 2));
             WaitFor(() => community.Members.Count == 1);
             Assert.True(Rows("CommunityMember", m => m.Int("CommunityID") == id && m.Int("ConsumerID") == 2).Single().Is("IsDeleted"));
-        }
+        });
 
         /// <summary>
         /// Job 14: from the upcoming events of Harbour runners, a new public event with five seats;
@@ -195,7 +197,7 @@ namespace Gartevik.Tests.Jobs
         /// private.
         /// </summary>
         [Fact]
-        public void Job14_A_community_event_is_created_attended_and_made_private()
+        public void Job14_A_community_event_is_created_attended_and_made_private() => Run(() =>
         {
             var community = OpenCommunity("Harbour runners");
             Assert.Equal(new[] { "Harbour 10k run" }, community.Events.Select(e => e.Name));
@@ -225,7 +227,7 @@ namespace Gartevik.Tests.Jobs
             Tap(ev.CommandSaveTapped);
             WaitFor(() => ev.ScreenMode == ScreenMode.View && ev.Event.SystemPrivacyID == 2);
             Assert.Equal(2, Server.State.ById("Event", id).Int("SystemPrivacyID"));
-        }
+        });
 
         /// <summary>
         /// Job 15: the posted articles newest first (the draft is not listed); the first, opened,
@@ -233,7 +235,7 @@ namespace Gartevik.Tests.Jobs
         /// deleted after the confirmation.
         /// </summary>
         [Fact]
-        public void Job15_An_article_from_the_list_is_read_liked_and_commented()
+        public void Job15_An_article_from_the_list_is_read_liked_and_commented() => Run(() =>
         {
             OpenHome();
             var list = Show<QueryArticleViewModel>(new QueryArticleView());
@@ -268,7 +270,7 @@ namespace Gartevik.Tests.Jobs
             Assert.Equal(new[] { Translator.Translate("MSG_ConfirmDeleteComment") }, Alerts);
             Assert.Equal(2, article.Article.TotalComments);
             Assert.True(Server.State.ByGuid("UserComment", comment.GUID).Is("IsDeleted"));
-        }
+        });
 
         /// <summary>
         /// Job 16: Home's alerts button opens Alice's alerts; the booking alert, marked read as it
@@ -276,7 +278,7 @@ namespace Gartevik.Tests.Jobs
         /// to its article.
         /// </summary>
         [Fact]
-        public void Job16_Alerts_open_their_booking_and_article_and_are_all_marked_read()
+        public void Job16_Alerts_open_their_booking_and_article_and_are_all_marked_read() => Run(() =>
         {
             var home = OpenHome();
             Tap(home.CommandAlerts);
@@ -308,7 +310,7 @@ namespace Gartevik.Tests.Jobs
             var article = Screen<ArticleDetailView, ArticleDetailViewModel>();
             WaitFor(() => article.Article != null);
             Assert.Equal("New padel courts open", article.Article.Title);
-        }
+        });
 
         #endregion
 
@@ -320,7 +322,7 @@ namespace Gartevik.Tests.Jobs
         /// administrator gets no remove action and is refused an invitation.
         /// </summary>
         [Fact]
-        public void Invitations_answer_members_and_repeats_and_are_for_administrators_only()
+        public void Invitations_answer_members_and_repeats_and_are_for_administrators_only() => Run(() =>
         {
             var community = OpenCommunity("Harbour runners");
             Assert.Equal(new[] { "dana@example.com", "alice@example.com", "bruno@example.com" }, community.Members.Select(m => m.Consumer_Email));
@@ -348,7 +350,7 @@ namespace Gartevik.Tests.Jobs
             WaitFor(() => Toasts.Count == 4);
             Assert.Equal(Translator.Translate("MSG_InvalidCommunity"), Toasts.Last());
             Assert.Equal(4, Rows("CommunityMember", m => m.Int("CommunityID") == 1 && !m.Is("IsDeleted")).Count);
-        }
+        });
 
         /// <summary>
         /// Cancel on a new event leaves the page with nothing stored; on an edit of a community or
@@ -356,7 +358,7 @@ namespace Gartevik.Tests.Jobs
         /// next edit.
         /// </summary>
         [Fact]
-        public void Cancel_leaves_a_new_event_unsaved_and_puts_back_the_stored_community_and_event()
+        public void Cancel_leaves_a_new_event_unsaved_and_puts_back_the_stored_community_and_event() => Run(() =>
         {
             var community = OpenCommunity("Harbour runners");
             Tap(community.CommandEditCommunityInfo);
@@ -385,14 +387,14 @@ namespace Gartevik.Tests.Jobs
             Tap(ev.CommandSaveTapped);
             WaitFor(() => ev.ScreenMode == ScreenMode.View && !ev.IsBusy);
             Assert.Equal((start, "Harbour 10k run"), (Server.State.ById("Event", 4).Date("StartAt"), ev.Event.Name));
-        }
+        });
 
         /// <summary>
         /// Going is refused with the code's message on a full event and on one that has ended;
         /// the attendance lists stay as they were.
         /// </summary>
         [Fact]
-        public void Going_is_refused_on_a_full_event_and_on_an_ended_one()
+        public void Going_is_refused_on_a_full_event_and_on_an_ended_one() => Run(() =>
         {
             OpenHome();
             var now = DateTimeOffset.Now;
@@ -416,14 +418,14 @@ namespace Gartevik.Tests.Jobs
             }
             Assert.Equal(new[] { Translator.Translate("MSG_EventMaxCapacityReached"), Translator.Translate("MSG_EventExpired") }, Alerts);
             Assert.DoesNotContain(Server.State.Rows("EventAttendance"), a => a.Int("ConsumerID") == 1 && (a.Int("EventID") == full.Id() || a.Int("EventID") == ended.Id()));
-        }
+        });
 
         /// <summary>
         /// An alert opened by its GUID, as a tapped push notification opens it, is fetched and
         /// marked read; the GUID of another consumer's alert opens nothing and marks nothing.
         /// </summary>
         [Fact]
-        public void An_alert_opened_by_its_guid_is_fetched_and_marked_read_for_its_consumer_only()
+        public void An_alert_opened_by_its_guid_is_fetched_and_marked_read_for_its_consumer_only() => Run(() =>
         {
             OpenHome();
             var shown = new List<(string Subject, bool? IsRead)>();
@@ -440,14 +442,14 @@ namespace Gartevik.Tests.Jobs
 
             Assert.Equal(new[] { ("Booking confirmed", (bool?)true), (null, null) }, shown);
             Assert.Equal((true, false), (Server.State.ById("MobileNotification", 1).Is("IsRead"), Server.State.ById("MobileNotification", 4).Is("IsRead")));
-        }
+        });
 
         /// <summary>
         /// The article list (twenty a page), an article's comments (fifty) and the alerts (thirty)
         /// ask for the next page only after a full one; the article search matches the title.
         /// </summary>
         [Fact]
-        public void Lists_load_the_next_page_only_after_a_full_one()
+        public void Lists_load_the_next_page_only_after_a_full_one() => Run(() =>
         {
             var now = DateTimeOffset.Now;
             for (int i = 1; i <= 25; i++)
@@ -494,7 +496,7 @@ namespace Gartevik.Tests.Jobs
             Tap(alerts.CommandLoadMore);
             WaitFor(() => alerts.Notifications.Count == 33 && !alerts.IsBusy);
             Assert.Equal(-1, alerts.RemainingItemsThreshold);
-        }
+        });
 
         #endregion
     }

@@ -25,8 +25,10 @@ using Gartevik.Shared.Enumerations;
 using Gartevik.Tests.Api;
 using Plugin.CurrentActivity;
 using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
+using static Gartevik.Tests.Ui;
 using AColor = Android.Graphics.Color;
 using MobileApp = Gartevik.MobileConsumer.App;
 
@@ -44,9 +46,14 @@ namespace Gartevik.Tests.Jobs
         public PlatformJobTests(ApiServerFixture fixture)
         {
             _server = fixture.Server;
+            // An alert is dismissed, as a user does, so no flow waits on one.
+            MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, alert) => alert.SetResult(false));
             ActivityHost.Reset();
             ActivityHost.StartLauncher(typeof(MainActivity).Assembly);
             MobileApp.SettingsService.ApiConnectionString = _server.Url + "/";
+            // No one signed in, as ApiTestBase starts; what the start still loads ends first.
+            Run(() => MobileApp.SettingsService.Logout());
+            Settle();
         }
 
         /// <summary>
@@ -54,17 +61,14 @@ namespace Gartevik.Tests.Jobs
         /// </summary>
         public void Dispose()
         {
+            Settle();
+            MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
             ActivityHost.Reset();
             Xamarin.Forms.Application.Current = null;
             MobileApp._mobileNotification = null;
             DependencyService.Register<IDatabasePathService, TestDatabasePathService>();
             DependencyService.Register<ILocalizeCulture, TestLocalizeCulture>();
             ServiceContainer.Register<IDeviceInstallationService>(() => new DeviceInstallationService());
-        }
-
-        private static void WaitFor(Func<bool> done)
-        {
-            Assert.True(Forms.PumpMainThreadUntil(done, TimeSpan.FromSeconds(15)));
         }
 
         private static IEnumerable<Element> Tree(Element element) => new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(Tree));
@@ -79,13 +83,13 @@ namespace Gartevik.Tests.Jobs
         /// app closed opens that booking; signing out deletes the installation.
         /// </summary>
         [Fact]
-        public async Task A_booking_push_tapped_with_the_app_closed_opens_the_booking_while_the_installation_is_kept_until_sign_out()
+        public void A_booking_push_tapped_with_the_app_closed_opens_the_booking_while_the_installation_is_kept_until_sign_out() => Run(async () =>
         {
             MobileApp.SettingsService.Identifier = "alice@example.com";
             MobileApp.SettingsService.Password = Encryption.Encrypt("1234", "ENCRYPTION_KEY_PLACEHOLDER");
             await ViewModelLocator.Resolve<IConsumerSessionService>().LoginAsync(SystemLoginType.Email);
             var installations = _server.State.Table("DeviceInstallation");
-            WaitFor(() => installations.Count == 1);
+            WaitFor(() => installations.Count == 1 && installations[0]["PushChannel"] != null);
             Assert.Equal(ServiceContainer.Resolve<IDeviceInstallationService>().Token, installations[0]["PushChannel"].ToString());
 
             ActivityHost.DeliverFirebaseMessage(new Dictionary<string, string>
@@ -104,14 +108,14 @@ namespace Gartevik.Tests.Jobs
 
             await ViewModelLocator.Resolve<IConsumerSessionService>().LogoutAsync();
             WaitFor(() => installations.Count == 0);
-        }
+        });
 
         /// <summary>
         /// Job 29: under a French device locale (no French texts), the head's culture reaches the
         /// XAML texts and Translator, which both fall back to AppResources.
         /// </summary>
         [Fact]
-        public void The_pages_and_messages_take_their_texts_from_AppResources_in_the_device_culture()
+        public void The_pages_and_messages_take_their_texts_from_AppResources_in_the_device_culture() => Run(() =>
         {
             var saved = CultureInfo.CurrentCulture;
             try
@@ -130,14 +134,14 @@ namespace Gartevik.Tests.Jobs
             {
                 CultureInfo.CurrentCulture = saved;
             }
-        }
+        });
 
         /// <summary>
         /// Job 30: an error in the app (a push message without a tag) is written to the local
         /// exception log in the folder the head gives.
         /// </summary>
         [Fact]
-        public void An_error_in_the_app_is_written_to_the_local_exception_log()
+        public void An_error_in_the_app_is_written_to_the_local_exception_log() => Run(() =>
         {
             var before = BaseApp.ExceptionLogDatabase.Connection.Table<ExceptionLog>().Count();
 
@@ -147,7 +151,7 @@ namespace Gartevik.Tests.Jobs
             Assert.Equal(before + 1, rows.Count);
             Assert.Equal(typeof(NullReferenceException).ToString(), rows.Last().ExceptionType);
             Assert.Contains(nameof(PushNotificationFirebaseMessagingService), rows.Last().StackTrace);
-        }
+        });
 
         /// <summary>
         /// Job 31: the status bar takes the theme's Primary colour, and the platform draws the app's
@@ -155,7 +159,7 @@ namespace Gartevik.Tests.Jobs
         /// changes.
         /// </summary>
         [Fact]
-        public async Task The_status_bar_has_the_theme_colour_and_the_custom_fields_are_drawn_by_their_renderers()
+        public void The_status_bar_has_the_theme_colour_and_the_custom_fields_are_drawn_by_their_renderers() => Run(async () =>
         {
             ActivityHost.PumpMainThread();
             var window = CrossCurrentActivity.Current.Activity.Window;
@@ -179,6 +183,6 @@ namespace Gartevik.Tests.Jobs
                 Assert.Equal((26.25f, 2, Color.Red.ToAndroid().ToArgb()), (background.CornerRadius, background.StrokeWidth, background.StrokeColor.ToArgb()));
                 Assert.Equal((13, 13, 13, 13), (control.PaddingLeft, control.PaddingTop, control.PaddingRight, control.PaddingBottom));
             }
-        }
+        });
     }
 }

@@ -19,6 +19,7 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xunit;
+using static Gartevik.Tests.Ui;
 
 namespace Gartevik.Tests.Jobs
 {
@@ -56,13 +57,14 @@ namespace Gartevik.Tests.Jobs
             MessagingCenter.Unsubscribe<Page, PromptArguments>(this, Page.PromptSignalName);
             MediaPicker.PathRequested = null;
             // Signed out, as the next test's start expects.
-            Application.Current.MainPage = new ContentPage();
-            Settings.Logout();
-            Settings.IsPro = false;
+            Run(() =>
+            {
+                Application.Current.MainPage = new ContentPage();
+                Settings.Logout();
+                Settings.IsPro = false;
+            });
             Dispose();
         }
-
-        private static void WaitFor(Func<bool> done) => Assert.True(Forms.PumpMainThreadUntil(done, TimeSpan.FromSeconds(15)));
 
         /// <summary>
         /// Waits until <paramref name="done"/> holds and still holds a moment later: a load that a
@@ -126,7 +128,7 @@ namespace Gartevik.Tests.Jobs
         /// on the item picked from the sheet.
         /// </summary>
         [Fact]
-        public async Task Pro_home_shows_the_outlets_bookings_by_agenda_day_and_month_and_starts_a_booking()
+        public void Pro_home_shows_the_outlets_bookings_by_agenda_day_and_month_and_starts_a_booking() => Run(async () =>
         {
             var home = await OpenProHomeAsync(1);
             var tennisDay = DateTime.Today.AddDays(2);
@@ -150,14 +152,14 @@ namespace Gartevik.Tests.Jobs
             WaitFor(() => Top<NewBookingViewModel>()?.BookingItem?.ID == 1);
             Assert.True(Top<NewBookingViewModel>().IsPro);
             Assert.Contains("Sunrise yoga class", _sheets.Last());
-        }
+        });
 
         /// <summary>
         /// Job 22: on the pro's new booking, the participant is looked up by part of a name and the
         /// member chosen comes back to the booking, which is saved and shows in the agenda.
         /// </summary>
         [Fact]
-        public async Task A_member_found_by_name_is_the_participant_of_the_pros_booking()
+        public void A_member_found_by_name_is_the_participant_of_the_pros_booking() => Run(async () =>
         {
             var home = await OpenProHomeAsync(1);
             WaitFor(() => home.AgendaItems.Count > 0 && !home.IsBusy);
@@ -192,14 +194,14 @@ namespace Gartevik.Tests.Jobs
             Assert.Contains("Booking has been successfully created.", Alerts);
             var stored = Server.State.Rows("Booking").Single(x => x.Str("ContactName") == "Marc Leroy");
             Assert.Equal(new int?[] { 1 }, stored.Rows("BookingParticipants").Select(x => x.Int("ConsumerID")));
-        }
+        });
 
         /// <summary>
         /// Job 23: the private outlet's settings list its services, time off and members; a mistyped
         /// address is refused, a new one invited, then removed.
         /// </summary>
         [Fact]
-        public async Task Pro_settings_invite_a_member_to_the_private_outlet_and_remove_the_invitation()
+        public void Pro_settings_invite_a_member_to_the_private_outlet_and_remove_the_invitation() => Run(async () =>
         {
             await OpenProHomeAsync(3);
             var settings = OpenSettingsTab();
@@ -219,14 +221,14 @@ namespace Gartevik.Tests.Jobs
             settings.CommandMemberTapped.Execute(settings.Members.Single(x => x.Consumer_Email == "erin@example.com"));
             WaitFor(() => !settings.Members.Any(x => x.Consumer_Email == "erin@example.com"));
             Assert.True(Server.State.Rows("TenantOutletMember").Single(x => x.Str("Consumer_Email") == "erin@example.com").Is("IsDeleted"));
-        }
+        });
 
         /// <summary>
         /// Job 24: a service opened from the settings gets a photo and its own hours (Monday's first
         /// period removed), and is saved under a new name.
         /// </summary>
         [Fact]
-        public async Task A_service_is_saved_with_a_new_photo_name_and_hours()
+        public void A_service_is_saved_with_a_new_photo_name_and_hours() => Run(async () =>
         {
             await OpenProHomeAsync(3);
             var settings = OpenSettingsTab();
@@ -246,14 +248,14 @@ namespace Gartevik.Tests.Jobs
             var stored = Server.State.Rows("BookingItem").Single(x => x.Id() == 4);
             Assert.Contains("/media/", stored.Str("IconUrl"));
             Assert.Equal(new[] { "13:00:00" }, stored.Rows("OpeningHours").Where(x => x.Int("WeeklyDayOfWeek") == 1).Select(x => x.Str("StartTime")));
-        }
+        });
 
         /// <summary>
         /// Job 25: the outlet opened from the settings shows its week, gets a photo and a new city,
         /// and is saved.
         /// </summary>
         [Fact]
-        public async Task The_outlet_is_saved_with_a_new_photo_and_city()
+        public void The_outlet_is_saved_with_a_new_photo_and_city() => Run(async () =>
         {
             await OpenProHomeAsync(1);
             var settings = OpenSettingsTab();
@@ -272,14 +274,14 @@ namespace Gartevik.Tests.Jobs
             var stored = Server.State.Rows("TenantOutlet").Single(x => x.Id() == 1);
             Assert.Equal("Port Town North", stored.Str("CityLocation"));
             Assert.Contains("/media/", stored.Str("IconUrl"));
-        }
+        });
 
         /// <summary>
         /// Job 26: time off over Alice's court booking lists it as a conflict; confirmed, it is saved
         /// and listed in the settings.
         /// </summary>
         [Fact]
-        public async Task Time_off_lists_the_bookings_it_clashes_with_and_is_saved_once_confirmed()
+        public void Time_off_lists_the_bookings_it_clashes_with_and_is_saved_once_confirmed() => Run(async () =>
         {
             await OpenProHomeAsync(1);
             var settings = OpenSettingsTab();
@@ -299,14 +301,14 @@ namespace Gartevik.Tests.Jobs
             WaitFor(() => settings.TimeOffs.Any(x => x.Title == "Net repairs"));
             Assert.NotEmpty(Alerts);
             Assert.Single(Server.State.Rows("TimeOff"), x => x.Str("Title") == "Net repairs" && x.Int("TenantOutletID") == 1);
-        }
+        });
 
         /// <summary>
         /// Job 27: the outlet's bookings page lists upcoming and past bookings, searched by contact
         /// name; one opens in the pro's booking detail.
         /// </summary>
         [Fact]
-        public async Task The_outlets_bookings_are_listed_searched_and_opened()
+        public void The_outlets_bookings_are_listed_searched_and_opened() => Run(async () =>
         {
             await OpenProHomeAsync(1);
             var page = new QueryBookingBackendView();
@@ -327,7 +329,7 @@ namespace Gartevik.Tests.Jobs
             bookings.CommandBookingSelected.Execute(bookings.BookingsSource[0].First(x => x.TransactionNo == "BK000001"));
             WaitFor(() => Top<BookingDetailViewModel>()?.Booking?.TransactionNo == "BK000001");
             Assert.True(Top<BookingDetailViewModel>().IsPro);
-        }
+        });
 
         #endregion
 
@@ -340,7 +342,7 @@ namespace Gartevik.Tests.Jobs
         /// period closes the day and keeps its row.
         /// </summary>
         [Fact]
-        public void Business_hours_keep_a_row_a_day_as_periods_are_added_and_removed()
+        public void Business_hours_keep_a_row_a_day_as_periods_are_added_and_removed() => Run(() =>
         {
             var service = Resolve<ProBookingItemViewModel>();
             var hours = Resolve<MobileConsumer.Services.IOccurrenceService>().GetDefaultBusinessHoursClosed();
@@ -361,14 +363,14 @@ namespace Gartevik.Tests.Jobs
             service.CommandRemoveBusinessHour.Execute(service.BookingItem.OpeningHours[1]);
             Assert.True(service.BookingItem.OpeningHours[1].IsClosed);
             Assert.Equal(new[] { 2, 3, 4, 5, 6, 7, 1 }, service.BookingItem.OpeningHours.Select(x => x.WeeklyDayOfWeek));
-        }
+        });
 
         /// <summary>
         /// A new service is sent only with a name and a maximum duration not below the minimum;
         /// then it is inserted (not updated) and listed in the settings.
         /// </summary>
         [Fact]
-        public async Task A_new_service_is_inserted_once_its_name_and_durations_are_valid()
+        public void A_new_service_is_inserted_once_its_name_and_durations_are_valid() => Run(async () =>
         {
             await OpenProHomeAsync(1);
             var settings = OpenSettingsTab();
@@ -390,7 +392,7 @@ namespace Gartevik.Tests.Jobs
             service.CommandSaveBookingItem.Execute(null);
             WaitFor(() => settings.BookingItems.Any(x => x.Name == "Squash court"));
             Assert.Equal(1, Server.State.Rows("BookingItem").Single(x => x.Str("Name") == "Squash court").Int("TenantOutletID"));
-        }
+        });
 
         /// <summary>
         /// Time off is not saved without a title or with an empty range; its pickers keep the end
@@ -398,7 +400,7 @@ namespace Gartevik.Tests.Jobs
         /// Town), and a changed picker drops the conflicts loaded before.
         /// </summary>
         [Fact]
-        public async Task Time_off_needs_a_title_and_a_range_and_its_pickers_keep_the_end_after_the_start()
+        public void Time_off_needs_a_title_and_a_range_and_its_pickers_keep_the_end_after_the_start() => Run(async () =>
         {
             await SignInAsync("bruno@example.com", "4321");
             var timeOff = Resolve<ProTimeOffViewModel>();
@@ -424,7 +426,7 @@ namespace Gartevik.Tests.Jobs
             Assert.Equal(new DateTimeOffset(day.Year, day.Month, day.Day, 9, 0, 0, TimeSpan.FromHours(1)), timeOff.TimeOff.StartAt);
             timeOff.TimeOff.EndTimePicker = TimeSpan.FromHours(13);
             Assert.False(timeOff.TimeOff.HasConflictBookingsLoaded);
-        }
+        });
 
         /// <summary>
         /// The outlet's calendars: a stay shows under its first and last day in the agenda and on
@@ -432,7 +434,7 @@ namespace Gartevik.Tests.Jobs
         /// in; a month day with two bookings asks which one to open.
         /// </summary>
         [Fact]
-        public async Task The_calendars_place_each_booking_on_the_days_and_hours_it_covers()
+        public void The_calendars_place_each_booking_on_the_days_and_hours_it_covers() => Run(async () =>
         {
             var stay = DateTime.Today.AddDays(3);
             var courtDay = DateTime.Today.AddDays(6);
@@ -468,7 +470,7 @@ namespace Gartevik.Tests.Jobs
             home.CalendarMonthButtonTappedCommand.Execute(new CustomCalendarButton { Date = courtDay });
             WaitFor(() => Top<BookingDetailViewModel>()?.Booking?.ContactName == "Dana Sy");
             Assert.Equal(new[] { "9:00: Erin Fox", "14:00: Dana Sy" }, _sheets.Last());
-        }
+        });
 
         #endregion
 

@@ -192,12 +192,11 @@ namespace Gartevik.MobileConsumer.ViewModels
             }
         }
 
-        private DateTime _selectedDate = DateTime.Now.Date;
+        private DateTime _selectedDate = DateTime.Now.AddHours(1).Date;
         /// <summary>
-        /// The default time is the next whole hour. At 23:xx this gives 24:00, a TimeSpan of one
-        /// day.
+        /// The default time is the next whole hour (at 23:xx, midnight of the next day).
         /// </summary>
-        private TimeSpan _selectedTime = new TimeSpan(DateTime.Now.TimeOfDay.Hours + 1, 0, 0);
+        private TimeSpan _selectedTime = TimeSpan.FromHours(DateTime.Now.AddHours(1).Hour);
 
         private bool _isAdvancedSearch;
         public bool IsAdvancedSearch
