@@ -278,50 +278,6 @@ Actions are read from standard input, one a line (type 'help' for the list).";
             }
         }
 
-        /// <summary>
-        /// Counts the app's HTTP requests under way (from HttpClient's diagnostic events), so the
-        /// screen waits for the backend's answer before it is printed.
-        /// </summary>
-        private sealed class HttpWatch : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
-        {
-            private static int _inFlight;
-
-            public static int InFlight => Volatile.Read(ref _inFlight);
-
-            public static void Start()
-            {
-                DiagnosticListener.AllListeners.Subscribe(new HttpWatch());
-            }
-
-            public void OnNext(DiagnosticListener listener)
-            {
-                if (listener.Name == "HttpHandlerDiagnosticListener")
-                {
-                    listener.Subscribe(this);
-                }
-            }
-
-            public void OnNext(KeyValuePair<string, object> value)
-            {
-                if (value.Key == "System.Net.Http.HttpRequestOut.Start")
-                {
-                    Interlocked.Increment(ref _inFlight);
-                }
-                else if (value.Key == "System.Net.Http.HttpRequestOut.Stop")
-                {
-                    Interlocked.Decrement(ref _inFlight);
-                }
-            }
-
-            public void OnCompleted()
-            {
-            }
-
-            public void OnError(Exception error)
-            {
-            }
-        }
-
         #endregion
     }
 }

@@ -29,7 +29,7 @@ namespace Gartevik.Tests
             CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = new CultureInfo("en-US");
 
             Forms.Init();
-            Ui.WatchHttp();
+            AndroidDevice.HttpWatch.Start();
             DependencyService.Register<IDatabasePathService, TestDatabasePathService>();
             DependencyService.Register<ILocalizeCulture, TestLocalizeCulture>();
         }

@@ -1,9 +1,9 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
+using AndroidDevice;
 using Xamarin.Forms;
 using Xunit;
 
@@ -97,50 +97,6 @@ namespace Gartevik.Tests
                     quiet.Restart();
                 }
                 Thread.Sleep(5);
-            }
-        }
-
-        /// <summary>Starts counting the HTTP requests under way (before the first one is made).</summary>
-        public static void WatchHttp() => HttpWatch.Start();
-
-        /// <summary>
-        /// Counts the app's HTTP requests under way, from HttpClient's diagnostic events.
-        /// </summary>
-        private sealed class HttpWatch : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
-        {
-            private static int _inFlight;
-            private static IDisposable _subscription;
-
-            public static int InFlight => Volatile.Read(ref _inFlight);
-
-            public static void Start() => _subscription ??= DiagnosticListener.AllListeners.Subscribe(new HttpWatch());
-
-            public void OnNext(DiagnosticListener listener)
-            {
-                if (listener.Name == "HttpHandlerDiagnosticListener")
-                {
-                    listener.Subscribe(this);
-                }
-            }
-
-            public void OnNext(KeyValuePair<string, object> value)
-            {
-                if (value.Key == "System.Net.Http.HttpRequestOut.Start")
-                {
-                    Interlocked.Increment(ref _inFlight);
-                }
-                else if (value.Key == "System.Net.Http.HttpRequestOut.Stop")
-                {
-                    Interlocked.Decrement(ref _inFlight);
-                }
-            }
-
-            public void OnCompleted()
-            {
-            }
-
-            public void OnError(Exception error)
-            {
             }
         }
     }

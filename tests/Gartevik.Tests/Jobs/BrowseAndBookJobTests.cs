@@ -63,22 +63,13 @@ namespace Gartevik.Tests.Jobs
 
         private static Page TopPage => Shell.Current.Navigation.NavigationStack.Last() ?? Shell.Current.CurrentPage;
 
-        /// <summary>
-        /// Runs on the main thread, as a touch does, so the awaits in it come back there and run
-        /// while WaitFor pumps, not alongside the test.
-        /// </summary>
-        private static void OnMain(Action action)
-        {
-            Device.BeginInvokeOnMainThread(action);
-            Forms.PumpMainThread();
-        }
-
-        private static void Tap(ICommand command, object parameter = null) => OnMain(() => command.Execute(parameter));
+        /// <summary>A tap: the command runs on the main thread, as a touch does.</summary>
+        private static void Tap(ICommand command, object parameter = null) => Run(() => command.Execute(parameter));
 
         /// <summary>The renderer's part: the page joins the platform and appears.</summary>
         private static T Show<T>(Page page) where T : class
         {
-            OnMain(() =>
+            Run(() =>
             {
                 page.IsPlatformEnabled = true;
                 page.SendAppearing();
@@ -89,7 +80,7 @@ namespace Gartevik.Tests.Jobs
         /// <summary>Opens the page of view model T as the app does, and shows it.</summary>
         private static T Open<T>(object parameter = null) where T : ViewModelBase
         {
-            OnMain(() => Navigation.NavigateToAsync<T>(parameter));
+            Run(() => Navigation.NavigateToAsync<T>(parameter));
             WaitFor(() => TopPage.BindingContext is T);
             return Show<T>(TopPage);
         }
@@ -107,7 +98,7 @@ namespace Gartevik.Tests.Jobs
         private static async Task<HomeViewModel> OpenHomeAsync()
         {
             await SignInAsync("alice@example.com", "1234");
-            OnMain(() => Navigation.InitializeAsync());
+            Run(() => Navigation.InitializeAsync());
             var home = Show<HomeViewModel>((Page)((IShellContentController)Shell.Current.CurrentItem.CurrentItem.CurrentItem).GetOrCreateContent());
             WaitFor(() => !home.IsBusy && home.Outlets?.Count > 0 && home.UpcomingBookings != null);
             return home;
@@ -284,7 +275,7 @@ namespace Gartevik.Tests.Jobs
             WaitFor(() => booking.SelectedDate == DateTime.Today && !booking.IsLoadingBookingSlots);
             Forms.PumpMainThreadUntil(() => false, TimeSpan.FromMilliseconds(300));
 
-            OnMain(() => Tree(page).OfType<CustomCalendarHorizontal>().Single().SelectedDate = OpenDay);
+            Run(() => Tree(page).OfType<CustomCalendarHorizontal>().Single().SelectedDate = OpenDay);
             WaitFor(() => !booking.IsLoadingBookingSlots && booking.BookingSlots.Count == 12 && booking.BookingSlots.All(s => s.Date == OpenDay));
             Tap(booking.CommandBookNow);
             Assert.Same(page, TopPage);
@@ -462,11 +453,11 @@ namespace Gartevik.Tests.Jobs
             Assert.Equal((12m, 12m), (form.Booking.BookingParticipants[0].Price.Value, form.Booking.Price.Value));
 
             form.Booking.IsDoubleParticipantPriceDivided = true;
-            OnMain(() => form.IsDouble = true);
+            Run(() => form.IsDouble = true);
             Assert.Equal(new[] { 6m, 6m }, form.Booking.BookingParticipants.Select(p => p.Price.Value));
             Assert.Equal("Guest1", form.Booking.BookingParticipants[1].ContactName);
 
-            OnMain(() => form.IsSingle = true);
+            Run(() => form.IsSingle = true);
             Assert.Equal(new[] { 12m }, form.Booking.BookingParticipants.Select(p => p.Price.Value));
         });
 

@@ -68,24 +68,12 @@ namespace Gartevik.Tests.Jobs
 
         private static Page TopPage => Shell.Current.Navigation.NavigationStack.Last() ?? Shell.Current.CurrentPage;
 
-        /// <summary>
-        /// Runs app work on the main thread, as the platform does, so its continuations wait in the
-        /// main-thread queue; waits until it is done.
-        /// </summary>
-        private static void OnMain(Func<Task> work)
-        {
-            Task task = null;
-            Device.BeginInvokeOnMainThread(() => task = work());
-            WaitFor(() => task != null && task.IsCompleted);
-            task.GetAwaiter().GetResult();
-        }
-
         /// <summary>A tap on the page's button that shows the text (an icon).</summary>
         private static void TapButton(Page page, string text)
         {
             IEnumerable<Element> Tree(Element element) => new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(Tree));
             var button = Tree(page).OfType<Button>().Single(b => b.Text == text);
-            OnMain(() =>
+            Run(() =>
             {
                 ((IButtonController)button).SendClicked();
                 return Task.CompletedTask;
@@ -93,7 +81,7 @@ namespace Gartevik.Tests.Jobs
         }
 
         /// <summary>A tap on the element bound to the command.</summary>
-        private static void Tap(System.Windows.Input.ICommand command, object parameter = null) => OnMain(() =>
+        private static void Tap(System.Windows.Input.ICommand command, object parameter = null) => Run(() =>
         {
             command.Execute(parameter);
             return Task.CompletedTask;
@@ -102,7 +90,7 @@ namespace Gartevik.Tests.Jobs
         /// <summary>The renderer's part: the page joins the platform and appears.</summary>
         private static T Show<T>(Page page) where T : class
         {
-            OnMain(() =>
+            Run(() =>
             {
                 page.IsPlatformEnabled = true;
                 page.SendAppearing();
@@ -122,7 +110,7 @@ namespace Gartevik.Tests.Jobs
         private static HomeViewModel OpenHome(string email = "alice@example.com", string pin = "1234")
         {
             ViewModelLocator.CleanupAll();
-            OnMain(async () =>
+            Run(async () =>
             {
                 await SignInAsync(email, pin);
                 await Navigation.InitializeAsync();
@@ -406,7 +394,7 @@ namespace Gartevik.Tests.Jobs
 
             foreach (var row in new[] { full, ended })
             {
-                OnMain(() => Navigation.NavigateToAsync<EventViewModel>(new EventViewModelParameter { Event = new Event { ID = row.Id() } }));
+                Run(() => Navigation.NavigateToAsync<EventViewModel>(new EventViewModelParameter { Event = new Event { ID = row.Id() } }));
                 var ev = Screen<EventView, EventViewModel>();
                 WaitFor(() => ev.Event?.ID == row.Id() && ev.EventAttendances != null && !ev.IsBusy);
                 int alerts = Alerts.Count;
@@ -431,7 +419,7 @@ namespace Gartevik.Tests.Jobs
             var shown = new List<(string Subject, bool? IsRead)>();
             foreach (var guid in new[] { "88888888-0000-4000-8000-000000000001", "88888888-0000-4000-8000-000000000004" })
             {
-                OnMain(() => Navigation.NavigateToAsync<AlertDetailViewModel>(new Guid(guid)));
+                Run(() => Navigation.NavigateToAsync<AlertDetailViewModel>(new Guid(guid)));
                 var detail = Screen<AlertDetailView, AlertDetailViewModel>();
                 WaitFor(() => !detail.IsLoading);
                 Forms.PumpMainThreadUntil(() => detail.Notification?.IsRead == true, TimeSpan.FromSeconds(2));

@@ -167,8 +167,10 @@ namespace Gartevik.Tests.Jobs
             home.CommandAddNewBooking.Execute(null);
             WaitFor(() => Top<NewBookingViewModel>()?.BookingItem?.ID == 1);
             var newBooking = Top<NewBookingViewModel>();
+            // Today's slots first: a load still under way would land after the chosen day's.
+            WaitFor(() => newBooking.SelectedDate == DateTime.Today && !newBooking.IsLoadingBookingSlots);
             newBooking.CommandDateChanged.Execute((DateTime?)OpenDay(5));
-            WaitUntilStill(() => newBooking.SelectedDate == OpenDay(5) && !newBooking.IsLoadingBookingSlots && newBooking.BookingSlots.Any(x => x.StartTime == TimeSpan.FromHours(15)));
+            WaitUntilStill(() => newBooking.SelectedDate == OpenDay(5) && !newBooking.IsLoadingBookingSlots && newBooking.BookingSlots.Any(x => x.Date == OpenDay(5) && x.StartTime == TimeSpan.FromHours(15)));
             newBooking.CommandHourCalendarSlotTapped.Execute(newBooking.BookingSlots.Single(x => x.StartTime == TimeSpan.FromHours(15)));
             newBooking.CommandBookNow.Execute(null);
             WaitFor(() => Toasts.Contains("Contact Name is required"));
