@@ -17,6 +17,9 @@ namespace GartevikApi
             "InternalRemarks", "ConsumerRemarks", "IsDouble", "UtcOffset", "EventID", "BookingItemID", "SystemApplicationID", "LicenceKey", "LicenceID"
         };
 
+        /// <summary>What a booking product row holds: the product, its price, quantity and amount (not the app's input fields).</summary>
+        private static readonly string[] BookingProductFields = { "ProductID", "ItemCode", "ItemName", "UnitPrice", "Quantity", "NetAmount" };
+
         private static void MapBookings(WebApplication app, RouteGroupBuilder auth)
         {
             #region Outlets and favourites
@@ -432,7 +435,7 @@ namespace GartevikApi
                 .Set("IsDoubleParticipantPriceDivided", item.Is("IsDoubleParticipantPriceDivided"))
                 .Set("AmountDue", Math.Max(0, price - (booking.Dec("AmountPaid") ?? 0)))
                 .Set("BookingParticipants", Json.Array(b.Rows("BookingParticipants").Select((p, i) => p.Copy().Set("ID", i + 1).Set("GUID", p.Guid("GUID") ?? Guid.NewGuid()).Set("BookingID", booking.Id()))))
-                .Set("BookingProducts", Json.Array(b.Rows("BookingProducts").Select((p, i) => p.Copy().Set("ID", i + 1).Set("GUID", p.Guid("GUID") ?? Guid.NewGuid()).Set("BookingID", booking.Id()))));
+                .Set("BookingProducts", Json.Array(b.Rows("BookingProducts").Select((p, i) => BookingProductFields.Where(p.ContainsKey).Aggregate(Json.Obj(), (row, f) => row.Set(f, p[f])).Set("ID", i + 1).Set("GUID", p.Guid("GUID") ?? Guid.NewGuid()).Set("BookingID", booking.Id()))));
             if (isNew)
             {
                 bool upfront = item.Is("IsUpfrontPaymentRequired") && price > 0;

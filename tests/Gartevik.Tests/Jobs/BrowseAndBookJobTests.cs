@@ -158,14 +158,17 @@ namespace Gartevik.Tests.Jobs
         #region Jobs
 
         /// <summary>
-        /// Job 5: Home lists Alice's upcoming bookings, favourite, community and categories; the
-        /// text search narrows the outlets, and a pull to refresh shows a booking stored since.
+        /// Job 5: Home greets Alice and lists her upcoming bookings, favourite, community and
+        /// categories; the text search narrows the outlets, and a pull to refresh shows a booking
+        /// stored since.
         /// </summary>
         [Fact]
         public void Job05_Home_lists_bookings_favourites_communities_and_outlets_and_refreshes() => Run(async () =>
         {
             var home = await OpenHomeAsync();
             WaitFor(() => home.Communities != null && home.Outlets_Favorites != null);
+
+            Assert.Contains("Hello, Alice", Tree(Shell.Current.CurrentPage).OfType<Label>().Select(l => l.FormattedText?.ToString()));
 
             Assert.Equal(new[] { "BK000004", "BK000001" }, home.UpcomingBookings.Select(b => b.TransactionNo));
             Assert.Equal(new[] { "Lagoon Guest House" }, home.Outlets_Favorites.Select(o => o.Name));
@@ -262,7 +265,8 @@ namespace Gartevik.Tests.Jobs
         /// <summary>
         /// Job 9: from the outlet, Tennis court 1 on an open day; "book now" with no slot does
         /// nothing; the slots show their times, two hours are chosen and priced, a racket added on
-        /// the form, and the saved booking is stored and listed under Home's upcoming bookings.
+        /// the form, and the saved booking is stored, listed under Home's upcoming bookings and
+        /// opened with its racket.
         /// </summary>
         [Fact]
         public void Job09_A_two_hour_court_booking_with_a_racket_is_stored_and_shows_on_home() => Run(async () =>
@@ -300,7 +304,11 @@ namespace Gartevik.Tests.Jobs
             var stored = Server.State.ByGuid("Booking", form.Booking.GUID);
             Assert.Equal((new DateTimeOffset(OpenDay.AddHours(13), TimeSpan.Zero), 50m, 1), (stored.Date("StartAt").Value, stored.Dec("Price").Value, stored.Rows("BookingProducts").Count()));
             Tap(home.CommandForceRefreshData);
-            WaitFor(() => home.UpcomingBookings.Any(b => b.GUID == form.Booking.GUID));
+            WaitFor(() => !home.IsBusy && home.UpcomingBookings.Any(b => b.GUID == form.Booking.GUID));
+
+            Tap(home.CommandBookingSelected, home.UpcomingBookings.Single(b => b.GUID == form.Booking.GUID));
+            var detail = Screen<BookingDetailView, BookingDetailViewModel>();
+            Assert.Equal(("Racket rental", 1), (detail.Booking.BookingProducts.Single().ItemName, detail.Booking.BookingProducts.Single().Quantity));
         });
 
         #endregion
@@ -384,8 +392,8 @@ namespace Gartevik.Tests.Jobs
 
         /// <summary>
         /// The booking form refuses too many of a product, a participant without a name, too few
-        /// participants and a participant without a price, each with the code's message, and
-        /// stores nothing.
+        /// participants and a participant without a price (a guest on an item for two that is not
+        /// priced per participant), each with the code's message, and stores nothing.
         /// </summary>
         [Fact]
         public void The_booking_form_refuses_extra_products_unnamed_missing_or_unpriced_participants() => Run(async () =>
@@ -407,6 +415,7 @@ namespace Gartevik.Tests.Jobs
             Tap(form.CommandSaveBooking);
             form.Booking.BookingParticipants.Clear();
             Tap(form.CommandSaveBooking);
+            Server.State.ById("BookingItem", 4).Set("IsPricedPerParticipant", false);
             var padel = await OpenFormAsync(4, start, start.AddHours(1));
             WaitFor(() => !padel.IsLoading && padel.Booking.BookingParticipants.Count == 2);
             Tap(padel.CommandSaveBooking);
@@ -419,6 +428,25 @@ namespace Gartevik.Tests.Jobs
                 Translator.Translate("MSG_BookingParticipantMissingPrice"),
             }, Alerts);
             Assert.Equal(before, BookingCount);
+        });
+
+        /// <summary>
+        /// An item for two priced per participant: the form adds a guest at the item's default
+        /// price beside Alice, and the booking is stored with both.
+        /// </summary>
+        [Fact]
+        public void A_court_for_two_gives_the_guest_the_default_price_and_is_stored() => Run(async () =>
+        {
+            await OpenHomeAsync();
+            var start = new DateTimeOffset(OpenDay.AddHours(10), TimeSpan.Zero);
+            var form = await OpenFormAsync(4, start, start.AddHours(1));
+            WaitFor(() => !form.IsLoading && form.Booking.BookingParticipants.Count == 2);
+            Assert.Equal(("Guest1", 8m, 16m), (form.Booking.BookingParticipants[1].ContactName, form.Booking.BookingParticipants[1].Price.Value, form.Booking.Price.Value));
+
+            Tap(form.CommandSaveBooking);
+
+            WaitFor(() => Alerts.Contains(Translator.Translate("MSG_BookingCreated")));
+            Assert.Equal(2, Server.State.ByGuid("Booking", form.Booking.GUID).Rows("BookingParticipants").Count());
         });
 
         /// <summary>A stay chosen from yesterday is refused by the backend with the code's message, and the form stays open.</summary>

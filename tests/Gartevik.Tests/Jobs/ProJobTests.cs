@@ -227,7 +227,7 @@ namespace Gartevik.Tests.Jobs
 
         /// <summary>
         /// Job 24: a service opened from the settings gets a photo and its own hours (Monday's first
-        /// period removed), and is saved under a new name.
+        /// period removed, Tuesday's start picked on the page), and is saved under a new name.
         /// </summary>
         [Fact]
         public void A_service_is_saved_with_a_new_photo_name_and_hours() => Run(async () =>
@@ -243,6 +243,7 @@ namespace Gartevik.Tests.Jobs
             service.CommandEditPhoto.Execute(null);
             WaitFor(() => service.BookingItem.HasNewIcon);
             service.CommandRemoveBusinessHour.Execute(service.BookingItem.OpeningHours.First(x => x.WeeklyDayOfWeek == 1));
+            Tree(TopPage).OfType<TimePicker>().First(x => x.BindingContext == service.BookingItem.OpeningHours[0]).Time = new TimeSpan(9, 30, 0);
             service.BookingItem.Name = "Padel court (covered)";
             service.CommandSaveBookingItem.Execute(null);
 
@@ -250,6 +251,7 @@ namespace Gartevik.Tests.Jobs
             var stored = Server.State.Rows("BookingItem").Single(x => x.Id() == 4);
             Assert.Contains("/media/", stored.Str("IconUrl"));
             Assert.Equal(new[] { "13:00:00" }, stored.Rows("OpeningHours").Where(x => x.Int("WeeklyDayOfWeek") == 1).Select(x => x.Str("StartTime")));
+            Assert.Equal(new[] { "09:30:00", "13:00:00" }, stored.Rows("OpeningHours").Where(x => x.Int("WeeklyDayOfWeek") == 2).Select(x => x.Str("StartTime")));
         });
 
         /// <summary>
