@@ -216,19 +216,25 @@ namespace Gartevik.Controls
                 // leaves the current list untouched.
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    if (dataSource != null)
+                    try
                     {
-                        // Writes each item's DisplayMemberPath value into PickerDisplayText, which
-                        // the default template, the filter and the Completed match all read. This
-                        // changes the caller's own objects. A wrong path, or a null value on any
-                        // item, throws inside the main-thread callback, where the surrounding
-                        // catch never sees it.
-                        dataSource = dataSource.Select(x => { x.PickerDisplayText = x.GetType().GetProperty(DisplayMemberPath).GetValue(x, null).ToString(); return x; }).ToList();
-                        this.DataSource = dataSource.ToList();
-                        collectionView.ItemsSource = DataSource;
-                        // Re-applies any text already typed, so a list that arrives late still
-                        // opens filtered.
-                        FilterSearchData();
+                        if (dataSource != null)
+                        {
+                            // Writes each item's DisplayMemberPath value into PickerDisplayText, which
+                            // the default template, the filter and the Completed match all read. This
+                            // changes the caller's own objects. A wrong path, or a null value on any
+                            // item, gives empty text; any other error is handled inside the callback.
+                            dataSource = dataSource.Select(x => { x.PickerDisplayText = x.GetType().GetProperty(DisplayMemberPath)?.GetValue(x, null)?.ToString() ?? string.Empty; return x; }).ToList();
+                            this.DataSource = dataSource.ToList();
+                            collectionView.ItemsSource = DataSource;
+                            // Re-applies any text already typed, so a list that arrives late still
+                            // opens filtered.
+                            FilterSearchData();
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        ExceptionHandler.HandleException(ex);
                     }
                 });
             }
