@@ -511,6 +511,13 @@ namespace Gartevik.Controls
 							HasBeenPopulated = PopulateCalendarButtons_Month();
 							break;
 					}
+
+					if (HasBeenPopulated)
+					{
+						OnEventDatesChanged(this, null, EventDates);
+						OnDisabledDatesChanged(this, null, DisabledDates);
+						OnSelectedDatesChanged(this, null, SelectedDates);
+					}
 				}
 			}
 			catch (Exception ex)
@@ -554,11 +561,15 @@ namespace Gartevik.Controls
 
 				HorizontalCalendarSource = CalendarButtons.Where(x => x.Date >= MinDate.Value).ToList();
 
-				// FirstOrDefault cannot be null here only when SelectedDate equals one of the
-				// generated dates exactly, including its time part.
+				// Only a SelectedDate equal to one of the generated dates, time part included, is
+				// marked; any other leaves the days unselected.
 				if (SelectedDate != null && SelectedDate.Value >= MinDate && SelectedDate.Value <= MaxDate)
 				{
-					CalendarButtons.Where(x => x.Date == SelectedDate.Value).FirstOrDefault().IsSelected = true;
+					var selectedButton = CalendarButtons.Where(x => x.Date == SelectedDate.Value).FirstOrDefault();
+					if (selectedButton != null)
+					{
+						selectedButton.IsSelected = true;
+					}
 				}
 
 				return true;
