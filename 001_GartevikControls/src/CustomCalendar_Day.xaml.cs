@@ -414,8 +414,8 @@ namespace Gartevik.Controls
                 if (newEventDates != null)
                 {
                     var script = bindable as CustomCalendar_Day;
-                    // Marks are applied only to tiles that already exist. Tiles built later start
-                    // unmarked.
+                    // Marks are applied only to tiles that already exist. Tiles built later take
+                    // their marks when they are created.
                     if (script != null && script.CalendarButtons != null)
                     {
                         var oldDates = oldValue as List<DateTime>;
@@ -613,6 +613,18 @@ namespace Gartevik.Controls
                         DateTextColor,
                         DisabledDateBackgroundColor,
                         DisabledDateTextColor);
+                    if (EventDates != null && EventDates.Contains(date))
+                    {
+                        calendarButton.HasEvents = true;
+                    }
+                    if (DisabledDates != null && DisabledDates.Contains(date))
+                    {
+                        calendarButton.IsDisabled = true;
+                    }
+                    if (SelectedDates != null && SelectedDates.Contains(date))
+                    {
+                        calendarButton.IsSelected = true;
+                    }
                     list.Add(calendarButton);
                 }
 
@@ -627,10 +639,13 @@ namespace Gartevik.Controls
                 // the selected tile is marked.
                 if (SelectedDate != null && SelectedDate.Value >= MinDate && SelectedDate.Value <= MaxDate)
                 {
-                    CalendarButtons
+                    var selectedButton = CalendarButtons
                                         .Where(x => x.Date == SelectedDate.Value)
-                                        .FirstOrDefault()
-                                        .IsSelected = true;
+                                        .FirstOrDefault();
+                    if (selectedButton != null)
+                    {
+                        selectedButton.IsSelected = true;
+                    }
                 }
 
                 return true;
