@@ -702,6 +702,18 @@ namespace Gartevik.Controls
 
                 // Blank dates should not go in the CalendarButtons object.
                 CalendarButtons = sources.SelectMany(x => x).Where(x => x.IsBlank == false).ToList();
+                OnEventDatesChanged(this, null, EventDates);
+                OnDisabledDatesChanged(this, null, DisabledDates);
+                OnSelectedDatesChanged(this, null, SelectedDates);
+                if (SelectedDate.HasValue)
+                {
+                    var selectedButton = CalendarButtons.Where(x => x.Date == SelectedDate).FirstOrDefault();
+
+                    if (selectedButton != null)
+                    {
+                        selectedButton.IsSelected = true;
+                    }
+                }
                 // The grouped CollectionView with a span of 7 relies on every group starting on a
                 // Monday column; that is why the leading blanks stay in the groups even though
                 // they are excluded from CalendarButtons.
