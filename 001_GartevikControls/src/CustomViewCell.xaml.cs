@@ -33,16 +33,16 @@ namespace Gartevik.Controls
         /// <summary>
         /// The masked label binds to TextPassword, which is computed and has no change notification
         /// of its own, so a Text change must raise it by hand while IsPassword is set. When Text
-        /// becomes null no notice is raised, and the mask keeps its last value.
+        /// becomes null the notice is raised too, so the mask clears.
         /// </summary>
         private static void OnTextChanged(BindableObject bindable, object oldValue, object newValue)
         {
             try
             {
                 var VM = (CustomViewCell) bindable;
-                if (newValue != null && VM != null)
+                if (VM != null)
                 {
-                    var value = newValue.ToString();
+                    var value = newValue?.ToString();
                     if (VM.IsPassword)
                         VM.OnPropertyChanged(nameof(TextPassword));
                 }
