@@ -57,7 +57,7 @@ namespace Gartevik.Core.Base
                     // Not awaited. With a view model, a background tap behaves like the hardware
                     // back button, so it does nothing while IsHardwareBackButtonDisabled is set.
                     ViewModelBase.HardwareBackButtonPressedAsync();
-                    return true;
+                    return false;
                 }
                 else
                 {
