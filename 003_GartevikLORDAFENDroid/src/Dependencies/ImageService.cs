@@ -8,16 +8,16 @@ namespace Gartevik.LORDAFEN.Droid.Dependencies
     {
         public byte[] ResizeImage(byte[] imageData, float width, float height)
         {
-            // Options with InJustDecodeBounds are meant to fill OutWidth and OutHeight from a
-            // bounds-only decode. No such decode runs here, so the sample size is computed from
-            // unset sizes.
+            // A bounds-only decode fills OutWidth and OutHeight, from which the sample size is
+            // computed.
             BitmapFactory.Options options = new BitmapFactory.Options { InJustDecodeBounds = true };
+            BitmapFactory.DecodeByteArray(imageData, 0, imageData.Length, options);
             options.InSampleSize = CalculateInSampleSize(options, (int)width, (int)height);
             options.InJustDecodeBounds = false;
 
-            // The full image is decoded and then scaled to the exact width and height, so the
-            // aspect ratio is not kept.
-            var resizedBitmap = BitmapFactory.DecodeByteArray(imageData, 0, imageData.Length);
+            // The image is decoded at the sample size and then scaled to the exact width and
+            // height, so the aspect ratio is not kept.
+            var resizedBitmap = BitmapFactory.DecodeByteArray(imageData, 0, imageData.Length, options);
             Bitmap resizeImg = Bitmap.CreateScaledBitmap(resizedBitmap, (int)width, (int)height, false);
 
             // Images are being saved as .jpg, so we're returning the image's data as a byte array here.

@@ -109,5 +109,21 @@ namespace Android.Graphics
                 return null;
             }
         }
+
+        /// <summary>
+        /// As above, with options: InJustDecodeBounds only fills OutWidth and OutHeight and gives
+        /// null; an InSampleSize above 1 keeps one pixel in that many each way.
+        /// </summary>
+        public static Bitmap DecodeByteArray(byte[] data, int offset, int length, Options opts)
+        {
+            var bitmap = DecodeByteArray(data, offset, length);
+            if (bitmap != null && !opts.InJustDecodeBounds && opts.InSampleSize > 1)
+            {
+                bitmap = Bitmap.CreateScaledBitmap(bitmap, Math.Max(1, bitmap.Width / opts.InSampleSize), Math.Max(1, bitmap.Height / opts.InSampleSize), false);
+            }
+            opts.OutWidth = bitmap?.Width ?? -1;
+            opts.OutHeight = bitmap?.Height ?? -1;
+            return opts.InJustDecodeBounds ? null : bitmap;
+        }
     }
 }
