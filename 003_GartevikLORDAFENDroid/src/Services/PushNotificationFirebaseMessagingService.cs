@@ -175,7 +175,7 @@ namespace Gartevik.LORDAFEN.Droid.Services
                 intent.PutExtra("id", notification.Id.ToString());
                 // Tag defaults to an empty string and Id to 0, so these extras are always present.
                 // GUID may be null, which gives an empty string.
-                intent.PutExtra("tag", notification.Tag.ToString());
+                intent.PutExtra("tag", notification.Tag?.ToString() ?? string.Empty);
                 intent.PutExtra("guid", notification.GUID.ToString());
 
                 if (notification.ItemID != null)

@@ -127,13 +127,13 @@ namespace Gartevik.Tests.Android
         }
 
         [Fact]
-        public void A_message_without_a_body_shows_its_first_value_and_one_without_a_tag_shows_nothing()
+        public void A_message_without_a_body_shows_its_first_value_and_one_without_a_tag_is_shown_too()
         {
             ActivityHost.DeliverFirebaseMessage(new Dictionary<string, string> { { "title", "Silent update" }, { "tag", "silent" } });
             ActivityHost.DeliverFirebaseMessage(new Dictionary<string, string> { { "id", "8" }, { "body", "Untagged" } });
 
-            var posted = ActivityHost.Notifications.Single();
-            Assert.Equal(("", 0, "Silent update"), (posted.Tag, posted.Id, posted.Notification.ContentText));
+            Assert.Equal(new[] { ("", 0, "Silent update"), ((string)null, 8, "Untagged") },
+                ActivityHost.Notifications.Select(posted => (posted.Tag, posted.Id, posted.Notification.ContentText)));
         }
     }
 }

@@ -137,7 +137,7 @@ namespace Gartevik.Tests.Jobs
         });
 
         /// <summary>
-        /// Job 30: an error in the app (a push message without a tag) is written to the local
+        /// Job 30: an error in the app (a push message without any data) is written to the local
         /// exception log in the folder the head gives.
         /// </summary>
         [Fact]
@@ -145,11 +145,11 @@ namespace Gartevik.Tests.Jobs
         {
             var before = BaseApp.ExceptionLogDatabase.Connection.Table<ExceptionLog>().Count();
 
-            ActivityHost.DeliverFirebaseMessage(new Dictionary<string, string> { { "id", "9" }, { "body", "No tag" } });
+            ActivityHost.DeliverFirebaseMessage(new Dictionary<string, string>());
 
             var rows = BaseApp.ExceptionLogDatabase.Connection.Table<ExceptionLog>().ToList();
             Assert.Equal(before + 1, rows.Count);
-            Assert.Equal(typeof(NullReferenceException).ToString(), rows.Last().ExceptionType);
+            Assert.Equal(typeof(InvalidOperationException).ToString(), rows.Last().ExceptionType);
             Assert.Contains(nameof(PushNotificationFirebaseMessagingService), rows.Last().StackTrace);
         });
 
