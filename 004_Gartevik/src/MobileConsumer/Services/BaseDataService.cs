@@ -45,8 +45,9 @@ namespace Gartevik.MobileConsumer.Services
             {
                 if (forceRefresh && Functions.IsInternetAvailable(false))
                 {
-                    // Replaces the whole local table with the server data before the local read
-                    // below.
+                    // Uploads pending rows, then replaces the whole local table with the server
+                    // data before the local read below.
+                    await UploadAllPendingAsync();
                     await DownloadItemsAsync(true);
                 }
 
@@ -435,8 +436,8 @@ namespace Gartevik.MobileConsumer.Services
         }
 
         /// <summary>
-        /// async void wrapper: the rethrow inside cannot reach the caller and surfaces as an
-        /// unhandled exception on the synchronization context.
+        /// async void wrapper: errors cannot reach the caller, so they are logged here and not
+        /// rethrown.
         /// </summary>
         public virtual async void UploadAllPending()
         {
@@ -447,7 +448,6 @@ namespace Gartevik.MobileConsumer.Services
             catch (Exception exception)
             {
                 ExceptionHandler.LogException(exception);
-                throw exception;
             }
         }
     }
