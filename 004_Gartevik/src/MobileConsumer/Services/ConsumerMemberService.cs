@@ -40,9 +40,9 @@ namespace Gartevik.MobileConsumer.Services
             try
             {
                 // "%25" is the URL-encoded "%", so the server sees a LIKE '%text%' contains-match.
-                // The search text is placed inside quotes without escaping, so a quote or "&" in
-                // it changes the filter.
-                string filters = $"Name:like:'%25{searchText}%25'";
+                // The search text has its quotes doubled and is URL-encoded before it is placed
+                // inside the quotes, so it stays a single literal value.
+                string filters = $"Name:like:'%25{Uri.EscapeDataString(searchText.SanitizeSearchText())}%25'";
                 
                 filters += $":and:{nameof(ConsumerMember.SystemConsumerMemberStatusID)}{":equals:"}{(int)SystemConsumerMemberStatus.Active}";
 
