@@ -151,7 +151,7 @@ namespace Gartevik.MobileConsumer.Services
                 if (!includeInactive)
                     str2 = "IsActive:equals:1";
                 if (!string.IsNullOrEmpty(criteria))
-                    str2 = str2 + ":and:(" + criteria + ")";
+                    str2 = string.IsNullOrEmpty(str2) ? "(" + criteria + ")" : str2 + ":and:(" + criteria + ")";
                 // Criteria is always the first parameter, so the others below can always be joined
                 // with "&".
                 string str3 = uri + str1 + "criteria=" + str2;
