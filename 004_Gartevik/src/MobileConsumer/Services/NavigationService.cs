@@ -267,10 +267,9 @@ namespace Gartevik.MobileConsumer.Services
                 {
                     if (mainPage.Navigation.ModalStack.Count > 0)
                     {
-                        // Skips the last index to keep the topmost page. Removing during an
-                        // ascending loop shifts later pages down while Count shrinks, so one pass
-                        // can leave some pages in place.
-                        for (int i = 0; i < (mainPage.Navigation.ModalStack.Count - 1); i++)
+                        // Skips the last index to keep the topmost page. The loop runs from the
+                        // top down, so a removal does not shift the pages still to be visited.
+                        for (int i = mainPage.Navigation.ModalStack.Count - 2; i >= 0; i--)
                         {
                             var page = mainPage.Navigation.ModalStack[i];
                             if (page != null)
@@ -288,7 +287,7 @@ namespace Gartevik.MobileConsumer.Services
                         }
 
                     }
-                    for (int i = 0; i < (mainPage.Navigation.NavigationStack.Count - 1); i++)
+                    for (int i = mainPage.Navigation.NavigationStack.Count - 2; i >= 0; i--)
                     {
                         var page = mainPage.Navigation.NavigationStack[i];
                         if (page != null)
