@@ -23,7 +23,7 @@ namespace Gartevik.MobileConsumer.Services
                     new SystemDurationPattern { ID = 3, Description = "Weekly", ResourceFileName = "SystemDurationPattern_Weekly", SortOrder = 4, DefaultSystemCalendarTypeID = 2 },
                     new SystemDurationPattern { ID = 4, Description = "Monthly", ResourceFileName = "SystemDurationPattern_Monthly", SortOrder = 5 },
                     new SystemDurationPattern { ID = 5, Description = "Yearly", ResourceFileName = "SystemDurationPattern_Yearly", SortOrder = 6 },
-                    new SystemDurationPattern { ID = 6, Description = "Nightly", ResourceFileName = "SystemDurationPattern_Daily", SortOrder = 3, DefaultSystemCalendarTypeID = 2 },
+                    new SystemDurationPattern { ID = 6, Description = "Nightly", ResourceFileName = "SystemDurationPattern_Nightly", SortOrder = 3, DefaultSystemCalendarTypeID = 2 },
                     new SystemDurationPattern { ID = 7, Description = "Session", ResourceFileName = "SystemDurationPattern_Session", SortOrder = 100, DefaultSystemCalendarTypeID = 3 },
                 }.OrderBy(x => x.SortOrder).ToList();
             }
