@@ -228,8 +228,7 @@ namespace Gartevik.MobileConsumer.ViewModels
             }
             catch (Exception ex)
             {
-                ExceptionHandler.LogException(ex);
-                throw;
+                ExceptionHandler.HandleException(ex);
             }
             finally
             {
