@@ -22,7 +22,7 @@ namespace Gartevik.MobileConsumer.ViewModels
     public class AppShellViewModel : ViewModelBase
     {
         /// <summary>
-        /// Raised only after a successful load; an exception rethrows before it fires.
+        /// Raised only after a successful load; it does not fire when an exception occurs.
         /// </summary>
         public event EventHandler OnViewModelInitialized;
 
@@ -182,8 +182,8 @@ namespace Gartevik.MobileConsumer.ViewModels
 
 
         /// <summary>
-        /// async void: callers cannot await it and should wait for OnViewModelInitialized. The
-        /// rethrow in the catch escapes as an unobserved async void exception.
+        /// async void: callers cannot await it and should wait for OnViewModelInitialized. An
+        /// exception is handled in the catch and is not rethrown.
         /// </summary>
         public async void InitializeViewModel()
         {
@@ -235,8 +235,7 @@ namespace Gartevik.MobileConsumer.ViewModels
             }
             catch (Exception ex)
             {
-                ExceptionHandler.LogException(ex);
-                throw;
+                ExceptionHandler.HandleException(ex);
             }
             finally
             {
