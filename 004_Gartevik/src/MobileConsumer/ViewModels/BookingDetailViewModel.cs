@@ -129,8 +129,8 @@ namespace Gartevik.MobileConsumer.ViewModels
         /// </summary>
         private async void OnCancelBooking()
         {
-            // IsBusy guards against re-entry from repeated taps. The finally block clears only
-            // IsLoading, so IsBusy is released on the success path or by the dialogs' own flow.
+            // IsBusy guards against re-entry from repeated taps. The finally block clears
+            // IsLoading, which clears IsBusy too.
             if (IsBusy) return;
             try
             {
