@@ -154,8 +154,8 @@ namespace Gartevik.MobileConsumer.ViewModels
             }
 
             try {
-                // Sets IsLoading rather than IsBusy, so the IsBusy guard does not block a second
-                // tap while the insert is pending.
+                // IsLoading sets IsBusy too, so the IsBusy guard blocks a second tap while the
+                // insert is pending.
                 IsLoading = true;
 
                 var actionResult = await _communityService.Insert(Community);
@@ -275,8 +275,7 @@ namespace Gartevik.MobileConsumer.ViewModels
                 Exceptions.ExceptionHandler.HandleException(ex);
             }
             finally {
-                // Only IsLoading is reset here, so IsBusy set above stays true after this handler
-                // ends.
+                // Resetting IsLoading resets IsBusy too.
                 IsLoading = false;
             }
         }
