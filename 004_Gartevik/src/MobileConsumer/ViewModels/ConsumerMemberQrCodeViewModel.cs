@@ -79,7 +79,7 @@ namespace Gartevik.MobileConsumer.ViewModels
                 {
                     // Plain text is "type;yyyy/MM/dd HH:mm:ss;GUID" in UTC, for example
                     // "1;2024/05/01 13:45:10;" followed by the GUID, using the numeric enum value.
-                    string encryptionData = $"{(int)QrCodeType.Consumer};{DateTime.UtcNow.ToString("yyyy/MM/dd HH:mm:ss")};" +
+                    string encryptionData = $"{(int)QrCodeType.Consumer};{DateTime.UtcNow.ToString("yyyy/MM/dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture)};" +
                         $"{App.SettingsService.ConsumerGUID}";
 
                     QrCodeValue = Encryption.Encrypt(encryptionData, "YOUR_QR_CODE_ENCRYPTION_KEY");
