@@ -181,6 +181,7 @@ namespace Gartevik.MobileConsumer.ViewModels
             
             try
             {
+                IsBusy = true;
                 // The guest is a new member object that carries only the typed name.
                 var result = new ConsumerMember()
                 {
@@ -192,6 +193,10 @@ namespace Gartevik.MobileConsumer.ViewModels
             catch (Exception ex)
             {
                 ExceptionHandler.HandleException(ex);
+            }
+            finally
+            {
+                IsBusy = false;
             }
         }
     }
