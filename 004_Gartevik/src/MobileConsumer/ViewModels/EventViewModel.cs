@@ -272,10 +272,9 @@ namespace Gartevik.MobileConsumer.ViewModels
                 IsLoading = true;
 
                 // Picker values are combined into a local date-time and tagged with the device's
-                // current offset, so an event is always saved in the offset that applies now, not
-                // the one on its own date.
-                Event.StartAt = new DateTimeOffset(Event.StartDatePicker.Add(Event.StartTimePicker), DateTimeOffset.Now.Offset);
-                Event.EndAt = new DateTimeOffset(Event.EndDatePicker.Add(Event.EndTimePicker), DateTimeOffset.Now.Offset);
+                // offset that applies on the event's own date.
+                Event.StartAt = new DateTimeOffset(Event.StartDatePicker.Add(Event.StartTimePicker), TimeZoneInfo.Local.GetUtcOffset(Event.StartDatePicker.Add(Event.StartTimePicker)));
+                Event.EndAt = new DateTimeOffset(Event.EndDatePicker.Add(Event.EndTimePicker), TimeZoneInfo.Local.GetUtcOffset(Event.EndDatePicker.Add(Event.EndTimePicker)));
 
                 // Insert is used both for new events and for edits made in Edit mode.
                 Event _savedEvent = await _eventService.Insert(Event);
