@@ -1346,10 +1346,12 @@ namespace Gartevik.MobileConsumer.ViewModels
                             var webClient = new WebClient();
                             var stream = await webClient.OpenReadTaskAsync(category.PlanningUrl);
 
-                            using (var file = File.Create(path))
+                            var tempPath = path + ".part";
+                            using (var file = File.Create(tempPath))
                             {
-                                stream.CopyTo(file);
+                                await stream.CopyToAsync(file);
                             }
+                            File.Move(tempPath, path);
                         }
 
                         // Opening is attempted only if the file is on disk. That covers both the
