@@ -414,9 +414,9 @@ namespace Gartevik.MobileConsumer.ViewModels
                 OtpResult = null;
                 var OtpResult_ = await OTPService.Generate_OTP(new OTPModel { Email = Email.Value.Trim() });
                 OtpResult = OtpResult_;
-                // Advances one step only when the service returned a result. A null result leaves
+                // Moves to the OTP step only when the service returned a result. A null result leaves
                 // the user on the e-mail step with no message.
-                if (OtpResult_ != null) CurrentMemberRequestStep++;
+                if (OtpResult_ != null) CurrentMemberRequestStep = (int)MemberRequestStep.OTP;
 
             }
             catch (Exception ex)
@@ -532,6 +532,7 @@ namespace Gartevik.MobileConsumer.ViewModels
             }
             finally
             {
+                IsLoading = false;
                 IsBusy = false;
             }
         }
