@@ -832,8 +832,7 @@ namespace Gartevik.MobileConsumer.ViewModels
             }
             catch (Exception e)
             {
-                ExceptionHandler.LogException(e);
-                throw e;
+                ExceptionHandler.HandleException(e);
             }
             finally
             {
@@ -853,7 +852,7 @@ namespace Gartevik.MobileConsumer.ViewModels
                     // MinimumParticipants and MaximumParticipants are nullable, and a comparison
                     // with null is false. When a limit is null, neither loop runs and the list is
                     // left as it is.
-                    while (Booking.BookingParticipants.Count > BookingItem.MinimumParticipants)
+                    while (Booking.BookingParticipants.Count > BookingItem.MinimumParticipants && Booking.BookingParticipants.Count > 1)
                     {
                         // Single mode trims from the end down to the minimum, so the self
                         // participant at line 1 is kept.
