@@ -1006,8 +1006,8 @@ namespace Gartevik.MobileConsumer.ViewModels
                             Events = new ObservableCollection<Event>();
 
                             // The day window uses the device's current offset, not the outlet's.
-                            DateTimeOffset fromDate = new DateTimeOffset(SelectedDate.Value, DateTimeOffset.Now.Offset);
-                            DateTimeOffset toDate = new DateTimeOffset(SelectedDate.Value.AddDays(1), DateTimeOffset.Now.Offset);
+                            DateTimeOffset fromDate = new DateTimeOffset(DateTime.SpecifyKind(SelectedDate.Value, DateTimeKind.Unspecified), DateTimeOffset.Now.Offset);
+                            DateTimeOffset toDate = new DateTimeOffset(DateTime.SpecifyKind(SelectedDate.Value.AddDays(1), DateTimeKind.Unspecified), DateTimeOffset.Now.Offset);
                             bool loadHiddenEvents = BookingItem.ID == 0;
                             var result = await ViewModelLocator.Resolve<IEventService>().GetSlotsAsync(BookingItem.ID, fromDate, toDate, loadHiddenEvents);
                             if (result != null)
@@ -1583,8 +1583,8 @@ namespace Gartevik.MobileConsumer.ViewModels
 
                 BookingItemConsumerMemberPrices = new List<BookingItemConsumerMemberPrice>();
 
-                DateTimeOffset searchFromDate = new DateTimeOffset(MinimumDate.Value, Outlet.UtcOffset);
-                DateTimeOffset searchToDate = new DateTimeOffset(MaximumDate.Value, Outlet.UtcOffset);
+                DateTimeOffset searchFromDate = new DateTimeOffset(DateTime.SpecifyKind(MinimumDate.Value, DateTimeKind.Unspecified), Outlet.UtcOffset);
+                DateTimeOffset searchToDate = new DateTimeOffset(DateTime.SpecifyKind(MaximumDate.Value, DateTimeKind.Unspecified), Outlet.UtcOffset);
 
                 // These are prices in effect from before the visible window to after it, for this
                 // consumer and item.
@@ -1614,8 +1614,8 @@ namespace Gartevik.MobileConsumer.ViewModels
                     return;
                 }
 
-                DateTimeOffset searchFromDate = new DateTimeOffset(MinimumDate.Value, Outlet.UtcOffset);
-                DateTimeOffset searchToDate = new DateTimeOffset(MaximumDate.Value, Outlet.UtcOffset);
+                DateTimeOffset searchFromDate = new DateTimeOffset(DateTime.SpecifyKind(MinimumDate.Value, DateTimeKind.Unspecified), Outlet.UtcOffset);
+                DateTimeOffset searchToDate = new DateTimeOffset(DateTime.SpecifyKind(MaximumDate.Value, DateTimeKind.Unspecified), Outlet.UtcOffset);
 
                 string search = $"({nameof(Event.IsActive)}:equals:{Convert.ToInt32(true)})" +
                     $":and:({nameof(Event.BookingItemID)}:equals:{BookingItem.ID})" +
