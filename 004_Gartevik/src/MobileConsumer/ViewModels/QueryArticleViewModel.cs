@@ -93,6 +93,8 @@ namespace Gartevik.MobileConsumer.ViewModels
 
         private string _searchText;
 
+        private bool _refreshPending;
+
         /// <summary>
         /// Gets or sets the search text.
         /// </summary>
@@ -170,6 +172,10 @@ namespace Gartevik.MobileConsumer.ViewModels
         {
             if (IsLoadingArticle)
             {
+                if (forceRefresh)
+                {
+                    _refreshPending = true;
+                }
                 return;
             }
             try
@@ -179,9 +185,9 @@ namespace Gartevik.MobileConsumer.ViewModels
                 string criteria = $"({nameof(Article.ArticleStatusID)}:equals:{(int)ArticleStatus.Posted})";
                 if (!string.IsNullOrEmpty(SearchText))
                 {
-                    // The search text goes straight into the query string unescaped and matches on
-                    // the title only.
-                    criteria += $":and:({nameof(Article.Title)}:like:'%{SearchText}%')";
+                    // The search text has its quotes doubled and is URL-encoded, and "%25" is the
+                    // URL-encoded "%". It matches on the title only.
+                    criteria += $":and:({nameof(Article.Title)}:like:'%25{Uri.EscapeDataString(SearchText.SanitizeSearchText())}%25')";
                 }
                 if (forceRefresh)
                 {
@@ -223,6 +229,11 @@ namespace Gartevik.MobileConsumer.ViewModels
             {
                 IsBusy = false;
                 IsLoadingArticle = false;
+                if (_refreshPending)
+                {
+                    _refreshPending = false;
+                    LoadData(forceRefresh: true);
+                }
             }
 
         }
@@ -258,7 +269,7 @@ namespace Gartevik.MobileConsumer.ViewModels
             try
             {
                 // Every change, including a clear, restarts from page one. A change made while a
-                // load is running is dropped by the guard in LoadData.
+                // load is running is queued by LoadData and runs once that load ends.
                 LoadData(forceRefresh: true);
             }
             catch (Exception er)
