@@ -333,6 +333,12 @@ namespace Gartevik.Tests.Jobs
             bookings.CommandBookingSelected.Execute(bookings.BookingsSource[0].First(x => x.TransactionNo == "BK000001"));
             WaitFor(() => Top<BookingDetailViewModel>()?.Booking?.TransactionNo == "BK000001");
             Assert.True(Top<BookingDetailViewModel>().IsPro);
+
+            Server.State.ById("Booking", 2).Set("ContactName", "Alice D'Souza");
+            bookings.SearchText = "d'souza";
+            bookings.CommandSearchTextChanged.Execute(null);
+            WaitFor(() => !bookings.IsLoadingBooking && bookings.BookingsSource.Count == 2);
+            Assert.Equal(new[] { "BK000002" }, bookings.BookingsSource.SelectMany(x => x).Select(x => x.TransactionNo));
         });
 
         #endregion

@@ -32,6 +32,7 @@ namespace Gartevik.MobileConsumer.ViewModels
         private ObservableCollection<Category> _categories_Level2;
         private int _remainingItemsThreshold;
         private string _searchText;
+        private bool _refreshPending;
         public const int PerPage = 20;
         public const int DefaultRemainingItemsThreshold = 5;
         #endregion
@@ -199,13 +200,17 @@ namespace Gartevik.MobileConsumer.ViewModels
         #region Methods
         /// <summary>
         /// Async void so commands can call it without waiting. The IsLoadingBooking check drops any
-        /// call that arrives while a load is already running, so a refresh requested then is
-        /// skipped, not queued.
+        /// call that arrives while a load is already running, but a refresh requested then is
+        /// queued and run once the current load ends.
         /// </summary>
         public async void LoadData(bool forceRefresh)
         {
             if (IsLoadingBooking)
             {
+                if (forceRefresh)
+                {
+                    _refreshPending = true;
+                }
                 return;
             }
             try
@@ -224,9 +229,9 @@ namespace Gartevik.MobileConsumer.ViewModels
                     criteria = $"(TenantOutletID:equals:{App.SettingsService.Pro_CurrentTenantOutletID})";
                     if (!string.IsNullOrEmpty(SearchText))
                     {
-                        // SearchText goes into the criteria string as it stands, so a quote or a
-                        // ':' in it changes the shape of the query.
-                        criteria += $":and:(ContactName:like:'%{SearchText}%')";
+                        // SearchText has its quotes doubled and is URL-encoded, and "%25" is the
+                        // URL-encoded "%", so it stays a single literal value.
+                        criteria += $":and:(ContactName:like:'%25{Uri.EscapeDataString(SearchText.SanitizeSearchText())}%25')";
                     }
                 }
 
@@ -318,6 +323,11 @@ namespace Gartevik.MobileConsumer.ViewModels
             {
             IsBusy = false;
                 IsLoadingBooking = false;
+                if (_refreshPending)
+                {
+                    _refreshPending = false;
+                    LoadData(true);
+                }
             }
         }
 
@@ -476,7 +486,7 @@ namespace Gartevik.MobileConsumer.ViewModels
             try
             {
                 // A full reload runs for each text change. Calls that arrive during a load are
-                // dropped by LoadData's guard, so the final text may not be applied.
+                // queued by LoadData's guard, so the final text is applied once that load ends.
                 LoadData(true);
             }
             catch (Exception e)
