@@ -68,10 +68,14 @@ namespace Gartevik.Tests.Jobs
 
         private static Page TopPage => Shell.Current.Navigation.NavigationStack.Last() ?? Shell.Current.CurrentPage;
 
+        private static IEnumerable<Element> Tree(Element element) => new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(Tree));
+
+        /// <summary>Whether the community page shows its row to invite a member.</summary>
+        private static bool InviteRowShown => ((VisualElement)Tree(TopPage).OfType<Label>().Single(l => l.Text == Translator.Translate("LBL_InviteNewMember")).Parent).IsVisible;
+
         /// <summary>A tap on the page's button that shows the text (an icon).</summary>
         private static void TapButton(Page page, string text)
         {
-            IEnumerable<Element> Tree(Element element) => new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(Tree));
             var button = Tree(page).OfType<Button>().Single(b => b.Text == text);
             Run(() =>
             {
@@ -314,6 +318,7 @@ namespace Gartevik.Tests.Jobs
         {
             var community = OpenCommunity("Harbour runners");
             Assert.Equal(new[] { "dana@example.com", "alice@example.com", "bruno@example.com" }, community.Members.Select(m => m.Consumer_Email));
+            Assert.True(InviteRowShown);
             foreach (var email in new[] { "bruno@example.com", "dana@example.com", "eve@example.com" })
             {
                 int toasts = Toasts.Count;
@@ -328,7 +333,7 @@ namespace Gartevik.Tests.Jobs
             Assert.Single(Rows("CommunityMember", m => m.Int("CommunityID") == 1 && m.Str("Consumer_Email") == "dana@example.com"));
 
             var asBruno = OpenCommunity("Harbour runners", "bruno@example.com", "4321");
-            Assert.False(asBruno.IsAdministrator);
+            Assert.False(asBruno.IsAdministrator || InviteRowShown);
             _answers.Enqueue(Translator.Translate("BTN_RemoveMember"));
             Tap(asBruno.CommandMemberTapped, asBruno.Members.Single(m => m.ConsumerID == 1));
             Assert.Single(_answers);

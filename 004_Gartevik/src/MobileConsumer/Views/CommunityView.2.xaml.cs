@@ -232,7 +232,7 @@ namespace Gartevik.MobileConsumer.Views
             var inviteGrid = new Grid
             {
                 ColumnDefinitions = Columns("Auto, *"),
-                IsVisible = true
+                IsVisible = false
             };
             inviteGrid.Triggers.Add(VisibleWhen(typeof(Grid), "IsAdministrator", "True"));
             var inviteTap = new TapGestureRecognizer();
