@@ -52,6 +52,7 @@ namespace Gartevik.MobileConsumer.ViewModels
 
         private bool _isLoadingAccounting;
         private string _searchText;
+        private bool _refreshPending;
         private int _remainingItemsThreshold;
 
         /// <summary>
@@ -280,10 +281,14 @@ namespace Gartevik.MobileConsumer.ViewModels
 
         public async void LoadData(bool forceRefresh)
         {
-            // A call that arrives while a load is running is dropped, not queued. That includes a
-            // forced refresh from a filter change.
+            // A call that arrives while a load is running is dropped, but a forced refresh, such
+            // as one from a filter change, is queued and runs once that load ends.
             if (IsLoadingAccounting)
             {
+                if (forceRefresh)
+                {
+                    _refreshPending = true;
+                }
                 return;
             }
 
@@ -314,14 +319,16 @@ namespace Gartevik.MobileConsumer.ViewModels
                 }
                 string criteria = $"({nameof(AccountingTransaction.BillingProfileID)}:equals:{billingProfileID.Value})";
                 // Writing the trimmed text back through the setter can fire its own forced reload
-                // if it becomes empty. Here that reload is dropped because a load is already
-                // running.
+                // if it becomes empty. That reload is queued and runs once this load ends.
                 SearchText = SearchText.EmptyIfNull().Trim();
                 if (SearchText.EmptyIfNull().Trim().Length > 0)
                 {
-                    criteria += $":and:(({nameof(AccountingTransaction.TransactionNo)}:like:'%25{SearchText}%25')" +
-                        $":or:({nameof(AccountingTransaction.Consumer_Name)}:like:'%25{SearchText}%25')" +
-                        $":or:({nameof(AccountingTransaction.Description)}:like:'%25{SearchText}%25'))";
+                    // The text has its quotes doubled and is URL-encoded, so it stays a single
+                    // literal value.
+                    var searchText = Uri.EscapeDataString(SearchText.SanitizeSearchText());
+                    criteria += $":and:(({nameof(AccountingTransaction.TransactionNo)}:like:'%25{searchText}%25')" +
+                        $":or:({nameof(AccountingTransaction.Consumer_Name)}:like:'%25{searchText}%25')" +
+                        $":or:({nameof(AccountingTransaction.Description)}:like:'%25{searchText}%25'))";
                 }
                 string accStartDate = string.Empty, accEndDate = string.Empty;
 
@@ -397,6 +404,11 @@ namespace Gartevik.MobileConsumer.ViewModels
             {
                 IsBusy = false;
                 IsLoadingAccounting = false;
+                if (_refreshPending)
+                {
+                    _refreshPending = false;
+                    LoadData(forceRefresh: true);
+                }
             }
 
         }
