@@ -161,8 +161,7 @@ namespace Gartevik.Core.Base
             }
             catch (Exception ex)
             {
-                ExceptionHandler.LogException(ex);
-                throw ex;
+                ExceptionHandler.HandleException(ex);
             }
         }
 

@@ -239,8 +239,7 @@ namespace Gartevik.MobileConsumer.ViewModels
             }
             catch (Exception ex)
             {
-                ExceptionHandler.LogException(ex);
-                throw ex;
+                ExceptionHandler.HandleException(ex);
             }
         }
         #endregion
