@@ -200,6 +200,8 @@ namespace Gartevik.Tests.Jobs
             await OpenHomeAsync();
             var browse = Open<BrowseViewModel>();
             WaitFor(() => browse.Categories_Level1?.Count == 3 && browse.Outlets?.Count == 3 && browse.Outlets_Favorites?.Count == 1 && !browse.IsLoadingSearch);
+            // Browse asks for the outlets twice on appearing; both answers are in before a category is chosen.
+            Settle();
 
             Tap(browse.CommandCategorySelected, browse.Categories_Level1.Single(c => c.Name == "Sports"));
             WaitFor(() => !browse.IsLoadingSearch && browse.Outlets.Count == 2);
