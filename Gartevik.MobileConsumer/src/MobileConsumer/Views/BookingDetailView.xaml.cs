@@ -23,7 +23,8 @@ namespace Gartevik.MobileConsumer.Views
                 Shell.SetNavBarIsVisible(this, false);
                 Shell.SetTabBarIsVisible(this, false);
 
-                // The rows of the three sections are built in code (BookingDetailView.2, .3, .4).
+                // The rows of the three sections are built in code (BookingDetailView.ParticipantTemplate,
+                // .ProductTemplate, .PaymentTemplate).
                 BindableLayout.SetItemTemplate(layoutParticipants, CreateParticipantItemTemplate());
                 BindableLayout.SetItemTemplate(layoutProducts, new DataTemplate(LoadDataTemplate));
                 BindableLayout.SetItemTemplate(layoutPayments, CreatePaymentTemplate());

@@ -16,7 +16,7 @@ namespace Gartevik.MobileConsumer.Views
                 // Builds the page layout from XAML.
                 InitializeComponent();
 
-                // The payment method tiles are built in code (BookingPaymentView.2).
+                // The payment method tiles are built in code (BookingPaymentView.PaymentMethodTemplate).
                 BindableLayout.SetItemTemplate(layoutPaymentMethods, CreatePaymentMethodTemplate());
             }
             catch (Exception e)

@@ -25,7 +25,7 @@ namespace Gartevik.MobileConsumer.Views
             {
                 InitializeComponent();
 
-                // The attendee rows are built in code (EventView.2).
+                // The attendee rows are built in code (EventView.AttendeeTemplate).
                 BindableLayout.SetItemTemplate(layoutGoing, CreateContactTemplate());
                 BindableLayout.SetItemTemplate(layoutNotGoing, CreateContactTemplate());
 

@@ -106,7 +106,7 @@ namespace Gartevik.MobileConsumer.Views
         }
 
         /// <summary>
-        /// Upcoming booking card loader (HomeView.4): the elements above the card, innermost
+        /// Upcoming booking card loader (HomeView.UpcomingBookingTemplate): the elements above the card, innermost
         /// first, and the page.
         /// </summary>
         private sealed partial class ad
@@ -115,7 +115,7 @@ namespace Gartevik.MobileConsumer.Views
         }
 
         /// <summary>
-        /// Community tile loader (HomeView.15): the elements above the tile, innermost first, and
+        /// Community tile loader (HomeView.CommunityTemplate): the elements above the tile, innermost first, and
         /// the page.
         /// </summary>
         private sealed partial class ak

@@ -13,8 +13,8 @@ namespace Gartevik.MobileConsumer.Views
             {
                 InitializeComponent();
 
-                // The membership, age group and price rows are built in code (MemberRequestView.2,
-                // .3 and .4).
+                // The membership, age group and price rows are built in code
+                // (MemberRequestView.MembershipTemplate, .AgeGroupTemplate and .PriceTemplate).
                 BindableLayout.SetItemTemplate(layoutMemberships, CreateMembershipTemplate());
                 BindableLayout.SetItemTemplate(layoutAgeGroups, new DataTemplate(LoadDataTemplate));
                 BindableLayout.SetItemTemplate(layoutPrices, CreateMemberPriceTemplate());

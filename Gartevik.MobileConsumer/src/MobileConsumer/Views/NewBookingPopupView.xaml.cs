@@ -29,7 +29,7 @@ namespace Gartevik.MobileConsumer.Views
             {
                 InitializeComponent();
 
-                // The participant rows are built in code (NewBookingPopupView.2).
+                // The participant rows are built in code (NewBookingPopupView.ParticipantTemplate).
                 BindableLayout.SetItemTemplate(layoutParticipants, CreateParticipantItemTemplate());
 
                 // Milliseconds; shared by the fade-in and the fade-out so the two run for the same

@@ -26,7 +26,8 @@ namespace Gartevik.MobileConsumer.Views
             {
                 this.InitializeComponent();
 
-                // The booking item chips and the event cards are built in code (NewBookingView.2, .5).
+                // The booking item chips and the event cards are built in code
+                // (NewBookingView.SimilarBookingItemTemplate, .EventTemplate).
                 BindableLayout.SetItemTemplate(layoutSimilarBookingItems, CreateBookingItemTemplate());
                 BindableLayout.SetItemTemplate(layoutEvents, CreateEventTemplate());
 

@@ -20,7 +20,8 @@ namespace Gartevik.MobileConsumer.Views
             {
                 this.InitializeComponent();
 
-                // The service, time off and member rows are built in code (ProAccountSettingsView.2, .3).
+                // The service, time off and member rows are built in code
+                // (ProAccountSettingsView.ServiceAndTimeOffTemplates, .MemberTemplate).
                 BindableLayout.SetItemTemplate(layoutBookingItems, CreateBookingItemTemplate());
                 BindableLayout.SetItemTemplate(layoutTimeOffs, CreateTimeOffTemplate());
                 BindableLayout.SetItemTemplate(layoutMembers, new DataTemplate(new ay { parentValues = new object[] { layoutMembers, this } }.LoadDataTemplate));
@@ -32,7 +33,7 @@ namespace Gartevik.MobileConsumer.Views
         }
 
         /// <summary>
-        /// Member row loader (ProAccountSettingsView.3): the elements above the row, innermost
+        /// Member row loader (ProAccountSettingsView.MemberTemplate): the elements above the row, innermost
         /// first, and the page, whose name scope holds "proAccountSettingView".
         /// </summary>
         private sealed partial class ay

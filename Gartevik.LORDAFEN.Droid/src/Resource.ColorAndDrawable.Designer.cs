@@ -1,5 +1,5 @@
 #pragma warning disable 1591
-// The resource ids the head project's code uses beside Resource.2.Designer.cs's: the resource
+// The resource ids the head project's code uses beside Resource.Xml.Designer.cs's: the resource
 // compiler (aapt) that would generate them is not on this machine, so they are written here, in its
 // numbering (0x7f, type, entry), for the files under Resources/.
 namespace Gartevik.LORDAFEN.Droid {
