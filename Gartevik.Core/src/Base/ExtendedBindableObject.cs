@@ -31,17 +31,17 @@ namespace Gartevik.Core.Base
         {
             MemberExpression member;
 
-            var lamda = (LambdaExpression)expression;
+            var lambda = (LambdaExpression)expression;
 
             // A value-type property arrives wrapped in a Convert node when T is object, so it is
             // unwrapped. Any body other than member access throws InvalidCastException.
-            if (lamda.Body is UnaryExpression)
+            if (lambda.Body is UnaryExpression)
             {
-                var unaryExpression = (UnaryExpression)lamda.Body;
+                var unaryExpression = (UnaryExpression)lambda.Body;
                 member = (MemberExpression)unaryExpression.Operand;
             }
             else
-                member = (MemberExpression)lamda.Body;
+                member = (MemberExpression)lambda.Body;
 
             return member.Member;
         } 

@@ -125,7 +125,7 @@ namespace Gartevik.Core.Database
                 try
                 {
                     var path = GetDatabaseFilePath();
-                    dbExists = System.IO.File.Exists(GetDatabaseFilePath());
+                    dbExists = System.IO.File.Exists(path);
                 }
                 catch (Exception ex)
                 {

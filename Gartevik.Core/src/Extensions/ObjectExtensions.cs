@@ -115,9 +115,9 @@ namespace Gartevik.Core.Extensions
                 throw new ArgumentException(String.Format("Argument {0} is not an Enum", typeof(T).FullName));
             }
 
-            var Arr = (T[])Enum.GetValues(src.GetType());
-            var j = Array.IndexOf<T>(Arr, src) + 1;
-            return (Arr.Length == j) ? Arr[0] : Arr[j];
+            var values = (T[])Enum.GetValues(src.GetType());
+            var index = Array.IndexOf<T>(values, src) + 1;
+            return (values.Length == index) ? values[0] : values[index];
         }
 
         /// <summary>
@@ -131,9 +131,9 @@ namespace Gartevik.Core.Extensions
                 throw new ArgumentException(String.Format("Argument {0} is not an Enum", typeof(T).FullName));
             }
 
-            var Arr = (T[])Enum.GetValues(src.GetType());
-            var j = Array.IndexOf<T>(Arr, src) - 1;
-            return (j < 0) ? Arr[Arr.Length - 1] : Arr[j];
+            var values = (T[])Enum.GetValues(src.GetType());
+            var index = Array.IndexOf<T>(values, src) - 1;
+            return (index < 0) ? values[values.Length - 1] : values[index];
         }
 
         /// <summary>

@@ -25,10 +25,10 @@ namespace Gartevik.Core.Helpers
         {
             // A fresh salt and IV on every call means the same text and key give a different
             // result each time.
-            var saltStringBytes = Generate256BitsOfRandomEntropy();
-            var ivStringBytes = Generate256BitsOfRandomEntropy();
+            var saltBytes = Generate128BitsOfRandomEntropy();
+            var ivBytes = Generate128BitsOfRandomEntropy();
             var plainTextBytes = Encoding.UTF8.GetBytes(plainText);
-            using (var password = new Rfc2898DeriveBytes(key, saltStringBytes, DerivationIterations))
+            using (var password = new Rfc2898DeriveBytes(key, saltBytes, DerivationIterations))
             {
                 var keyBytes = password.GetBytes(Keysize / 8);
                 using (var symmetricKey = new RijndaelManaged())
@@ -36,7 +36,7 @@ namespace Gartevik.Core.Helpers
                     symmetricKey.BlockSize = Keysize;
                     symmetricKey.Mode = CipherMode.CBC;
                     symmetricKey.Padding = PaddingMode.PKCS7;
-                    using (var encryptor = symmetricKey.CreateEncryptor(keyBytes, ivStringBytes))
+                    using (var encryptor = symmetricKey.CreateEncryptor(keyBytes, ivBytes))
                     {
                         using (var memoryStream = new MemoryStream())
                         {
@@ -46,8 +46,8 @@ namespace Gartevik.Core.Helpers
                                 cryptoStream.FlushFinalBlock();
                                 // Example: 5 plaintext bytes pad to one 16-byte block, so 16 + 16
                                 // + 16 = 48 bytes, which encode to 64 Base64 characters.
-                                var cipherTextBytes = saltStringBytes;
-                                cipherTextBytes = cipherTextBytes.Concat(ivStringBytes).ToArray();
+                                var cipherTextBytes = saltBytes;
+                                cipherTextBytes = cipherTextBytes.Concat(ivBytes).ToArray();
                                 cipherTextBytes = cipherTextBytes.Concat(memoryStream.ToArray()).ToArray();
                                 memoryStream.Close();
                                 cryptoStream.Close();
@@ -64,11 +64,11 @@ namespace Gartevik.Core.Helpers
             // Input that is not valid Base64 throws FormatException here, before any key is
             // derived.
             var cipherTextBytesWithSaltAndIv = Convert.FromBase64String(cipherText);
-            var saltStringBytes = cipherTextBytesWithSaltAndIv.Take(Keysize / 8).ToArray();
-            var ivStringBytes = cipherTextBytesWithSaltAndIv.Skip(Keysize / 8).Take(Keysize / 8).ToArray();
+            var saltBytes = cipherTextBytesWithSaltAndIv.Take(Keysize / 8).ToArray();
+            var ivBytes = cipherTextBytesWithSaltAndIv.Skip(Keysize / 8).Take(Keysize / 8).ToArray();
             var cipherTextBytes = cipherTextBytesWithSaltAndIv.Skip((Keysize / 8) * 2)
                     .Take(cipherTextBytesWithSaltAndIv.Length - ((Keysize / 8) * 2)).ToArray();
-            using (var password = new Rfc2898DeriveBytes(key, saltStringBytes, DerivationIterations))
+            using (var password = new Rfc2898DeriveBytes(key, saltBytes, DerivationIterations))
             {
                 var keyBytes = password.GetBytes(Keysize / 8);
                 using (var symmetricKey = new RijndaelManaged())
@@ -76,7 +76,7 @@ namespace Gartevik.Core.Helpers
                     symmetricKey.BlockSize = Keysize;
                     symmetricKey.Mode = CipherMode.CBC;
                     symmetricKey.Padding = PaddingMode.PKCS7;
-                    using (var decryptor = symmetricKey.CreateDecryptor(keyBytes, ivStringBytes))
+                    using (var decryptor = symmetricKey.CreateDecryptor(keyBytes, ivBytes))
                     {
                         using (var memoryStream = new MemoryStream(cipherTextBytes))
                         {
@@ -103,7 +103,7 @@ namespace Gartevik.Core.Helpers
         /// <summary>
         /// Returns 16 bytes, the length Encrypt and Decrypt use for both salt and IV.
         /// </summary>
-        private static byte[] Generate256BitsOfRandomEntropy()
+        private static byte[] Generate128BitsOfRandomEntropy()
         {
             var randomBytes = new byte[16];
             using (var rngCsp = new RNGCryptoServiceProvider())

@@ -216,7 +216,7 @@ namespace Gartevik.Core.Helpers
         {
             try
             {
-                decimal decimalValue = new decimal();
+                decimal decimalValue = 0m;
                 // A null value throws here and the outer catch turns it into zero. A blank or
                 // whitespace value returns zero directly. Unparseable text also returns zero, so
                 // callers cannot tell "abc" from "0".
@@ -259,14 +259,14 @@ namespace Gartevik.Core.Helpers
 
         public static decimal ToDecimalFloor(decimal value, decimal decimals)
         {
-            decimal flooredValue = new decimal();
+            decimal flooredValue = 0m;
             // decimals is a multiplier, not a digit count. The step is 1 / (decimals * 10): with
             // 1, 3.789 becomes 3.7; with 2, 3.789 becomes 3.75; with 10, it becomes 3.78.
             // Truncation is toward zero, so -3.789 with 1 becomes -3.7. Zero or a negative value
             // drops the fraction.
             if (decimals > decimal.Zero)
             {
-                flooredValue = Math.Truncate(value * decimals * new decimal(10)) / (decimals * new decimal(10));
+                flooredValue = Math.Truncate(value * decimals * 10m) / (decimals * 10m);
             }
             else
             {
@@ -289,11 +289,11 @@ namespace Gartevik.Core.Helpers
                     // NumberStyles.Number accepts group separators and a decimal point, but the
                     // fraction must be zero: "1,000" in an English culture gives 1000 and "1.00"
                     // gives 1. "1.5" or an out-of-range value fails in both cultures and yields 0.
-                    return (int)int.Parse(value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.CurrentCulture);
+                    return int.Parse(value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.CurrentCulture);
                 }
                 catch (Exception)
                 {
-                    return (int)int.Parse(value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture);
+                    return int.Parse(value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
             catch
@@ -449,7 +449,6 @@ namespace Gartevik.Core.Helpers
                 // used. IDs are 1-based to match DateTime months. For cultures without separate
                 // genitive forms, these names equal the nominative ones.
                 var monthsGenitiveNames = info.MonthGenitiveNames; // Russian, Czech
-                var monthsNames = info.MonthNames; // Danish, Afrikaans
 
                 var months = new List<Month>
                 {

@@ -63,7 +63,7 @@ namespace Gartevik.MobileConsumer.Services
                 }
                 // Null means either refused, a null response, or a valid result with no data;
                 // callers cannot tell these apart.
-                return (EventAttendance)null;
+                return null;
             }
             catch (Exception ex)
             {

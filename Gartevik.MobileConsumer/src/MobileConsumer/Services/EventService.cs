@@ -30,9 +30,9 @@ namespace Gartevik.MobileConsumer.Services
             {
                 // Both dates are sent as query parameters, so the query string already starts with
                 // "?" and later parameters must be joined with "&".
-                string uri = Core.Helpers.UriHelper.CombineUri(App.SettingsService.ApiConnectionString, this.ApiUrlBase ?? "", "/GetSlots", "?" + string.Format("{0}={1}&{2}={3}", (object)"dateFrom", (object)dateFrom.ToHttpParameterDateTime(false), (object)"dateTo", (object)dateTo.ToHttpParameterDateTime(false)));
+                string uri = Core.Helpers.UriHelper.CombineUri(App.SettingsService.ApiConnectionString, this.ApiUrlBase ?? "", "/GetSlots", "?" + string.Format("{0}={1}&{2}={3}", "dateFrom", dateFrom.ToHttpParameterDateTime(false), "dateTo", dateTo.ToHttpParameterDateTime(false)));
                 if (!showAllEvents)
-                    uri += string.Format("&{0}={1}", (object)"bookingItemID", (object)bookingItemID);
+                    uri += string.Format("&{0}={1}", "bookingItemID", bookingItemID);
                 // This request always asks for a token, whatever the base class was given.
                 return await this._requestProvider.GetAsync<List<Event>>(uri, true);
             }

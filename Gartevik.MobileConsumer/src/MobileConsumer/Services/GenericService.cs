@@ -35,11 +35,11 @@ namespace Gartevik.MobileConsumer.Services
             {
                 // The api answers a single id with a list, and only its first element is kept; a
                 // null or empty list gives default(T).
-                string uri = Core.Helpers.UriHelper.CombineUri(App.SettingsService.ApiConnectionString, "api/genericv2", typeof(T).Name, string.Format("{0}", (object)id));
+                string uri = Core.Helpers.UriHelper.CombineUri(App.SettingsService.ApiConnectionString, _apiUrlBase, typeof(T).Name, string.Format("{0}", id));
                 T returnResult = default;
-                List<T> obj = await this._requestProvider.GetAsync<List<T>>(uri, true);
-                if (obj != null)
-                    returnResult = obj.FirstOrDefault<T>();
+                List<T> items = await this._requestProvider.GetAsync<List<T>>(uri, true);
+                if (items != null)
+                    returnResult = items.FirstOrDefault();
                 return returnResult;
             }
             catch (Exception ex)
@@ -53,7 +53,7 @@ namespace Gartevik.MobileConsumer.Services
         {
             try
             {
-                return await this.GetItemsLiveAsync_Internal<T>(Core.Helpers.UriHelper.CombineUri(App.SettingsService.ApiConnectionString, "api/genericv2", typeof(T).Name));
+                return await this.GetItemsLiveAsync_Internal<T>(Core.Helpers.UriHelper.CombineUri(App.SettingsService.ApiConnectionString, _apiUrlBase, typeof(T).Name));
             }
             catch (Exception ex)
             {
@@ -67,7 +67,7 @@ namespace Gartevik.MobileConsumer.Services
             try
             {
                 // A null module becomes an empty segment, which asks for the base genericv2 path.
-                return await this.GetItemsLiveAsync_Internal<T>(Core.Helpers.UriHelper.CombineUri(App.SettingsService.ApiConnectionString, "api/genericv2", module ?? ""));
+                return await this.GetItemsLiveAsync_Internal<T>(Core.Helpers.UriHelper.CombineUri(App.SettingsService.ApiConnectionString, _apiUrlBase, module ?? ""));
             }
             catch (Exception ex)
             {
@@ -86,40 +86,39 @@ namespace Gartevik.MobileConsumer.Services
         {
             try
             {
-                string uri = Core.Helpers.UriHelper.CombineUri(App.SettingsService.ApiConnectionString, "api/genericv2", typeof(T).Name);
-                // str1 holds the separator: "?" before the first parameter that is present, then
+                string uri = Core.Helpers.UriHelper.CombineUri(App.SettingsService.ApiConnectionString, _apiUrlBase, typeof(T).Name);
+                // separator is "?" before the first parameter that is present, then
                 // "&" for every later one. With no parameters the uri is left bare.
-                string str1 = "?";
-                string str2 = "";
+                string separator = "?";
+                string queryString = "";
                 if (per_page.HasValue)
                 {
-                    str2 += str1 + string.Format("per_page={0}", (object)per_page);
-                    str1 = "&";
+                    queryString += separator + string.Format("per_page={0}", per_page);
+                    separator = "&";
                 }
                 if (page.HasValue)
                 {
-                    str2 += str1 + string.Format("page={0}", (object)page);
-                    str1 = "&";
+                    queryString += separator + string.Format("page={0}", page);
+                    separator = "&";
                 }
                 if (!string.IsNullOrEmpty(fields))
                 {
-                    str2 = str2 + str1 + "fields=" + fields;
-                    str1 = "&";
+                    queryString = queryString + separator + "fields=" + fields;
+                    separator = "&";
                 }
                 if (!string.IsNullOrEmpty(sort_by))
                 {
-                    str2 = str2 + str1 + "sort_by=" + sort_by;
-                    str1 = "&";
+                    queryString = queryString + separator + "sort_by=" + sort_by;
+                    separator = "&";
                 }
                 if (sort_order.HasValue)
                 {
                     // The sort order is written by its enum name, e.g. sort_order=Ascending, not
                     // by its number.
-                    str2 += str1 + string.Format("sort_order={0}", (object)sort_order);
-                    str1 = "&";
+                    queryString += separator + string.Format("sort_order={0}", sort_order);
+                    separator = "&";
                 }
-                string uri1 = uri + str2;
-                return await this.GetItemsLiveAsync_Internal<T>(uri1);
+                return await this.GetItemsLiveAsync_Internal<T>(uri + queryString);
             }
             catch (Exception ex)
             {
@@ -143,31 +142,29 @@ namespace Gartevik.MobileConsumer.Services
             {
                 if (string.IsNullOrEmpty(moduleName))
                     moduleName = typeof(T).Name;
-                string uri = Core.Helpers.UriHelper.CombineUri(App.SettingsService.ApiConnectionString, "api/genericv2", moduleName, "search");
-                string str1 = "?";
-                string str2 = "";
+                string uri = Core.Helpers.UriHelper.CombineUri(App.SettingsService.ApiConnectionString, _apiUrlBase, moduleName, "search");
+                string criteriaValue = "";
                 // Inactive rows are filtered out by default; with includeInactive and no criteria
                 // the criteria value is empty.
                 if (!includeInactive)
-                    str2 = "IsActive:equals:1";
+                    criteriaValue = "IsActive:equals:1";
                 if (!string.IsNullOrEmpty(criteria))
-                    str2 = string.IsNullOrEmpty(str2) ? "(" + criteria + ")" : str2 + ":and:(" + criteria + ")";
+                    criteriaValue = string.IsNullOrEmpty(criteriaValue) ? "(" + criteria + ")" : criteriaValue + ":and:(" + criteria + ")";
                 // Criteria is always the first parameter, so the others below can always be joined
                 // with "&".
-                string str3 = uri + str1 + "criteria=" + str2;
-                string str4 = "&";
+                string requestUri = uri + "?" + "criteria=" + criteriaValue;
+                string separator = "&";
                 if (per_page.HasValue)
-                    str3 += str4 + string.Format("per_page={0}", (object)per_page);
+                    requestUri += separator + string.Format("per_page={0}", per_page);
                 if (page.HasValue)
-                    str3 += str4 + string.Format("page={0}", (object)page);
+                    requestUri += separator + string.Format("page={0}", page);
                 if (!string.IsNullOrEmpty(fields))
-                    str3 = str3 + str4 + "fields=" + fields;
+                    requestUri = requestUri + separator + "fields=" + fields;
                 if (!string.IsNullOrEmpty(sort_by))
-                    str3 = str3 + str4 + "sort_by=" + sort_by;
+                    requestUri = requestUri + separator + "sort_by=" + sort_by;
                 if (sort_order.HasValue)
-                    str3 += str4 + string.Format("sort_order={0}", (object)sort_order);
-                string uri1 = str3;
-                return await this.GetItemsLiveAsync_Internal<T>(uri1);
+                    requestUri += separator + string.Format("sort_order={0}", sort_order);
+                return await this.GetItemsLiveAsync_Internal<T>(requestUri);
             }
             catch (Exception ex)
             {

@@ -24,7 +24,7 @@ namespace Gartevik.MobileConsumer.Services
                 // Rows are ordered by SortOrder, with ties broken by ID, so the list order stays
                 // stable between calls; a null result is returned as null.
                 if (all != null)
-                    all = all.OrderBy<MembershipAgeGroup, int>((Func<MembershipAgeGroup, int>)(x => x.SortOrder)).ThenBy<MembershipAgeGroup, int>((Func<MembershipAgeGroup, int>)(x => x.ID)).ToList<MembershipAgeGroup>();
+                    all = all.OrderBy(x => x.SortOrder).ThenBy(x => x.ID).ToList();
                 return all;
             }
             catch (Exception ex)

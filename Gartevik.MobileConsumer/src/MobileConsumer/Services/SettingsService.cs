@@ -393,20 +393,20 @@ namespace Gartevik.MobileConsumer.Services
             {
                 // An empty stored string deserialises to null, and the next line replaces it with
                 // a new list.
-                List<Guid> existOobjectIDs = JsonConvert.DeserializeObject<List<Guid>>(AzureNotificationTags);
-                if (existOobjectIDs == null)
-                    existOobjectIDs = new List<Guid>();
+                List<Guid> existingTags = JsonConvert.DeserializeObject<List<Guid>>(AzureNotificationTags);
+                if (existingTags == null)
+                    existingTags = new List<Guid>();
 
                 // This only filters against the stored list, so duplicates within guidTags itself
                 // are still appended.
-                var newObjectIDs = guidTags.Where(x => !existOobjectIDs.Contains(x)).ToList();
+                var newTags = guidTags.Where(x => !existingTags.Contains(x)).ToList();
 
-                existOobjectIDs.AddRange(newObjectIDs);
+                existingTags.AddRange(newTags);
 
-                var listOfObjectIDs = JsonConvert.SerializeObject(existOobjectIDs);
+                var serializedTags = JsonConvert.SerializeObject(existingTags);
 
 
-                AzureNotificationTags = listOfObjectIDs;
+                AzureNotificationTags = serializedTags;
 
             }
             catch (Exception ex)

@@ -36,13 +36,13 @@ namespace Gartevik.MobileConsumer.ViewModels
 			try
 			{
 				// The clear code is never posted; only its encrypted form goes to the API.
-				string env = Encryption.Encrypt(otpClear, "OTP_ENCRYPTION_KEY_PLACEHOLDER");
+				string encryptedOtp = Encryption.Encrypt(otpClear, "OTP_ENCRYPTION_KEY_PLACEHOLDER");
 				string url = UriHelper.CombineUri(App.SettingsService.ApiConnectionString, ApiUrlBase, "validate/v2");
 
 				OTPResult res = await _requestProvider.PostAsync<OTPResult>(url, new OTPModel()
 				{
 					GUID = guid,
-					OTP_Encrypted = env
+					OTP_Encrypted = encryptedOtp
 				});
 
 				// A null result skips both dialogs and is returned as null to the caller.
