@@ -26,13 +26,13 @@ namespace Gartevik.MobileConsumer.ViewModels
         public const int DefaultRemainingItemsThreshold = 5;
         public const int PerPage = 30;
         #region PROPERTIES
-        ObservableCollection<MobileNotification> _fsmNotifications;
+        ObservableCollection<MobileNotification> _notifications;
         public ObservableCollection<MobileNotification> Notifications
         {
-            get { return _fsmNotifications; }
+            get { return _notifications; }
             set
             {
-                _fsmNotifications = value;
+                _notifications = value;
                 OnPropertyChanged(nameof(Notifications));
             }
         }
@@ -62,11 +62,11 @@ namespace Gartevik.MobileConsumer.ViewModels
 
         #region INITIALIZATION
         public AlertListViewModel(INavigationService navigationService,
-                                  IMobileNotificationService fSMNotificationService) : base(navigationService)
+                                  IMobileNotificationService mobileNotificationService) : base(navigationService)
         {
             try
             {
-                this.MobileNotificationService = fSMNotificationService;
+                this.MobileNotificationService = mobileNotificationService;
                 this.Notifications = null;
                 // Starts at -1 so nothing asks for more before the first page arrives.
                 this.RemainingItemsThreshold = -1;

@@ -363,10 +363,10 @@ namespace Gartevik.MobileConsumer.ViewModels
                     // date across a daylight-saving change would get the offset of today.
                     _toDT = new DateTimeOffset(SelectedDate.Date.Add(SelectedTime), DateTimeOffset.Now.Offset);
                 }
-                var result1 = await ViewModelLocator.Resolve<IBookingItemService>().Browse(SelectedCategory_Level1?.ID, SelectedCategory_Level2?.ID, _toDT);
-                if (result1 != null)
+                var bookingItems = await ViewModelLocator.Resolve<IBookingItemService>().Browse(SelectedCategory_Level1?.ID, SelectedCategory_Level2?.ID, _toDT);
+                if (bookingItems != null)
                 {
-                    this.BookingItems = new ObservableCollection<BookingItem>(result1);
+                    this.BookingItems = new ObservableCollection<BookingItem>(bookingItems);
                 }
             }
             catch (Exception ex)

@@ -392,15 +392,15 @@ namespace Gartevik.MobileConsumer.ViewModels
         private async void LoadCommunityMembers() {
             try {
                 if(Community != null && Community.ID > 0) {
-                    var restultRawCommunityMembers = await _communityService.GetMembers(Community.ID);
+                    var communityMembers = await _communityService.GetMembers(Community.ID);
 
                     // Cleared before filling so a null service result shows an empty list.
                     Members = new ObservableCollection<CommunityMember>();
 
-                    if(restultRawCommunityMembers != null) {
+                    if(communityMembers != null) {
                         // Pending invitations (higher invitation ID) come first, then mapped
                         // members in mapping order.
-                        Members = new ObservableCollection<CommunityMember>(restultRawCommunityMembers.OrderByDescending(x => x.CommunityConsumerInvitationID)
+                        Members = new ObservableCollection<CommunityMember>(communityMembers.OrderByDescending(x => x.CommunityConsumerInvitationID)
                         .ThenBy(x => x.CommunityConsumerMappingID));
                     }
                 }
@@ -415,13 +415,13 @@ namespace Gartevik.MobileConsumer.ViewModels
                 // events still show.
                 string parametersFilter = $"({nameof(Event.CommunityID)}:equals:{Community.ID})" + ":and:" +
                     $"(EndAt:greater_than:{DateTimeOffset.Now.ToHttpParameterDateTime(true)})";
-                var restultRawEvents = await ViewModelLocator.Resolve<IGenericService>().GetItemsLiveAsync_Search<Event>(parametersFilter);
+                var events = await ViewModelLocator.Resolve<IGenericService>().GetItemsLiveAsync_Search<Event>(parametersFilter);
 
                 Events = new ObservableCollection<Event>();
 
-                if (restultRawEvents != null) {
+                if (events != null) {
                     // Shown in order of start time.
-                    Events = new ObservableCollection<Event>(restultRawEvents.OrderBy(x => x.StartAt));
+                    Events = new ObservableCollection<Event>(events.OrderBy(x => x.StartAt));
                 }
             }
             catch(Exception ex) {

@@ -9,6 +9,7 @@ using System.Windows.Input;
 using Xamarin.Forms;
 using Gartevik.MobileConsumer.ViewModels;
 using Gartevik.Models;
+using Gartevik.Shared.Enumerations;
 using Gartevik.Core.Exceptions;
 using System.Collections.ObjectModel;
 
@@ -177,8 +178,8 @@ namespace Gartevik.MobileConsumer.ViewModels
                             StartTimePicker = dtStart.ToLocalTime().TimeOfDay,
                             EndTimePicker = dtEnd.ToLocalTime().TimeOfDay,
                             IsActive = true,
-                            SystemPrivacyID = 2,
-                            SystemBookingStatusID = 1,
+                            SystemPrivacyID = (int)SystemPrivacy.Private,
+                            SystemBookingStatusID = (int)SystemBookingStatus.Upcoming,
                         };
 
 

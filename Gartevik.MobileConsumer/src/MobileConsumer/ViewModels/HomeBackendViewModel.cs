@@ -548,7 +548,7 @@ namespace Gartevik.MobileConsumer.ViewModels
                 }
 
                 // Set the current tenant
-                SetTenanOutlet(selectedTenantOutlet);
+                SetTenantOutlet(selectedTenantOutlet);
 
                 // Check if we have more than one 
                 HasMultipleTenantOutlets = TenantOutlets.Count > 1;
@@ -564,7 +564,7 @@ namespace Gartevik.MobileConsumer.ViewModels
         /// Sets the current TenantOutlet
         /// </summary>
         /// <param name="selectedTenantOutlet">Selected tenant outlet.</param>
-        private async void SetTenanOutlet(TenantOutlet selectedTenantOutlet)
+        private async void SetTenantOutlet(TenantOutlet selectedTenantOutlet)
         {
             try
             {

@@ -737,8 +737,8 @@ namespace Gartevik.MobileConsumer.ViewModels
                     if (categories != null)
                     {
                         this.AllCategories = categories.OrderBy(x => x.Name).ToList();
-                        IEnumerable<Category> categories2 = this.AllCategories.Where(x => x.Level == 1);
-                        Categories_Level1 = new ObservableCollection<Category>(categories2);
+                        IEnumerable<Category> level1Categories = this.AllCategories.Where(x => x.Level == 1);
+                        Categories_Level1 = new ObservableCollection<Category>(level1Categories);
                     }
                 }
                 else
@@ -962,13 +962,13 @@ namespace Gartevik.MobileConsumer.ViewModels
                 }
 
                 // LOAD HISTORY
-                string filter2 = nameof(AccountingTransaction.ConsumerID)
+                string transactionCriteria = nameof(AccountingTransaction.ConsumerID)
                     + ":equals:"
                     + App.SettingsService.ConsumerID;
 
                 // First page of up to 10 transactions, newest first.
                 var accountingTransactionsList = await ViewModelLocator.Resolve<IGenericService>()
-                    .GetItemsLiveAsync_Search<AccountingTransaction>(criteria: filter2,
+                    .GetItemsLiveAsync_Search<AccountingTransaction>(criteria: transactionCriteria,
                                                                      per_page: 10,
                                                                      page: 1,
                                                                      sort_by: nameof(AccountingTransaction.CreatedDate),
@@ -1189,11 +1189,11 @@ namespace Gartevik.MobileConsumer.ViewModels
         /// items for the single-venue flow. It fills PrivateApp_AllBookingItems, but does not set
         /// PrivateApp_BookingItems.
         /// </summary>
-        private async Task SingleTenant_LoadBookingItems(TenantOutlet tentantOutlet)
+        private async Task SingleTenant_LoadBookingItems(TenantOutlet tenantOutlet)
         {
             try
             {
-                SingleTenantOutlet = tentantOutlet;
+                SingleTenantOutlet = tenantOutlet;
 
                 var service = ViewModelLocator.Resolve<IGenericService>();
 
@@ -1221,7 +1221,7 @@ namespace Gartevik.MobileConsumer.ViewModels
                 this.ConsumerMembershipBookingItems = consumerMembershipBookingItemList;
 
                 // Get Booking Items
-                string filter2 = "("
+                string bookingItemCriteria = "("
                     + nameof(BookingItem.TenantOutletID)
                     + ":equals:"
                     + this.SingleTenantOutlet.ID
@@ -1231,7 +1231,7 @@ namespace Gartevik.MobileConsumer.ViewModels
                     + ":equals:"
                     + 1;
 
-                List<BookingItem> bookingItems = await service.GetItemsLiveAsync_Search<BookingItem>(criteria: filter2);
+                List<BookingItem> bookingItems = await service.GetItemsLiveAsync_Search<BookingItem>(criteria: bookingItemCriteria);
                 // Items are kept in SortOrder, and the lists built from them at each step keep
                 // that order.
                 this.PrivateApp_AllBookingItems = bookingItems.OrderBy(x => x.SortOrder).ToList();

@@ -23,7 +23,7 @@ namespace Gartevik.MobileConsumer.ViewModels
 		private ValidatableObject<string> _password;
 		private bool _isMock;
 
-		private readonly IConsumerSessionService _loyaltyMemberSessionService;
+		private readonly IConsumerSessionService _consumerSessionService;
 
 		#endregion
 
@@ -95,13 +95,13 @@ namespace Gartevik.MobileConsumer.ViewModels
 		#endregion
 
 		public LoginViewModel(INavigationService navigationService,
-						IConsumerSessionService userSessionService) :
+						IConsumerSessionService consumerSessionService) :
 			base(navigationService)
 		{
 			try
 			{
 
-				_loyaltyMemberSessionService = userSessionService;
+				_consumerSessionService = consumerSessionService;
 				_userName = new ValidatableObject<string>();
 				_password = new ValidatableObject<string>();
 
@@ -199,13 +199,13 @@ namespace Gartevik.MobileConsumer.ViewModels
 
 					// The password is trimmed and encrypted before it is stored, and LoginAsync
 					// then reads the credentials from settings.
-					string encriptedPassword = Encryption.Encrypt(Password.Value.Trim(), "ENCRYPTION_KEY_PLACEHOLDER");
+					string encryptedPassword = Encryption.Encrypt(Password.Value.Trim(), "ENCRYPTION_KEY_PLACEHOLDER");
 
 					App.SettingsService.Identifier = UserName.Value.Trim();
-					App.SettingsService.Password = encriptedPassword;
+					App.SettingsService.Password = encryptedPassword;
 				}
 
-				await _loyaltyMemberSessionService.LoginAsync(type);
+				await _consumerSessionService.LoginAsync(type);
 
 				// LoginAsync reports success through settings rather than a return value.
 				if (App.SettingsService.IsLoggedIn)

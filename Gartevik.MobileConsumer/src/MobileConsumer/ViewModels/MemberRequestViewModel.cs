@@ -367,7 +367,7 @@ namespace Gartevik.MobileConsumer.ViewModels
             }
 
         }
-        private async void Next(MemberRequestStep newIndex)
+        private async void Next(MemberRequestStep nextStep)
         {
             // IsBusy blocks re-entry while the membership load is in progress. The same flag also
             // blocks the tap handlers and CreateAccount.
@@ -375,16 +375,16 @@ namespace Gartevik.MobileConsumer.ViewModels
             try
             {
                 IsBusy = true;
-                if (newIndex == MemberRequestStep.OTP)
+                if (nextStep == MemberRequestStep.OTP)
                 {
                     if (!ValidateEmail()) return;
                 }
-                else if (newIndex == MemberRequestStep.Membership)
+                else if (nextStep == MemberRequestStep.Membership)
                 {
                     if (!ValidateProfile()) return;
 
-                    bool hresult = await LoadMemberships();
-                    if (!hresult)
+                    bool membershipsLoaded = await LoadMemberships();
+                    if (!membershipsLoaded)
                     {
                         await CoreMessageDialog.ShowAsync(Translator.Translate("MSG_ErrorOccured"), Translator.Translate("Error"), "OK");
                         return;
@@ -392,7 +392,7 @@ namespace Gartevik.MobileConsumer.ViewModels
                 }
                 // The step only changes after the validation and loading for that step succeed.
                 // Any early return keeps the user where they are.
-                CurrentMemberRequestStep = (int)newIndex;
+                CurrentMemberRequestStep = (int)nextStep;
             }
             catch (Exception ex)
             {
@@ -412,11 +412,11 @@ namespace Gartevik.MobileConsumer.ViewModels
                 // Clearing first sets IsOtpGenerated to false while the request runs, so VerifyOtp
                 // cannot use an old GUID.
                 OtpResult = null;
-                var OtpResult_ = await OTPService.Generate_OTP(new OTPModel { Email = Email.Value.Trim() });
-                OtpResult = OtpResult_;
+                var generatedOtp = await OTPService.Generate_OTP(new OTPModel { Email = Email.Value.Trim() });
+                OtpResult = generatedOtp;
                 // Moves to the OTP step only when the service returned a result. A null result leaves
                 // the user on the e-mail step with no message.
-                if (OtpResult_ != null) CurrentMemberRequestStep = (int)MemberRequestStep.OTP;
+                if (generatedOtp != null) CurrentMemberRequestStep = (int)MemberRequestStep.OTP;
 
             }
             catch (Exception ex)
@@ -657,10 +657,10 @@ namespace Gartevik.MobileConsumer.ViewModels
             {
                 // Both fields are validated before their results are combined, so each field shows
                 // its own message. Short-circuiting would skip the last name.
-                bool result1 = _firstName.Validate();
-                bool result2 = _lastName.Validate();
+                bool isFirstNameValid = _firstName.Validate();
+                bool isLastNameValid = _lastName.Validate();
 
-                if (result1 && result2) return true;
+                if (isFirstNameValid && isLastNameValid) return true;
                 else return false;
             }
             catch (Exception e)

@@ -173,7 +173,7 @@ namespace Gartevik.MobileConsumer.ViewModels
         public ICommand CommandIncrementProduct => new Command<BookingProduct>((param) => ChangeProductQuantity(param, 1));
         public ICommand CommandDecrementProduct => new Command<BookingProduct>((param) => ChangeProductQuantity(param, -1));
         public ICommand CommandAcceptParticipant => new Command(() => OnAcceptParticipant());
-        public ICommand CommandParticipantTapped => new Command<BookingParticipant>((param) => OnPartipantTapped(param));
+        public ICommand CommandParticipantTapped => new Command<BookingParticipant>((param) => OnParticipantTapped(param));
         public ICommand CommandSearchConsumerMember => new Command(() => SearchConsumerMember());
         public ICommand CommandSaveBooking => new Command(() => SaveBooking());
         #endregion
@@ -690,7 +690,7 @@ namespace Gartevik.MobileConsumer.ViewModels
                 throw e;
             }
         }
-        private void OnPartipantTapped(BookingParticipant param)
+        private void OnParticipantTapped(BookingParticipant param)
         {
             if (IsBusy)
                 return;

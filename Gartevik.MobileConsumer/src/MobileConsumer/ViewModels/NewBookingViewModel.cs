@@ -852,7 +852,6 @@ namespace Gartevik.MobileConsumer.ViewModels
                     SimilarBookingItems = new ObservableCollection<BookingItem>(bookingItems);
                     IsSimilarBookingItemsInitialized = true;
 
-                    var selectedBi = SimilarBookingItems[0];
                     BookingItem = SimilarBookingItems[0];
                     switch (BookingItem.SystemCalendarType)
                     {
@@ -1662,7 +1661,7 @@ namespace Gartevik.MobileConsumer.ViewModels
 
                 if (BookingItemConsumerMemberPrices != null && BookingItemConsumerMemberPrices.Any())
                 {
-                    BookingItemConsumerMemberPrice price1 = null;
+                    BookingItemConsumerMemberPrice memberPrice = null;
                     // Only prices in effect at the booking start, for this item and this consumer,
                     // are kept, newest ID first, so the latest entry wins when several overlap.
                     var effectivePrices = BookingItemConsumerMemberPrices
@@ -1674,18 +1673,18 @@ namespace Gartevik.MobileConsumer.ViewModels
                         .ToList();
                     if (!occurrencePriceTypeID.HasValue)
                     {
-                        price1 = effectivePrices.FirstOrDefault();
+                        memberPrice = effectivePrices.FirstOrDefault();
                     }
                     else
                     {
-                        price1 = effectivePrices.Where(x => x.OccurrencePriceTypeID == occurrencePriceTypeID).FirstOrDefault();
+                        memberPrice = effectivePrices.Where(x => x.OccurrencePriceTypeID == occurrencePriceTypeID).FirstOrDefault();
                     }
-                    if (price1 != null)
+                    if (memberPrice != null)
                     {
-                        price = price1.Price;
+                        price = memberPrice.Price;
 
-                        Booking.CurrencyID = price1.CurrencyID;
-                        Booking.Currency_Symbol = price1.Currency_Symbol;
+                        Booking.CurrencyID = memberPrice.CurrencyID;
+                        Booking.Currency_Symbol = memberPrice.Currency_Symbol;
                     }
                 }
 
@@ -1706,8 +1705,8 @@ namespace Gartevik.MobileConsumer.ViewModels
                         // price of 30 with a 60-minute minimum and a 90-minute booking gives 30 /
                         // 60 * 90 = 45.
                         var durationTimeSpan = Booking.EndAt.Value - Booking.StartAt.Value;
-                        var priceX = price / (decimal)BookingItem.MinimumDurationTime.TotalMinutes;
-                        returnPrice = priceX * (decimal)durationTimeSpan.TotalMinutes;
+                        var pricePerMinute = price / (decimal)BookingItem.MinimumDurationTime.TotalMinutes;
+                        returnPrice = pricePerMinute * (decimal)durationTimeSpan.TotalMinutes;
                         Booking.Price = Functions.ToDecimal(returnPrice.Value, 2);
                     }
                 }

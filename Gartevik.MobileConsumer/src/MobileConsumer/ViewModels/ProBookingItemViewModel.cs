@@ -357,11 +357,11 @@ namespace Gartevik.MobileConsumer.ViewModels
                 TimeSpan startTime = TimeSpan.FromHours(8);
                 TimeSpan endTime = TimeSpan.FromHours(17);
 
-                var firsNotClosed = BookingItem.OpeningHours.Where(x => x.IsClosed == false).FirstOrDefault();
-                if (firsNotClosed != null)
+                var firstOpenSlot = BookingItem.OpeningHours.Where(x => x.IsClosed == false).FirstOrDefault();
+                if (firstOpenSlot != null)
                 {
-                    startTime = firsNotClosed.StartTime;
-                    endTime = firsNotClosed.EndTime;
+                    startTime = firstOpenSlot.StartTime;
+                    endTime = firstOpenSlot.EndTime;
                 }
 
                 // OpeningHours holds each day's rows sorted by StartTime, so the last row of the
@@ -390,8 +390,8 @@ namespace Gartevik.MobileConsumer.ViewModels
 
                     // The new row goes directly after the day's last row, so rows stay grouped by
                     // weekday for the list display.
-                    int indxOfLast = BookingItem.OpeningHours.IndexOf(lastWeekDay);
-                    BookingItem.OpeningHours.Insert(indxOfLast + 1, po);
+                    int lastIndex = BookingItem.OpeningHours.IndexOf(lastWeekDay);
+                    BookingItem.OpeningHours.Insert(lastIndex + 1, po);
 
                 }
             }

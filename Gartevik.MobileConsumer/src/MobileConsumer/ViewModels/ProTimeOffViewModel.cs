@@ -135,7 +135,6 @@ namespace Gartevik.MobileConsumer.ViewModels
                 if (TimeOff.HasConflictBookingsLoaded == true && TimeOff.ConflictBookings.Any())
                 {
                     string message = "";
-                    var test = TimeOff.ConflictBookings.Where(x => x.ConsumerID.HasValue == false).ToList();
                     if (TimeOff.ConflictBookings.Where(x => x.ConsumerID.HasValue == false).Any())
                     {
                         message = Translator.Translate("MSG_ConfirmTimeOffConflict_Consumers");

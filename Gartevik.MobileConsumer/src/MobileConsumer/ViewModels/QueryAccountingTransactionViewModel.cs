@@ -297,8 +297,8 @@ namespace Gartevik.MobileConsumer.ViewModels
                 IsBusy = true;
                 IsLoadingAccounting = true;
                 int? billingProfileID = default;
-                string consumersCriteiria = $"{nameof(ConsumerMember.ID)}:equals:{App.SettingsService.ConsumerID}";
-                var members = await (ViewModelLocator.Resolve<IGenericService>()).GetItemsLiveAsync_Search<ConsumerMember>(consumersCriteiria);
+                string memberCriteria = $"{nameof(ConsumerMember.ID)}:equals:{App.SettingsService.ConsumerID}";
+                var members = await (ViewModelLocator.Resolve<IGenericService>()).GetItemsLiveAsync_Search<ConsumerMember>(memberCriteria);
                 if (members != null)
                 {
                     // A member who is missing or has no billing profile ends the load here, and
@@ -381,7 +381,7 @@ namespace Gartevik.MobileConsumer.ViewModels
                     else
                     {
                         // Enable next data fetch
-                        RemainingItemsThreshold = 5;
+                        RemainingItemsThreshold = DefaultRemainingItemsThreshold;
                     }
                     Page++;
                     foreach (var item in result)

@@ -198,8 +198,6 @@ namespace Gartevik.MobileConsumer.ViewModels
                 var result = await (ViewModelLocator.Resolve<IGenericService>()).GetItemsLiveAsync_Search<Article>(criteria, per_page: PerPage, page: ArticlePage, null, sort_by: nameof(Article.PublishDateTime), sort_order: ApiSortOrder.DESC);
                 if (result != null)
                 {
-                    // This value is not read after this line.
-                    var count = ArticlePage;
                     // Check for threshold
                     // Items returned are less than number allowed per fetch
                     if (result.Count < PerPage)
@@ -210,7 +208,7 @@ namespace Gartevik.MobileConsumer.ViewModels
                     else
                     {
                         // Enable next data fetch
-                        RemainingItemsThreshold = 5;
+                        RemainingItemsThreshold = DefaultRemainingItemsThreshold;
                     }
                     ArticlePage++;
                     foreach (var item in result)
