@@ -25,9 +25,9 @@ namespace Gartevik.Controls
         public int Year { get; set; }
         public int Month { get; set; }
 
-        public CustomCalendarMonth(List<CustomCalendarButton> calendayDays)
+        public CustomCalendarMonth(List<CustomCalendarButton> calendarDays)
         {
-            CalendarDays = calendayDays;
+            CalendarDays = calendarDays;
         }
 
         #region EVENTS

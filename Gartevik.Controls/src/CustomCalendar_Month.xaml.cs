@@ -620,19 +620,19 @@ namespace Gartevik.Controls
                 // month, so the loop covers every month from MinDate's through MaxDate's
                 // inclusive. Example: MinDate 15 Mar, MaxDate 2 May gives start 1 Mar, end 31 May,
                 // and groups for March, April and May.
-                for (DateTime j = start; j < end; j = j.AddMonths(1))
+                for (DateTime monthStart = start; monthStart < end; monthStart = monthStart.AddMonths(1))
                 {
                     var dates = new List<CustomCalendarButton>();
 
-                    var j2 = j;
-                    var monthLastDate = j.AddMonths(1).AddDays(-1);
+                    var cellDate = monthStart;
+                    var monthLastDate = monthStart.AddMonths(1).AddDays(-1);
 
                     int diff = 0;
 
                     // diff is how many days the 1st sits after Monday, matching the MON..SUN
                     // header columns in the XAML. Example: a month starting on a Thursday gets
                     // diff 3, so three blank cells come before the 1st.
-                    switch (j.DayOfWeek)
+                    switch (monthStart.DayOfWeek)
                     {
                         case DayOfWeek.Monday:
                             diff = 0;
@@ -665,26 +665,26 @@ namespace Gartevik.Controls
 
                     // Start the calendar on the Monday of the month's first week. This will help make sure all
                     // of the columns line up appropriately
-                    j2 = j2.AddDays(-diff);
+                    cellDate = cellDate.AddDays(-diff);
 
                     // Add blank dates for the days before the first day of the month so
                     // all of the weeks line up properly.
-                    for (; j2 < j; j2 = j2.AddDays(1))
+                    for (; cellDate < monthStart; cellDate = cellDate.AddDays(1))
                     {
                         // Blank cells use real dates from the previous month. They are kept out of
                         // CalendarButtons so that list lookups never hit them, and the tap handler
                         // ignores them.
-                        var dateButton = new CustomCalendarButton(j2, SelectedDateBackgroundColor, SelectedDateTextColor, DateBackgroundColor, DateTextColor, DisabledDateBackgroundColor, DisabledDateTextColor);
+                        var dateButton = new CustomCalendarButton(cellDate, SelectedDateBackgroundColor, SelectedDateTextColor, DateBackgroundColor, DateTextColor, DisabledDateBackgroundColor, DisabledDateTextColor);
                         dateButton.IsBlank = true;
                         dates.Add(dateButton);
                     }
 
-                    // This loop runs on from where the blank-cell loop stopped, so j2 must equal
+                    // This loop runs on from where the blank-cell loop stopped, so cellDate must equal
                     // the 1st of the month here. Each group then holds only leading blanks plus
                     // the real days, with no trailing blanks after the last day.
-                    for (; j2 <= monthLastDate; j2 = j2.AddDays(1))
+                    for (; cellDate <= monthLastDate; cellDate = cellDate.AddDays(1))
                     {
-                        var dateButton = new CustomCalendarButton(j2, SelectedDateBackgroundColor, SelectedDateTextColor, DateBackgroundColor, DateTextColor, DisabledDateBackgroundColor, DisabledDateTextColor);
+                        var dateButton = new CustomCalendarButton(cellDate, SelectedDateBackgroundColor, SelectedDateTextColor, DateBackgroundColor, DateTextColor, DisabledDateBackgroundColor, DisabledDateTextColor);
 
                         // Past days are forced disabled at build time. Because DisabledDates only
                         // ever sets IsDisabled for dates in its list, a later DisabledDates change

@@ -183,24 +183,24 @@ namespace Gartevik.Controls
                 // text turns into.
                 if (e.NewTextValue != null && e.NewTextValue.Trim().Length > 0)
                 {
-                    bool TestPassed = true;
+                    bool isValidInput = true;
 
                     if (e.NewTextValue.StartsWith("-") && PositiveOnly)
                     {
-                        TestPassed = false;
+                        isValidInput = false;
                     }
                     else if (!(e.NewTextValue == "-" || e.NewTextValue == ".") || PositiveOnly)
                     {
                         if (!decimal.TryParse(e.NewTextValue, out decimal value))
                         {
-                            TestPassed = false;
+                            isValidInput = false;
                         }
 
                     }
 
                     // A rejected keystroke puts back the previous text, so Text only ever holds
                     // parseable input or an allowed partial.
-                    if (!TestPassed)
+                    if (!isValidInput)
                         Text = e.OldTextValue;
                 }
                 ShouldReactToTextChanged = true;
@@ -220,11 +220,11 @@ namespace Gartevik.Controls
         {
             try
             {
-                string s = "N" + DecimalPlaces;
+                string numberFormat = "N" + DecimalPlaces;
                 // Only an exactly empty string becomes zero. Null text skips every check below.
                 if (!AllowBlankText && Text == string.Empty)
                 {
-                    Text = 0.ToString(s);
+                    Text = 0.ToString(numberFormat);
                 }
 
 
@@ -236,11 +236,11 @@ namespace Gartevik.Controls
                     if (this.MinValue != null && Text.ToDecimal() != 0 && Text.ToDecimal() < this.MinValue)
                     {
                         if (ShowMessage)
-                            CoreMessageDialog.Show(Translator.Translate("MSG_MinValueIs").Replace("{0}", this.MinValue.Value.ToString(s)), "", "OK");
+                            CoreMessageDialog.Show(Translator.Translate("MSG_MinValueIs").Replace("{0}", this.MinValue.Value.ToString(numberFormat)), "", "OK");
 
                         // A failed minimum resets the text to zero and refocuses. Value is left
                         // untouched and no change event fires.
-                        Text = "0".ToDecimal().ToString(s);
+                        Text = "0".ToDecimal().ToString(numberFormat);
                         Focus();
                     }
                     else
@@ -252,9 +252,9 @@ namespace Gartevik.Controls
                             if (Text.ToDecimal() > MaxValue)
                             {
                                 if (ShowMessage)
-                                    CoreMessageDialog.Show(Translator.Translate("MSG_MaxValueIs").Replace("{0}", MaxValue.ToString(s)), "", "OK");
+                                    CoreMessageDialog.Show(Translator.Translate("MSG_MaxValueIs").Replace("{0}", MaxValue.ToString(numberFormat)), "", "OK");
 
-                                Text = "0".ToDecimal().ToString(s);
+                                Text = "0".ToDecimal().ToString(numberFormat);
                                 Focus();
 
                                 // Returning here skips the Value update and the change
@@ -268,16 +268,16 @@ namespace Gartevik.Controls
                         {
                             if ((Text.ToDecimal() / MultipleValue) != 0)
                             {
-                                decimal viejoValor = Text.ToDecimal();
-                                var r = (viejoValor / MultipleValue.Value).ToDecimal(0) * MultipleValue.Value;
+                                decimal enteredValue = Text.ToDecimal();
+                                var snappedValue = (enteredValue / MultipleValue.Value).ToDecimal(0) * MultipleValue.Value;
                                 // If the snapped multiple exceeds MaxValue, one multiple is taken
                                 // off so the result stays at or below it.
-                                if (CheckMaxValue && r > MaxValue)
-                                    r = r - MultipleValue.Value;
+                                if (CheckMaxValue && snappedValue > MaxValue)
+                                    snappedValue = snappedValue - MultipleValue.Value;
 
-                                Text = r.ToString(s);
+                                Text = snappedValue.ToString(numberFormat);
 
-                                if (r != viejoValor && ShowMessage)
+                                if (snappedValue != enteredValue && ShowMessage)
                                     valueModified = true;
                             }
                         }
@@ -290,7 +290,7 @@ namespace Gartevik.Controls
                         Value = Text.ToDecimal(DecimalPlaces);
                         if (Value != typedValue)
                         {
-                            Text = Value.Value.ToString(s);
+                            Text = Value.Value.ToString(numberFormat);
 
                             valueModified = true;
                         }

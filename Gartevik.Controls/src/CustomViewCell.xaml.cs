@@ -39,12 +39,11 @@ namespace Gartevik.Controls
         {
             try
             {
-                var VM = (CustomViewCell) bindable;
-                if (VM != null)
+                var cell = (CustomViewCell) bindable;
+                if (cell != null)
                 {
-                    var value = newValue?.ToString();
-                    if (VM.IsPassword)
-                        VM.OnPropertyChanged(nameof(TextPassword));
+                    if (cell.IsPassword)
+                        cell.OnPropertyChanged(nameof(TextPassword));
                 }
             }
             catch (Exception ex)

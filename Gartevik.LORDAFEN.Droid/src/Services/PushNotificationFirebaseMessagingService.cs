@@ -222,7 +222,7 @@ namespace Gartevik.LORDAFEN.Droid.Services
 
                 if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
                 {
-                    var notificationChannel = manager.GetNotificationChannel("gartevik-bookingalerts");
+                    var notificationChannel = manager.GetNotificationChannel(MainActivity.NotificationChannelID);
                     if (notificationChannel != null)
                     {
                         notificationBuilder.SetChannelId(notificationChannel.Id);

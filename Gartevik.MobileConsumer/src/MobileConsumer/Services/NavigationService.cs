@@ -590,18 +590,18 @@ namespace Gartevik.MobileConsumer.Services
         {
             try
             {
-                var result = Application.Current.MainPage as AppShellView;
-                if (result != null)
+                var shell = Application.Current.MainPage as AppShellView;
+                if (shell != null)
                 {
-                    return result;
+                    return shell;
                 }
-                var navResult = Application.Current.MainPage as NavigationPage;
-                if (navResult != null)
+                var navigationPage = Application.Current.MainPage as NavigationPage;
+                if (navigationPage != null)
                 {
-                    var navResult2 = navResult.CurrentPage as AppShellView;
-                    if (navResult2 != null)
+                    var shellInNavigationPage = navigationPage.CurrentPage as AppShellView;
+                    if (shellInNavigationPage != null)
                     {
-                        return navResult2;
+                        return shellInNavigationPage;
                     }
                 }
 

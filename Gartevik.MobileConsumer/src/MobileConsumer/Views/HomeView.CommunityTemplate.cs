@@ -6,7 +6,7 @@ namespace Gartevik.MobileConsumer.Views
 {
 		public partial class HomeView : ContentPageBase
 		{
-			private sealed partial class ak
+			private sealed partial class CommunityTemplateLoader
 			{
 				/// <summary>
 				/// Builds one community tile: a 120-unit-high grid holding an accent-coloured
@@ -14,29 +14,29 @@ namespace Gartevik.MobileConsumer.Views
 				/// </summary>
 				internal object LoadDataTemplate()
 				{
-				var target1 = new Grid();
-					NameScope.SetNameScope(target1, new NameScope());
-				target1.HeightRequest = 120d;
+				var tileGrid = new Grid();
+					NameScope.SetNameScope(tileGrid, new NameScope());
+				tileGrid.HeightRequest = 120d;
 				// A basis of 33.33% of the parent flex line gives three tiles per row.
-				FlexLayout.SetBasis(target1, (FlexBasis)new FlexBasis.FlexBasisTypeConverter().ConvertFromInvariantString("33.33%"));
-				var target2 = new TapGestureRecognizer();
+				FlexLayout.SetBasis(tileGrid, (FlexBasis)new FlexBasis.FlexBasisTypeConverter().ConvertFromInvariantString("33.33%"));
+				var tapGesture = new TapGestureRecognizer();
 				// The tile's own binding context is the community, so the command is reached
 				// through the page named "homeView" instead.
-				target2.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.CommandCommunitySelected", source: ResolveReference("homeView")));
+				tapGesture.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.CommandCommunitySelected", source: ResolveReference("homeView")));
 				// "." passes the whole tapped community to the command.
-				target2.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
-				target1.GestureRecognizers.Add(target2);
-				var target3 = new Frame();
-				target3.Style = ResolveStaticResource("FrameShadow") as Style;
-				target3.SetDynamicResource(VisualElement.BackgroundColorProperty, "Accent");
-				var target4 = new Label();
-				target4.SetDynamicResource(Label.TextColorProperty, "LabelColorInverted");
-				target4.HorizontalTextAlignment = TextAlignment.Center;
-				target4.VerticalTextAlignment = TextAlignment.Center;
-				target4.SetBinding(Label.TextProperty, new Binding("Name"));
-				target3.Content = target4;
-				target1.Children.Add(target3);
-					  return target1;
+				tapGesture.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
+				tileGrid.GestureRecognizers.Add(tapGesture);
+				var frame = new Frame();
+				frame.Style = ResolveStaticResource("FrameShadow") as Style;
+				frame.SetDynamicResource(VisualElement.BackgroundColorProperty, "Accent");
+				var nameLabel = new Label();
+				nameLabel.SetDynamicResource(Label.TextColorProperty, "LabelColorInverted");
+				nameLabel.HorizontalTextAlignment = TextAlignment.Center;
+				nameLabel.VerticalTextAlignment = TextAlignment.Center;
+				nameLabel.SetBinding(Label.TextProperty, new Binding("Name"));
+				frame.Content = nameLabel;
+				tileGrid.Children.Add(frame);
+					  return tileGrid;
 				}
 
 				/// <summary>

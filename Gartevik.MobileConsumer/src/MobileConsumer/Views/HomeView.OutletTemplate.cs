@@ -11,7 +11,7 @@ namespace Gartevik.MobileConsumer.Views
         /// Builds one outlet tile. The tile's BindingContext is the outlet, so the plain paths
         /// below resolve against the outlet.
         /// </summary>
-        private object LoadDataTemplate()
+        private object CreateOutletTile()
         {
             var homeView = this;
 

@@ -7,7 +7,7 @@ namespace Gartevik.MobileConsumer.Views
 {
 	public partial class HomeView : global::Gartevik.Core.Base.ContentPageBase
 	{
-		private sealed partial class ad
+		private sealed partial class UpcomingBookingTemplateLoader
 		{
 			internal object LoadDataTemplate()
 			{

@@ -24,14 +24,14 @@ namespace Gartevik.MobileConsumer.Views
 
                 // The item templates are built in code by the other parts of this class; the XAML
                 // only places the lists.
-                BindableLayout.SetItemTemplate(layoutUpcomingBookings, new DataTemplate(new ad { parentValues = new object[] { layoutUpcomingBookings, this } }.LoadDataTemplate));
+                BindableLayout.SetItemTemplate(layoutUpcomingBookings, new DataTemplate(new UpcomingBookingTemplateLoader { parentValues = new object[] { layoutUpcomingBookings, this } }.LoadDataTemplate));
                 BindableLayout.SetItemTemplate(layoutAccountingTransactions, CreateAccountingTransactionTemplate());
                 BindableLayout.SetItemTemplate(layoutArticles, new DataTemplate(CreateArticleTemplate));
-                BindableLayout.SetItemTemplate(layoutFavorites, new DataTemplate(LoadDataTemplate));
-                BindableLayout.SetItemTemplate(layoutCommunities, new DataTemplate(new ak { parentValues = new object[] { layoutCommunities, this } }.LoadDataTemplate));
+                BindableLayout.SetItemTemplate(layoutFavorites, new DataTemplate(CreateOutletTile));
+                BindableLayout.SetItemTemplate(layoutCommunities, new DataTemplate(new CommunityTemplateLoader { parentValues = new object[] { layoutCommunities, this } }.LoadDataTemplate));
                 BindableLayout.SetItemTemplate(layoutCategoriesLevel1, CreateCategoryTemplate());
                 BindableLayout.SetItemTemplate(layoutCategoriesLevel2, CreateCategoryTemplate());
-                BindableLayout.SetItemTemplate(layoutOutlets, new DataTemplate(LoadDataTemplate));
+                BindableLayout.SetItemTemplate(layoutOutlets, new DataTemplate(CreateOutletTile));
                 BindableLayout.SetItemTemplate(layoutTenantCategories, CreateTenantCategoryTemplate());
                 BindableLayout.SetItemTemplate(layoutTenantSubCategories, CreateSingleTenantCategoryTemplate());
 
@@ -82,13 +82,13 @@ namespace Gartevik.MobileConsumer.Views
         {
             try
             {
-                var BindingContext = ViewModelLocator.Resolve<HomeViewModel>();
+                var homeViewModel = ViewModelLocator.Resolve<HomeViewModel>();
                 // While a booking step is open, back steps the booking flow back one stage and
                 // returns true so the page stays; only at step 0 does the default back behaviour
                 // leave the page.
-                if (BindingContext.PrivateApp_Step > 0)
+                if (homeViewModel.PrivateApp_Step > 0)
                 {
-                    BindingContext.OnBookingModuleBack();
+                    homeViewModel.OnBookingModuleBack();
                     return true;
                 }
                 else
@@ -109,7 +109,7 @@ namespace Gartevik.MobileConsumer.Views
         /// Upcoming booking card loader (HomeView.UpcomingBookingTemplate): the elements above the card, innermost
         /// first, and the page.
         /// </summary>
-        private sealed partial class ad
+        private sealed partial class UpcomingBookingTemplateLoader
         {
             internal object[] parentValues;
         }
@@ -118,7 +118,7 @@ namespace Gartevik.MobileConsumer.Views
         /// Community tile loader (HomeView.CommunityTemplate): the elements above the tile, innermost first, and
         /// the page.
         /// </summary>
-        private sealed partial class ak
+        private sealed partial class CommunityTemplateLoader
         {
             internal object[] parentValues;
         }

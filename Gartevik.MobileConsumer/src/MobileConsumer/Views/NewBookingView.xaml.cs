@@ -55,13 +55,13 @@ namespace Gartevik.MobileConsumer.Views
 
                         // Read at message time, so the panel follows the view model's latest
                         // CanBook value rather than the value when the page appeared.
-                        bool s = sender.CanBook;
+                        bool canBook = sender.CanBook;
                         TranslateToAnimation anim = new TranslateToAnimation();
                         anim.Target = this.pckBookingSummary;
                         // Duration is a string in milliseconds, so each slide takes a quarter of a
                         // second.
                         anim.Duration = "250";
-                        if (s)
+                        if (canBook)
                         {
                             anim.TranslateY = 0;
 

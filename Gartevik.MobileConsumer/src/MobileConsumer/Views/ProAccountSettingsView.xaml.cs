@@ -24,7 +24,7 @@ namespace Gartevik.MobileConsumer.Views
                 // (ProAccountSettingsView.ServiceAndTimeOffTemplates, .MemberTemplate).
                 BindableLayout.SetItemTemplate(layoutBookingItems, CreateBookingItemTemplate());
                 BindableLayout.SetItemTemplate(layoutTimeOffs, CreateTimeOffTemplate());
-                BindableLayout.SetItemTemplate(layoutMembers, new DataTemplate(new ay { parentValues = new object[] { layoutMembers, this } }.LoadDataTemplate));
+                BindableLayout.SetItemTemplate(layoutMembers, new DataTemplate(new MemberTemplateLoader { parentValues = new object[] { layoutMembers, this } }.LoadDataTemplate));
             }
             catch (Exception e)
             {
@@ -36,7 +36,7 @@ namespace Gartevik.MobileConsumer.Views
         /// Member row loader (ProAccountSettingsView.MemberTemplate): the elements above the row, innermost
         /// first, and the page, whose name scope holds "proAccountSettingView".
         /// </summary>
-        private sealed partial class ay
+        private sealed partial class MemberTemplateLoader
         {
             internal object[] parentValues;
         }

@@ -224,19 +224,19 @@ namespace Gartevik.MobileConsumer.Views {
             servicesLabel.Padding = (Thickness)GetStaticResource("PaddingHorizontalMargins");
             servicesLayout.Children.Add(servicesLabel);
 
-            var cvPendingBookings = new CollectionView();
-            cvPendingBookings.SetBinding(ItemsView.ItemsSourceProperty, "Outlet.BookingItems");
-            cvPendingBookings.SelectionMode = SelectionMode.None;
-            cvPendingBookings.HeightRequest = 160;
-            cvPendingBookings.ItemsLayout = new LinearItemsLayout(ItemsLayoutOrientation.Horizontal) { ItemSpacing = 0 };
+            var bookingItemsCollectionView = new CollectionView();
+            bookingItemsCollectionView.SetBinding(ItemsView.ItemsSourceProperty, "Outlet.BookingItems");
+            bookingItemsCollectionView.SelectionMode = SelectionMode.None;
+            bookingItemsCollectionView.HeightRequest = 160;
+            bookingItemsCollectionView.ItemsLayout = new LinearItemsLayout(ItemsLayoutOrientation.Horizontal) { ItemSpacing = 0 };
 
             var bookingItemTemplate = new DataTemplate();
-            var bookingItemTemplateLoader = new TenantOutletView.bj();
-            bookingItemTemplateLoader.parentValues = new object[] { bookingItemTemplate, cvPendingBookings, servicesLayout, contentGrid, this };
+            var bookingItemTemplateLoader = new TenantOutletView.BookingItemTemplateLoader();
+            bookingItemTemplateLoader.parentValues = new object[] { bookingItemTemplate, bookingItemsCollectionView, servicesLayout, contentGrid, this };
             bookingItemTemplateLoader.root = this;
             ((IDataTemplate)bookingItemTemplate).LoadTemplate = bookingItemTemplateLoader.LoadDataTemplate;
-            cvPendingBookings.ItemTemplate = bookingItemTemplate;
-            servicesLayout.Children.Add(cvPendingBookings);
+            bookingItemsCollectionView.ItemTemplate = bookingItemTemplate;
+            servicesLayout.Children.Add(bookingItemsCollectionView);
 
             contentGrid.Children.Add(servicesLayout);
 
@@ -293,7 +293,7 @@ namespace Gartevik.MobileConsumer.Views {
         /// <summary>
         /// Loads one booking item card of the outlet.
         /// </summary>
-        private sealed class bj {
+        private sealed class BookingItemTemplateLoader {
             internal object[] parentValues;
             internal TenantOutletView root;
 
