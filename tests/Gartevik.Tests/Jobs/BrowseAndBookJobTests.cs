@@ -12,6 +12,7 @@ using Gartevik.MobileConsumer.Services;
 using Gartevik.MobileConsumer.ViewModels;
 using Gartevik.MobileConsumer.Views;
 using Gartevik.Models;
+using Gartevik.Shared.Enumerations;
 using Gartevik.Tests.Api;
 using Gartevik.Tests.Views;
 using GartevikApi;
@@ -102,6 +103,27 @@ namespace Gartevik.Tests.Jobs
             var home = Show<HomeViewModel>((Page)((IShellContentController)Shell.Current.CurrentItem.CurrentItem.CurrentItem).GetOrCreateContent());
             WaitFor(() => !home.IsBusy && home.Outlets?.Count > 0 && home.UpcomingBookings != null);
             return home;
+        }
+
+        /// <summary>The app's outlet service, whose answers for one category (or all outlets) wait until the test lets them go.</summary>
+        private class HeldOutletService : TenantOutletService, ITenantOutletService
+        {
+            public int? HeldCategoryID;
+            public TaskCompletionSource<bool> Released = new TaskCompletionSource<bool>();
+
+            public HeldOutletService(IRequestProvider requestProvider) : base(requestProvider)
+            {
+            }
+
+            public new async Task<List<TenantOutlet>> GetAsync(int? categoryID = null, string search = null, bool favoritesOnly = false, int? per_page = null, int? page = null, string sort_by = "", ApiSortOrder? sort_order = null)
+            {
+                var outlets = await base.GetAsync(categoryID, search, favoritesOnly, per_page, page, sort_by, sort_order);
+                if (categoryID == HeldCategoryID && !favoritesOnly)
+                {
+                    await Released.Task;
+                }
+                return outlets;
+            }
         }
 
         /// <summary>Opens an outlet from Home's list and waits for its services.</summary>
@@ -219,6 +241,41 @@ namespace Gartevik.Tests.Jobs
             var booking = Screen<NewBookingView, NewBookingViewModel>();
             WaitFor(() => booking.BookingItem != null && booking.Events != null);
             Assert.Equal(("Sunrise yoga class", "Harbour Sports Club"), (booking.BookingItem.Name, booking.Outlet.Name));
+        });
+
+        /// <summary>
+        /// Jobs 5 and 6: a category's outlets stay when the outlets asked for before it answer
+        /// later (on Home the first of two categories tapped, on Browse those asked for on appearing).
+        /// </summary>
+        [Fact]
+        public void The_outlets_stay_those_of_the_latest_choice_when_an_earlier_load_answers_later() => Run(async () =>
+        {
+            var home = await OpenHomeAsync();
+            ViewModelLocator.RegisterSingleton<ITenantOutletService, HeldOutletService>();
+            var held = (HeldOutletService)Resolve<ITenantOutletService>();
+            try
+            {
+                held.HeldCategoryID = home.Categories_Level1.Single(c => c.Name == "Sports").ID;
+                Tap(home.CommandCategorySelected, home.Categories_Level1.Single(c => c.Name == "Sports"));
+                Tap(home.CommandCategorySelected, home.Categories_Level1.Single(c => c.Name == "Stays"));
+                WaitFor(() => home.Outlets.Count == 1);
+                held.Released.SetResult(true);
+                Settle();
+                Assert.Equal("Lagoon Guest House", home.Outlets.Single().Name);
+
+                (held.HeldCategoryID, held.Released) = (null, new TaskCompletionSource<bool>());
+                var browse = Open<BrowseViewModel>();
+                WaitFor(() => browse.Categories_Level1?.Count == 3);
+                Tap(browse.CommandCategorySelected, browse.Categories_Level1.Single(c => c.Name == "Sports"));
+                WaitFor(() => browse.Outlets.Count == 2);
+                held.Released.SetResult(true);
+                Settle();
+                Assert.Equal(2, browse.Outlets.Count);
+            }
+            finally
+            {
+                ViewModelLocator.RegisterSingleton<ITenantOutletService, TenantOutletService>();
+            }
         });
 
         /// <summary>

@@ -439,7 +439,8 @@ namespace Gartevik.Tests.Jobs
         });
 
         /// <summary>
-        /// The outlet's calendars: a stay shows under its first and last day in the agenda and on
+        /// The outlet's calendars: a stay shows under its first and last day in the agenda (and
+        /// again so when it is handed back, or under its first day alone once it ends there) and on
         /// each of its days in the month; the day grid marks the hours a booking starts and ends
         /// in; a month day with two bookings asks which one to open.
         /// </summary>
@@ -465,8 +466,20 @@ namespace Gartevik.Tests.Jobs
 
             var home = await OpenProHomeAsync(3);
             WaitFor(() => home.AgendaBookings.Count == 3);
-            Assert.Equal(new[] { stay.ToString("dd"), "Paul Neveu", stay.AddDays(2).ToString("dd"), "Paul Neveu leaves", courtDay.ToString("dd"), "Erin Fox", "Dana Sy" },
-                home.AgendaItems.Select(x => x.IsGroup ? x.GroupDate.ToString("dd") : x.Booking.ContactName + (x.IsArrival ? "" : " leaves")));
+            IEnumerable<string> Agenda() => home.AgendaItems.Select(x => x.IsGroup ? x.GroupDate.ToString("dd") : x.Booking.ContactName + (x.IsArrival ? "" : " leaves"));
+            var courtRows = new[] { courtDay.ToString("dd"), "Erin Fox", "Dana Sy" };
+            Assert.Equal(new[] { stay.ToString("dd"), "Paul Neveu", stay.AddDays(2).ToString("dd"), "Paul Neveu leaves" }.Concat(courtRows), Agenda());
+
+            // The stay comes back from its detail page as it is, then ending on its first day.
+            foreach (var (end, rows) in new[] { (stay.AddDays(2).AddHours(17), Agenda().ToArray()), (stay.AddHours(17), new[] { stay.ToString("dd"), "Paul Neveu" }.Concat(courtRows).ToArray()) })
+            {
+                home.CommandBookingSelected.Execute(home.AgendaBookings.Single(x => x.ContactName == "Paul Neveu"));
+                WaitFor(() => Top<BookingDetailViewModel>()?.Booking?.ContactName == "Paul Neveu");
+                var detail = Top<BookingDetailViewModel>();
+                detail.Booking.EndAt = new DateTimeOffset(end);
+                await detail.GoBackAsync(detail.Booking);
+                Assert.Equal(rows, Agenda());
+            }
 
             home.CommandSetCalendarView.Execute(CalendarView.Day);
             home.CommandDateChanged.Execute((DateTime?)courtDay);

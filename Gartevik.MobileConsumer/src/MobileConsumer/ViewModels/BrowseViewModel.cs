@@ -47,6 +47,8 @@ namespace Gartevik.MobileConsumer.ViewModels
         public List<Category> AllCategories { get; set; }
         ObservableCollection<Category> _categories;
         ObservableCollection<TenantOutlet> _outlets;
+        // Counts the outlet loads, so that only the latest one's answer is shown.
+        int _outletLoadNumber;
         TenantOutlet _selectedOutlet;
 
         private bool _isLoadingOutlets;
@@ -384,6 +386,7 @@ namespace Gartevik.MobileConsumer.ViewModels
             try
             {
                 IsLoadingSearch = true;
+                int loadNumber = ++_outletLoadNumber;
 
                 List<TenantOutlet> outlets = new List<TenantOutlet>();
                 int? categoryID = null;
@@ -402,7 +405,8 @@ namespace Gartevik.MobileConsumer.ViewModels
 
                 // Favourites are excluded here; LoadFavoriteOutlets fetches them separately.
                 outlets = await ViewModelLocator.Resolve<ITenantOutletService>().GetAsync(categoryID: categoryID, search: _search, favoritesOnly: false);
-                if (outlets != null)
+                // An earlier load that ends after a later one is for a stale filter.
+                if (outlets != null && loadNumber == _outletLoadNumber)
                 {
                     this.Outlets = new ObservableCollection<TenantOutlet>(outlets);
                 }
@@ -467,8 +471,7 @@ namespace Gartevik.MobileConsumer.ViewModels
 
             try
             {
-                // IsLoading is set here, but the guard above checks IsBusy, so a second tap is not
-                // blocked.
+                // IsLoading also sets IsBusy, so the guard above blocks a second tap.
                 this.IsLoading = true;
 
                 TenantOutlet _outlet = await ViewModelLocator.Resolve<IGenericService>().GetItemLiveAsync<TenantOutlet>(param.TenantOutletID);

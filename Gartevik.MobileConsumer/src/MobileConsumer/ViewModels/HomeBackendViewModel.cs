@@ -1079,8 +1079,8 @@ namespace Gartevik.MobileConsumer.ViewModels
 
                 if (existingAgendaItem != null)
                 {
-                    // Update our booking gruop
-                    var oldDate = existingAgendaItem.Booking.StartAt.Value.ToLocalTime().Date;
+                    // Update our booking gruop (the arrival's or the departure's date)
+                    var oldDate = existingAgendaItem.GroupDate;
                     var tempGroup = AgendaItems.Where(x => x.IsGroup && x.GroupDate == oldDate).FirstOrDefault();
 
                     // Remove this agenda item
@@ -1159,6 +1159,19 @@ namespace Gartevik.MobileConsumer.ViewModels
                     if (isArrival)
                     {
                         InsertOrUpdateBooking_V2(booking, false);
+                    }
+                }
+                else if (isArrival)
+                {
+                    // A booking now ending on its start day keeps no departure (and no header left empty)
+                    var departure = AgendaItems.Where(x => !x.IsGroup && x.Booking.GUID == booking.GUID && !x.IsArrival).FirstOrDefault();
+                    if (departure != null)
+                    {
+                        AgendaItems.Remove(departure);
+                        if (!AgendaItems.Any(x => !x.IsGroup && x.GroupDate == departure.GroupDate))
+                        {
+                            AgendaItems.Remove(AgendaItems.Where(x => x.IsGroup && x.GroupDate == departure.GroupDate).FirstOrDefault());
+                        }
                     }
                 }
 

@@ -39,6 +39,8 @@ namespace Gartevik.MobileConsumer.ViewModels
         private string? _name;
 
         private ObservableCollection<TenantOutlet>? _outlets;
+        // Counts the outlet loads, so that only the latest one's answer is shown.
+        private int _outletLoadNumber;
         private ObservableCollection<TenantOutlet>? _outlets_Favorites;
         private ObservableCollection<TenantOutlet>? _outlets_Sport;
         private ObservableCollection<TenantOutlet>? _outlets_HealthWellness;
@@ -693,6 +695,7 @@ namespace Gartevik.MobileConsumer.ViewModels
             try
             {
                 IsLoadingSearch = true;
+                ++_outletLoadNumber;
 
                 SearchText = string.Empty;
                 Categories_Level1 = new ObservableCollection<Category>();
@@ -763,6 +766,7 @@ namespace Gartevik.MobileConsumer.ViewModels
             try
             {
                 IsLoadingSearch = true;
+                int loadNumber = ++_outletLoadNumber;
 
                 List<TenantOutlet> tempList = new List<TenantOutlet>();
 
@@ -783,6 +787,8 @@ namespace Gartevik.MobileConsumer.ViewModels
                 string text = SearchText.EmptyIfNull().ToLower();
                 List<TenantOutlet> allList = new List<TenantOutlet>();
                 allList = await ViewModelLocator.Resolve<ITenantOutletService>().GetAsync(categoryID, text);
+                // An earlier load that ends after a later one is for a stale filter.
+                if (loadNumber != _outletLoadNumber) return;
                 if (allList != null)
                 {
                     foreach (TenantOutlet outlet in allList)
